@@ -1,0 +1,7 @@
+/// <summary>
+/// Holds no state or members; constructing it has no effect.
+/// </summary>
+public class IOSInterface 
+{
+	public IOSInterface() {}
+}
