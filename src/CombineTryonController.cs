@@ -2424,14 +2424,14 @@ public class CombineTryonController : BaseController {
         }
 
         List<LayerInfo> needReplaceLayer = findNeedReplaceLayer(model.type);
-        foreach( LayerInfo layer in needReplaceLayer ) {
+        foreach( LayerInfo replaceLayer in needReplaceLayer ) {
             // When a new model replaces one of the same type and has no record of its own, the old
             // objects' transforms are written into the new model first. The new one then opens
             // where the old one was. This assumes attribute arrays sized for the new model's
             // object count.
-            if( layer != null && model.needReadRecord == 0 && model.type == layer.model.type ) {
+            if( replaceLayer != null && model.needReadRecord == 0 && model.type == replaceLayer.model.type ) {
                 int attrIndex = 0;
-                foreach( GameObject go in layer.tryonObjects ) {
+                foreach( GameObject go in replaceLayer.tryonObjects ) {
                     TryonObjectManager controller = Tools.EnsureTryonObjectManagerComponent(go);
                     controller.WriteTo(model, attrIndex);
                     attrIndex++;
@@ -2440,7 +2440,7 @@ public class CombineTryonController : BaseController {
             }
             // Every layer that Config marks as replaced by this type is removed, whether or not
             // its transform was copied.
-            RemoveModel(layer.model.id, layer.model.useAnimation);
+            RemoveModel(replaceLayer.model.id, replaceLayer.model.useAnimation);
         }
 
         switch( tag ) {
