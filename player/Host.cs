@@ -23,9 +23,10 @@ public static class Host {
 	/// <summary>Runs frames until no load or coroutine is pending on work (at least a few frames, at most about a minute).</summary>
 	public static void Settle() {
 		var clock = System.Diagnostics.Stopwatch.StartNew();
-		for (int i = 0; i < 3 || (Engine.Busy && clock.Elapsed.TotalSeconds < 60); i++) {
+		for (int quiet = 0; quiet < 3 && clock.Elapsed.TotalSeconds < 60; ) {
 			Engine.RunFrame();
-			if (i >= 3) System.Threading.Thread.Sleep(1);
+			if (Engine.Busy) { quiet = 0; System.Threading.Thread.Sleep(1); }
+			else quiet++;
 		}
 	}
 

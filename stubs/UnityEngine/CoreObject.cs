@@ -298,7 +298,7 @@ namespace UnityEngine {
 		}
 
 		/// <summary>True while the coroutine waits on a load or another coroutine rather than on time or frames.</summary>
-		internal bool WaitsOnWork { get { return waitingFor is CustomYieldInstruction || waitingFor is Coroutine; } }
+		internal bool WaitsOnWork { get { return waitingFor is CustomYieldInstruction cy ? cy.keepWaiting : waitingFor is Coroutine co && !co.done && co.WaitsOnWork; } }
 
 		internal bool Ready(bool endOfFrame) {
 			if (waitingFor is WaitForEndOfFrame) return endOfFrame;
