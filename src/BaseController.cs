@@ -400,7 +400,7 @@ public abstract class BaseController : MonoBehaviour
 			// update above and the queue advance below still happen.
 			try
 			{
-				mController.onTexture2DLoadFinished(tag, url, www.texture, mTask.data);
+				mController.onTexture2DLoadFinished(tag, url, mTask.texture2D, mTask.data);
 			}
 			catch (System.Exception e)
 			{

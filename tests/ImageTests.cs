@@ -1,0 +1,199 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Issue 3: the try-on scene's background and person photos: load from file and http, place, replace, queue, fail, remove.</summary>
+public class ImageTests : IDisposable {
+	static readonly string dir = Directory.CreateTempSubdirectory("img-").FullName;
+	HttpListener server;
+	int requests;
+
+	/// <summary>A photo made now: a colour ramp of the given size, PNG or JPEG by the name's extension.</summary>
+	static string Photo(string name, int width, int height) {
+		Texture2D t = new Texture2D(width, height);
+		for (int y = 0; y < height; y++) for (int x = 0; x < width; x++) t.SetPixel(x, y, new Color((float)x / width, (float)y / height, 0.5f, 1));
+		t.Apply();
+		string path = Path.Combine(dir, name);
+		File.WriteAllBytes(path, name.EndsWith(".png") ? t.EncodeToPNG() : t.EncodeToJPG());
+		return path;
+	}
+
+	/// <summary>Serves the photo folder on 127.0.0.1 (404 for what is not there); returns the base url.</summary>
+	string Serve() {
+		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+		probe.Start();
+		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+		probe.Stop();
+		server = new HttpListener();
+		server.Prefixes.Add("http://127.0.0.1:" + port + "/");
+		server.Start();
+		new Thread(() => {
+			while (server.IsListening) {
+				HttpListenerContext c;
+				try { c = server.GetContext(); } catch { return; }
+				Interlocked.Increment(ref requests);
+				string file = Path.Combine(dir, c.Request.Url.AbsolutePath.TrimStart('/'));
+				if (File.Exists(file)) { byte[] b = File.ReadAllBytes(file); c.Response.OutputStream.Write(b, 0, b.Length); }
+				else c.Response.StatusCode = 404;
+				c.Response.Close();
+			}
+		}) { IsBackground = true }.Start();
+		return "http://127.0.0.1:" + port + "/";
+	}
+
+	public void Dispose() { if (server != null) server.Close(); }
+
+	static string Load(string tag, string source, string extra = "") {
+		string key = source.StartsWith("http") ? "url" : "path";
+		return "PlatformMessageHandler NotifyLoadImage {\"tag\":\"" + tag + "\",\"" + key + "\":\"" + source + "\"" + extra + "}";
+	}
+
+	static void StartTryon() {
+		TestHost.Start();
+		TestHost.Run("PlatformMessageHandler NotifyEnterCombineTryonScene x");
+	}
+
+	static UITexture Background() { return TestHost.Find("BackgroundImage").GetComponent<UITexture>(); }
+	static Texture PersonTexture() { return TestHost.Find("PersonImage").GetComponent<Renderer>().sharedMaterial.mainTexture; }
+	static Transform ImageWhole() { return TestHost.Find("ImageWhole").transform; }
+	static List<string> Loaded() { return TestHost.Calls().Where(c => c.StartsWith("onImageLoadFinished")).ToList(); }
+
+	[Fact]
+	public void BackgroundFromFileCoversWindow() {
+		string jpg = Photo("bg.jpg", 1000, 1000);
+		StartTryon();
+		TestHost.Run(Load("BACKGROUND_IMAGE", jpg));
+		UITexture bg = Background();
+		Assert.True(bg.gameObject.activeSelf);
+		Assert.Equal(new[] { 1000, 1000 }, new[] { bg.mainTexture.width, bg.mainTexture.height });
+		Assert.Equal(new[] { 1280, 1280 }, new[] { bg.width, bg.height });
+		Assert.Equal(new[] { "onImageLoadFinished(BACKGROUND_IMAGE, file://" + jpg + ")" }, Loaded());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void BackgroundFromHttpCoversWindow() {
+		Photo("wide.jpg", 600, 400);
+		string url = Serve() + "wide.jpg";
+		StartTryon();
+		TestHost.Run(Load("BACKGROUND_IMAGE", url));
+		UITexture bg = Background();
+		Assert.Equal(new[] { 600, 400 }, new[] { bg.mainTexture.width, bg.mainTexture.height });
+		Assert.Equal(new[] { 1920, 1280 }, new[] { bg.width, bg.height });
+		Assert.Equal(new[] { "onImageLoadFinished(BACKGROUND_IMAGE, " + url + ")" }, Loaded());
+	}
+
+	[Fact]
+	public void PersonImageStretchedToPhotoAndCoversScreen() {
+		string png = Photo("person.png", 400, 800);
+		StartTryon();
+		TestHost.Run(Load("PERSON_IMAGE", png));
+		Assert.True(TestHost.Find("PersonImage").activeSelf);
+		Assert.Equal(new[] { 400, 800 }, new[] { PersonTexture().width, PersonTexture().height });
+		// The screen is 1.125 x 2 world units: the 1:2 photo keeps its aspect and covers it, full width.
+		Vector3 size = ImageWhole().GetComponent<Collider>().bounds.size;
+		Assert.Equal(1.125f, size.x, 3);
+		Assert.Equal(2.25f, size.y, 3);
+		Assert.Equal(Vector3.one, TestHost.Find("ColliderMenu").transform.localScale);
+		Assert.Equal(new[] { "onImageLoadFinished(PERSON_IMAGE, file://" + png + ")" }, Loaded());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void PersonImageRestoresSavedRecord() {
+		string png = Photo("record.png", 200, 100);
+		StartTryon();
+		TestHost.Run(Load("PERSON_IMAGE", png, ",\"needReadRecord\":1,\"xPosition\":0.25,\"yPosition\":-0.5,\"localScale\":1.5,\"childXScale\":2,\"childYScale\":0.75"));
+		Transform person = TestHost.Find("PersonImage").transform;
+		Assert.Equal(0.25f, person.localPosition.x, 4);
+		Assert.Equal(-0.5f, person.localPosition.y, 4);
+		Assert.Equal(1.5f, person.localScale.x, 4);
+		Assert.Equal(new Vector3(2, 0.75f, 1), ImageWhole().localScale);
+		Assert.Single(Loaded());
+	}
+
+	[Fact]
+	public void SecondImageReplacesFirstAndReleasesItsTexture() {
+		string first = Photo("first.png", 100, 200), second = Photo("second.png", 300, 150);
+		StartTryon();
+		TestHost.Run(Load("PERSON_IMAGE", first));
+		Texture old = PersonTexture();
+		TestHost.Run(Load("PERSON_IMAGE", second));
+		Assert.True(old == null, "the first photo's texture is destroyed");
+		Assert.Equal(300, PersonTexture().width);
+		AndroidHost.Clear();
+		TestHost.Run("PlatformMessageHandler NotifyRemoveAllImages x");
+		Assert.Equal(new[] { "onImageRemoved(PERSON_IMAGE, " + second + ")" }, TestHost.Calls());
+	}
+
+	[Fact]
+	public void ImageSentBeforeSceneLoadsWhenSceneStarts() {
+		string jpg = Photo("early.jpg", 720, 1280);
+		TestHost.Start();
+		TestHost.Run(Load("BACKGROUND_IMAGE", jpg));
+		Assert.Empty(Loaded());
+		TestHost.Run("PlatformMessageHandler NotifyEnterCombineTryonScene x");
+		Assert.Equal(new[] { "onImageLoadFinished(BACKGROUND_IMAGE, file://" + jpg + ")" }, Loaded());
+		Assert.Equal(new[] { 720, 1280 }, new[] { Background().width, Background().height });
+	}
+
+	[Fact]
+	public void MissingFileAnd404LoadNothingAndQueueGoesOn() {
+		string good = Photo("good.png", 100, 100), next = Photo("next.png", 50, 50), bg = Photo("keep.jpg", 100, 100);
+		string root = Serve();
+		TestHost.Start();
+		// Both wait for the scene, then load one after the other: the 404 must not hold up the photo behind it.
+		TestHost.Run(Load("BACKGROUND_IMAGE", root + "absent.jpg"), Load("PERSON_IMAGE", good));
+		TestHost.Run("PlatformMessageHandler NotifyEnterCombineTryonScene x");
+		Assert.Equal(new[] { "onImageLoadFinished(PERSON_IMAGE, file://" + good + ")" }, Loaded());
+		Assert.False(TestHost.Find("BackgroundImage").activeSelf);
+
+		// A missing file in place of a shown background leaves that background as it was.
+		TestHost.Run(Load("BACKGROUND_IMAGE", bg));
+		Texture shown = Background().mainTexture;
+		AndroidHost.Clear();
+		TestHost.Run(Load("BACKGROUND_IMAGE", Path.Combine(dir, "absent.jpg")), Load("PERSON_IMAGE", next));
+		Assert.Equal(new[] { "onImageLoadFinished(PERSON_IMAGE, file://" + next + ")" }, TestHost.Calls());
+		Assert.Same(shown, Background().mainTexture);
+		Assert.True(shown != null && Background().gameObject.activeSelf);
+		Assert.Equal(2, Engine.Errors.Count);
+		Assert.All(Engine.Errors, e => Assert.StartsWith("DoWWWLoad ==> www.error", e));
+	}
+
+	[Fact]
+	public void RemoveImageHidesItAndTellsHost() {
+		string png = Photo("remove.png", 100, 100), jpg = Photo("removebg.jpg", 100, 100);
+		StartTryon();
+		TestHost.Run(Load("PERSON_IMAGE", png), Load("BACKGROUND_IMAGE", jpg));
+		AndroidHost.Clear();
+		TestHost.Run("PlatformMessageHandler NotifyRemoveImage PERSON_IMAGE", "PlatformMessageHandler NotifyRemoveImage NO_SUCH_IMAGE");
+		Assert.False(TestHost.Find("PersonImage").activeSelf);
+		Assert.Null(PersonTexture());
+		Assert.True(Background().gameObject.activeSelf);
+		Assert.Equal(new[] { "onImageRemoved(PERSON_IMAGE, " + png + ")" }, TestHost.Calls());
+		TestHost.Run("PlatformMessageHandler NotifyRemoveAllImages x");
+		Assert.False(Background().gameObject.activeSelf);
+		Assert.Null(Background().mainTexture);
+		Assert.Equal("onImageRemoved(BACKGROUND_IMAGE, " + jpg + ")", TestHost.Calls().Last());
+		Assert.Equal(2, TestHost.Calls().Count);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void SameUrlWhileLoadingIsFetchedOnceAndServesBoth() {
+		string root = Serve();
+		Photo("shared.png", 100, 100);
+		TestHost.Start();
+		TestHost.Run(Load("BACKGROUND_IMAGE", root + "shared.png"), Load("PERSON_IMAGE", root + "shared.png"));
+		TestHost.Run("PlatformMessageHandler NotifyEnterCombineTryonScene x");
+		Assert.Equal(2, Loaded().Count);
+		Assert.Equal(1, requests);
+		Assert.Same(Background().mainTexture, PersonTexture());
+	}
+}
