@@ -30,6 +30,9 @@ public static class Scenes {
 			show.positionText = Go("PositionText", canvas, typeof(Text)).GetComponent<Text>();
 			show.intervalAngleInput = Go("IntervalAngleInput", canvas, typeof(InputField)).GetComponent<InputField>();
 			show.intervalAngleInput.onEndEdit.AddListener(show.OnIntervalAngleChange);
+			show.Material_White_KGold = Gold("white_kgold", new Color(0.9f, 0.9f, 0.88f));
+			show.Material_Red_KGold = Gold("red_kgold", new Color(0.9f, 0.6f, 0.5f));
+			show.Material_Yellow_KGold = Gold("yellow_kgold", new Color(0.95f, 0.8f, 0.4f));
 		});
 
 		using (Engine.AssetScope()) {
@@ -100,6 +103,14 @@ public static class Scenes {
 		creater.gestureDragEvent = creater.doubleFingersDragEvent = creater.gestureLongPressEvent = true;
 		creater.gesturePinchEvent = creater.gestureTwistEvent = creater.gestureTapEvent = creater.gestureDoubleTapEvent = true;
 		return controller;
+	}
+
+	/// <summary>A gold finish the scene's controller hands to the models for NotifyChangeAllModelMaterial.</summary>
+	static Material Gold(string name, Color color) {
+		Material m = new Material(Shader.Find("Standard"));
+		m.name = name;
+		m.color = color;
+		return m;
 	}
 
 	static GameObject Go(string name, GameObject parent, params Type[] components) {

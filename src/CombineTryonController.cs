@@ -2248,9 +2248,9 @@ public class CombineTryonController : BaseController {
                 PersonImage.transform.localPosition = new Vector3(0, 0, PersonImage.transform.localPosition.z);
                 PersonImage.transform.localScale = Vector3.one;
                 PersonImage.transform.localRotation = Quaternion.Euler(Vector3.zero);
+                PersonImage.SetActive(true);
                 Renderer renderer = PersonImage.GetComponentInChildren<Renderer>();
                 renderer.material.mainTexture = texture2D;
-                PersonImage.SetActive(true);
 
                 Vector2 screenSize = U3DUtils.ScreenToWorldSize(Camera.main, new Vector2(Screen.width, Screen.height), 0);
                 Vector2 imageSize = U3DUtils.ScreenToWorldSize(Camera.main, new Vector2(width, height), 0);

@@ -232,7 +232,8 @@ namespace UnityEngine {
 					};
 				}
 				if (t == typeof(Shader)) return r => Shader.Find(v);
-				throw bad("write @path or null");
+				if (t == typeof(Material)) return r => new Material(Shader.Find("Standard")) { name = v };
+				throw bad("write @path, null, or a shader or material name");
 			}
 			try {
 				object constant;

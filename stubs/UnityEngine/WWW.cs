@@ -69,6 +69,19 @@ namespace UnityEngine {
 		AssetBundle bundle;
 
 		readonly string url;
+		// Loads the player waits on (Engine.Busy): running ones, and ended ones for two frames unless their owner saw the end or disposed them.
+		static readonly List<WWW> loading = new List<WWW>();
+		int doneFrame = -1;
+		internal static bool Loading {
+			get {
+				lock (loading) {
+					foreach (WWW w in loading) if (w.done && w.doneFrame < 0) w.doneFrame = Time.frameCount;
+					loading.RemoveAll(w => w.done && Time.frameCount > w.doneFrame + 2);
+					return loading.Count > 0;
+				}
+			}
+		}
+		void Seen() { lock (loading) loading.Remove(this); }
 		public override bool keepWaiting { get { return !isDone; } }
 
 		public WWW(string url) { this.url = url; Start(null, null, null); }
@@ -83,7 +96,7 @@ namespace UnityEngine {
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, version); }
 
-		public bool isDone { get { return done; } }
+		public bool isDone { get { if (done) Seen(); return done; } }
 		public float progress { get { return done ? 1f : progressValue; } }
 		public string error { get { return done ? errorText : null; } }
 
@@ -93,6 +106,7 @@ namespace UnityEngine {
 
 		void Start(byte[] postData, Dictionary<string, string> headers, Action<byte[]> onSuccess) {
 			string u = url ?? "";
+			lock (loading) loading.Add(this);
 			CancellationToken token = cancel.Token;
 			Task.Run(async () => {
 				byte[] data = null; string err = null;
@@ -177,6 +191,7 @@ namespace UnityEngine {
 		public void Dispose() {
 			if (disposed) return;
 			disposed = true;
+			Seen();
 			if (!done) cancel.Cancel();
 			result = null;
 		}
