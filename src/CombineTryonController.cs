@@ -540,6 +540,8 @@ public class CombineTryonController : BaseController {
             if( PlatformMessageHandler.instance != null ) {
                 PlatformMessageHandler.instance.CallOnScreenShotFailed(0);
             }
+        } else if( path != null && path.StartsWith("http://") ) {
+            StartCoroutine(postScreenShotDataCoroutine(path, data));
         } else {
             // An empty path asks the host for a new screenshot file. If no host handler exists,
             // the path stays empty and File.Open throws, which ends in failure code 1.

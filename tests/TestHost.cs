@@ -23,6 +23,7 @@ public static class TestHost {
 					if (!f.IsLiteral && !f.IsInitOnly) initial[f] = Fresh(f.GetValue(null));
 			}
 		}
+		Engine.Reset();  // first, so what the old scene's OnDestroy sets up (e.g. a new erasure object) is dropped with the statics
 		foreach (var pair in initial) pair.Key.SetValue(null, Fresh(pair.Value));
 		Caching.CleanCache();
 		AndroidHost.Clear();

@@ -36,8 +36,8 @@ namespace UnityEngine {
 		}
 		static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.enabled && mb.gameObjectRef.activeInHierarchy; }
 
-		/// <summary>True while some coroutine waits on a load or on another coroutine, or a scene load is pending.</summary>
-		public static bool Busy { get { return pendingLevel != null || Behaviours().Any(mb => mb.coroutines.Any(c => c.WaitsOnWork)); } }
+		/// <summary>True while some coroutine waits on a load or on another coroutine, a WWW load runs, or a scene load is pending.</summary>
+		public static bool Busy { get { return pendingLevel != null || WWW.Loading || Behaviours().Any(mb => mb.coroutines.Any(c => c.WaitsOnWork)); } }
 
 		/// <summary>Runs one frame: Start, FixedUpdate, Update, LateUpdate, coroutines, end-of-frame coroutines, destroys, a pending scene load.</summary>
 		public static void RunFrame() {
@@ -83,6 +83,7 @@ namespace UnityEngine {
 			Application.loadedLevelName = "";
 			Time.time = 0; Time.frameCount = 0; Time.timeScale = 1f;
 			Input.EndFrame();
+			Screen.width = 720; Screen.height = 1280;
 			lock (Errors) Errors.Clear();
 		}
 

@@ -69,6 +69,9 @@ namespace UnityEngine {
 		AssetBundle bundle;
 
 		readonly string url;
+		static int loading;
+		/// <summary>True while some load runs, so the player keeps running frames for a coroutine that polls isDone.</summary>
+		internal static bool Loading { get { return Volatile.Read(ref loading) > 0; } }
 		public override bool keepWaiting { get { return !isDone; } }
 
 		public WWW(string url) { this.url = url; Start(null, null, null); }
@@ -94,6 +97,7 @@ namespace UnityEngine {
 		void Start(byte[] postData, Dictionary<string, string> headers, Action<byte[]> onSuccess) {
 			string u = url ?? "";
 			CancellationToken token = cancel.Token;
+			Interlocked.Increment(ref loading);
 			Task.Run(async () => {
 				byte[] data = null; string err = null;
 				try {
@@ -132,7 +136,7 @@ namespace UnityEngine {
 				if (token.IsCancellationRequested) return;
 				if (err == null && onSuccess != null) onSuccess(data);
 				Finish(data, err);
-			});
+			}).ContinueWith(t => Interlocked.Decrement(ref loading));
 		}
 
 		void CheckCached(string what) {
