@@ -83,6 +83,7 @@ namespace UnityEngine {
 			Application.loadedLevelName = "";
 			Time.time = 0; Time.frameCount = 0; Time.timeScale = 1f;
 			Input.EndFrame();
+			Screen.width = 720; Screen.height = 1280;
 			lock (Errors) Errors.Clear();
 		}
 
