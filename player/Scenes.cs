@@ -46,6 +46,13 @@ public static class Scenes {
 			Go("Index", item, typeof(UILabel));
 			Go("Name", item, typeof(UILabel));
 			Resources.Register("Prefabs/UIs/Items/LayerItem", item);
+			// RingRenderScript's finger (span 1 between its borders), shadow plane and additive material.
+			GameObject finger = new GameObject("finger");
+			Go("leftBorder", finger).transform.localPosition = new Vector3(-0.5f, 0, 0);
+			Go("rightBorder", finger).transform.localPosition = new Vector3(0.5f, 0, 0);
+			Resources.Register("Prefabs/finger", finger);
+			Resources.Register("Prefabs/shadowPlane", Go("shadowPlane", null, typeof(MeshRenderer)));
+			Resources.Register("Materials/AdditiveMaterial", new Material(Shader.Find("Particles/Additive")) { name = "AdditiveMaterial" });
 		}
 	}
 

@@ -49,7 +49,7 @@ public class CubeRandom : MonoBehaviour
                 random = Random.Range(3,g1.Length - 1);
                 for (int i = 0; i < g1.Length; i++)
                 {
-                    g1[j].gameObject.SetActive(false);
+                    g1[i].gameObject.SetActive(false);
                 }
                 g1[random].gameObject.SetActive(true);
 

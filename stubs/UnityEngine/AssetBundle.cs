@@ -232,6 +232,8 @@ namespace UnityEngine {
 					};
 				}
 				if (t == typeof(Shader)) return r => Shader.Find(v);
+				// Art is not shipped: a texture field gets a blank placeholder texture of that name.
+				if (typeof(Texture).IsAssignableFrom(t) && t.IsAssignableFrom(typeof(Texture2D))) { Texture tex = new Texture2D(4, 4) { name = v }; return r => tex; }
 				throw bad("write @path or null");
 			}
 			try {
