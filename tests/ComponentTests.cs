@@ -12,7 +12,7 @@ public class ComponentTests {
 		TestHost.Start();
 		TestHost.Run("PlatformMessageHandler NotifyEnter" + scene + "Scene x",
 			"PlatformMessageHandler NotifyAddModel {\"id\":\"m\",\"type\":1,\"path\":\"" + bundlePath + "\"}");
-		for (int i = 0; i < 2000 && !TestHost.Calls().Any(c => c.StartsWith("onModelLoadFinished")); i++) { TestHost.Frames(1); Thread.Sleep(1); }
+		for (int i = 0; i < 2000 && Engine.Errors.Count == 0 && !TestHost.Calls().Any(c => c.StartsWith("onModelLoadFinished")); i++) { TestHost.Frames(1); Thread.Sleep(1); }
 		TestHost.Frames(1);
 	}
 
@@ -31,7 +31,7 @@ public class ComponentTests {
 			if (seconds > 0) Thread.Sleep((int)(seconds * 1000) + 10);
 			TestHost.Frames(1);
 			string s = read();
-			if (seen.Count == 0 || seen[seen.Count - 1] != s) seen.Add(s);
+			if (seen[seen.Count - 1] != s) seen.Add(s);
 		}
 		return seen;
 	}
@@ -41,7 +41,7 @@ public class ComponentTests {
 		Load("CombineTryon", TestHost.Data("comp-spin.unity3d"));
 		Quaternion before = T("gem").rotation;
 		TestHost.Frames(30);
-		// 60 degrees a second, 1/60 s a fixed step, about world up: 30 degrees; its own object stays.
+		// 60 degrees a second, 1/60 s a fixed step, about world up (not the tilted gem's own up): 30 degrees; its own object stays.
 		Near(Quaternion.AngleAxis(30, Vector3.up) * before, T("gem").rotation);
 		Near(Quaternion.identity, T("hub").rotation);
 		Assert.Empty(Engine.Errors);
