@@ -404,9 +404,8 @@ public sealed class SocketClient
 		{
 			try
 			{
-				// Abort raises ThreadAbortException inside the receive thread, and its own catch
-				// logs it.
-				mReceivceThread.Abort();
+				// Thread.Abort is not supported on this runtime: closing the socket ends the blocked
+				// receive, and the thread, no longer mReceivceThread, ends quietly.
 				Debug.Log("stopReceviceThread: ThreadState=" + mReceivceThread.ThreadState + "; IsAlive=" + mReceivceThread.IsAlive);
 			}
 			catch (Exception e)
@@ -439,10 +438,16 @@ public sealed class SocketClient
 								break;
 						}
 
-						while ((mSocket != null) && mSocket.Connected && mReceivceThread.IsAlive)
+						while ((mSocket != null) && mSocket.Connected && (mReceivceThread == Thread.CurrentThread))
 						{
 							//receive length
-							mSocket.Receive(lenArray);
+							for (int got = 0, rec; got < lenArray.Length; got += rec)
+							{
+								if ((rec = mSocket.Receive(lenArray, got, lenArray.Length - got, SocketFlags.None)) <= 0)
+								{
+									throw new IOException("connection closed while receiving length.");
+								}
+							}
 							//get length
 							int length;
 							switch (mDataLengthType)
@@ -498,9 +503,9 @@ public sealed class SocketClient
 								}
 							}
 						}
-						Debug.Log("mReceivceThread finished: ThreadState=" + mReceivceThread.ThreadState + "; IsAlive=" + mReceivceThread.IsAlive);
+						Debug.Log("mReceivceThread finished: ThreadState=" + Thread.CurrentThread.ThreadState);
 					}
-					catch (ThreadAbortException e)
+					catch (Exception e) when ((e is ThreadAbortException) || (mReceivceThread != Thread.CurrentThread))
 					{
 						Debug.LogWarning(e.ToString());
 					}
