@@ -78,7 +78,6 @@ public class BaseData
 	{
 		string newSpace = preSpace+"  ";
 		sb.Append(preSpace).Append(arrayName).Append(":[").Append('\n');
-		sb.Append(newSpace);
 		for (int i = 0; i < array.Length; i++)
 		{
 			object obj = array.GetValue(i);
@@ -91,7 +90,7 @@ public class BaseData
 			}
 			else
 			{
-				sb.Append(obj).Append(',').Append('\n');
+				sb.Append(newSpace).Append(obj).Append(',').Append('\n');
 			}
 		}
 		sb.Append(preSpace).Append(']').Append('\n');
