@@ -24,11 +24,15 @@ public class LibraryTests {
 		public void onSocketReceiveFailed(SocketClient c, Exception e) { Events.Add("receiveFailed"); }
 		public void onSocketReceive(byte[] bytes) { ReceiveThread = Thread.CurrentThread; Frames.Add(bytes); }
 		public string Next() { string e; Assert.True(Events.TryTake(out e, 5000), "no socket notice"); return e; }
+		/// <summary>The next two notices in name order: each is queued to the thread pool on its own, so two queued together may come either way round.</summary>
+		public string NextTwo() { return string.Join(" ", new[] { Next(), Next() }.OrderBy(e => e)); }
 		public byte[] NextFrame() { byte[] f; Assert.True(Frames.TryTake(out f, 5000), "no frame"); return f; }
 	}
 
-	static SocketClient Connect(TcpListener server, SocketPeer peer, out Socket accepted) {
+	static SocketClient Connect(TcpListener server, SocketPeer peer, out Socket accepted, int lengthType = SocketClient.TYPE_INT16, bool reverse = true) {
 		var client = new SocketClient("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port, peer);
+		client.SetDataLengthType(lengthType);
+		client.Reverse = reverse;
 		client.RegisterListener(peer);
 		client.Start();
 		accepted = server.AcceptSocket();
@@ -50,13 +54,8 @@ public class LibraryTests {
 			foreach (int type in new[] { SocketClient.TYPE_INT16, SocketClient.TYPE_INT32 })
 			foreach (bool reverse in new[] { true, false }) {
 				var peer = new SocketPeer();
-				var client = new SocketClient("127.0.0.1", ((IPEndPoint)server.LocalEndpoint).Port, peer);
-				client.SetDataLengthType(type);
-				client.Reverse = reverse;
-				client.RegisterListener(peer);
-				client.Start();
-				Socket s = server.AcceptSocket();
-				Assert.Equal("connected", peer.Next());
+				Socket s;
+				SocketClient client = Connect(server, peer, out s, type, reverse);
 				byte[] small = Encoding.UTF8.GetBytes("hello " + type + reverse), big = Enumerable.Range(0, 10000).Select(i => (byte)i).ToArray();
 				foreach (byte[] payload in new[] { small, big }) {
 					byte[] len = type == SocketClient.TYPE_INT32 ? BitUtils.GetBytes(payload.Length, reverse) : BitUtils.GetBytes((short)payload.Length, reverse);
@@ -137,18 +136,22 @@ public class LibraryTests {
 			Socket s;
 			SocketClient client = Connect(server, peer, out s);
 			s.Send(new byte[] { 0xFF, 0xFE, 1 });
-			Assert.Equal("receiveFailed", peer.Next());
-			Assert.Equal("disconnected", peer.Next());
+			Assert.Equal("disconnected receiveFailed", peer.NextTwo());
 			s.ReceiveTimeout = 5000;
 			Assert.Equal(0, s.Receive(new byte[1]));
 			Assert.False(client.IsConnected());
+
+			// The server hanging up ends the receive loop the same way.
+			client = Connect(server, peer, out s);
+			s.Close();
+			Assert.Equal("disconnected receiveFailed", peer.NextTwo());
 		} finally { server.Stop(); }
 
 		// Nothing listens on the port any more.
 		var refused = new SocketClient("127.0.0.1", port, peer);
 		refused.RegisterListener(peer);
 		refused.Start();
-		Assert.Equal("connectFailed", peer.Next());
+		Assert.Equal("connectFailed disconnected", peer.NextTwo());
 		Assert.False(refused.IsConnected());
 	}
 
