@@ -46,6 +46,11 @@ public static class Scenes {
 			Go("Index", item, typeof(UILabel));
 			Go("Name", item, typeof(UILabel));
 			Resources.Register("Prefabs/UIs/Items/LayerItem", item);
+			// The IK state's bone lines and the joint marks a finger drags (TryonObjectManager.OpenIK).
+			Resources.Register("Prefabs/LineRenderer", Go("LineRenderer", null, typeof(LineRenderer)));
+			GameObject mark = Go("BonesMark", null, typeof(MeshRenderer), typeof(SphereCollider));
+			mark.GetComponent<SphereCollider>().radius = 0.03f;
+			Resources.Register("Prefabs/BonesMark", mark);
 		}
 	}
 

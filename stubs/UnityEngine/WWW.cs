@@ -91,7 +91,12 @@ namespace UnityEngine {
 			result = data; errorText = err; progressValue = 1f; done = true;
 		}
 
+		// Loads still running (neither done nor disposed), so the player's frame loop waits for them too.
+		static readonly List<WWW> sLoading = new List<WWW>();
+		internal static bool AnyPending { get { lock (sLoading) { sLoading.RemoveAll(w => w.done || w.disposed); return sLoading.Count > 0; } } }
+
 		void Start(byte[] postData, Dictionary<string, string> headers, Action<byte[]> onSuccess) {
+			lock (sLoading) sLoading.Add(this);
 			string u = url ?? "";
 			CancellationToken token = cancel.Token;
 			Task.Run(async () => {
