@@ -41,7 +41,11 @@ public class TryonData : BaseData
 		// Unknown keys are skipped; TOP_IMAGE and LIMBS_IMAGE fill the same field, so the later
 		// key wins.
 		foreach (string key in jsonData.Keys) {
-			if (key.Equals("BACKGROUND_IMAGE"))
+			if (key.Equals("recordId"))
+			{
+				tryonData.recordId = (int)jsonData[key];
+			}
+			else if (key.Equals("BACKGROUND_IMAGE"))
 			{
 				tryonData.BACKGROUND_IMAGE = ImageInfo.FromJson(jsonData[key].ToJson());
 			}
