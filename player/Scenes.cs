@@ -56,6 +56,11 @@ public static class Scenes {
 			Resources.Register("Prefabs/finger", finger);
 			Resources.Register("Prefabs/shadowPlane", Go("shadowPlane", null, typeof(MeshRenderer)));
 			Resources.Register("Materials/AdditiveMaterial", new Material(Shader.Find("Particles/Additive")) { name = "AdditiveMaterial" });
+			// The IK state's bone lines and the joint marks a finger drags (TryonObjectManager.OpenIK).
+			Resources.Register("Prefabs/LineRenderer", Go("LineRenderer", null, typeof(LineRenderer)));
+			GameObject mark = Go("BonesMark", null, typeof(MeshRenderer), typeof(SphereCollider));
+			mark.GetComponent<SphereCollider>().radius = 0.03f;
+			Resources.Register("Prefabs/BonesMark", mark);
 		}
 	}
 
