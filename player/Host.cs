@@ -20,11 +20,12 @@ public static class Host {
 		Settle();
 	}
 
-	/// <summary>Runs frames until no load or coroutine is pending on work (at least a few frames, at most about a minute).</summary>
+	/// <summary>Runs frames until no load or coroutine has been pending on work for a few frames (at most about a minute).</summary>
 	public static void Settle() {
 		var clock = System.Diagnostics.Stopwatch.StartNew();
-		for (int i = 0; i < 3 || (Engine.Busy && clock.Elapsed.TotalSeconds < 60); i++) {
+		for (int i = 0, idle = 0; idle < 3 && clock.Elapsed.TotalSeconds < 60; i++) {
 			Engine.RunFrame();
+			idle = Engine.Busy ? 0 : idle + 1;
 			if (i >= 3) System.Threading.Thread.Sleep(1);
 		}
 	}

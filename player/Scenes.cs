@@ -46,6 +46,10 @@ public static class Scenes {
 			Go("Index", item, typeof(UILabel));
 			Go("Name", item, typeof(UILabel));
 			Resources.Register("Prefabs/UIs/Items/LayerItem", item);
+			Resources.Register("Prefabs/LineRenderer", Go("LineRenderer", null, typeof(LineRenderer)));
+			GameObject mark = Go("BonesMark", null, typeof(MeshRenderer), typeof(SphereCollider));
+			mark.transform.localScale = Vector3.one * 0.1f;
+			Resources.Register("Prefabs/BonesMark", mark);
 		}
 	}
 
@@ -92,13 +96,16 @@ public static class Scenes {
 		WithGestures(Go(name, null, typeof(T)));
 	}
 
-	/// <summary>The scene's gesture set-up: every event on, each message sent to the controller and, by raycast, to the selection.</summary>
+	/// <summary>The scene's gesture set-up: every event on, each message sent to the controller (the selection found by raycast rides in the gesture).</summary>
 	static GameObject WithGestures(GameObject controller) {
 		Go("FingerGestures", null, typeof(FingerGestures));
 		FingerGestureCreater creater = controller.AddComponent<FingerGestureCreater>();
 		creater.fingerDownEvent = creater.fingerMotionEvent = creater.fingerUpEvent = true;
 		creater.gestureDragEvent = creater.doubleFingersDragEvent = creater.gestureLongPressEvent = true;
 		creater.gesturePinchEvent = creater.gestureTwistEvent = creater.gestureTapEvent = creater.gestureDoubleTapEvent = true;
+		// The controller hands each gesture on itself; a model under the finger gets none of its own.
+		creater.gestureDragSendMessageToSelection = creater.doubleFingersDragSendMessageToSelection = creater.gestureLongPressSendMessageToSelection = GestureRecognizer.SelectionType.None;
+		creater.gesturePinchSendMessageToSelection = creater.gestureTwistSendMessageToSelection = creater.gestureTapSendMessageToSelection = creater.gestureDoubleTapSendMessageToSelection = GestureRecognizer.SelectionType.None;
 		return controller;
 	}
 

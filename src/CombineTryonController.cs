@@ -1889,6 +1889,8 @@ public class CombineTryonController : BaseController {
         if( IKMenu == null ) {
             return;
         }
+
+        IKMenu.SetActive(true);
     }
 
     public void HideIKMenu() {

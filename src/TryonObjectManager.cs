@@ -2444,6 +2444,9 @@ public class TryonObjectManager : MonoBehaviour {
 	public void DragZRotate(FingerGestures.Finger finger) {
 		Vector3 previousPosition = Camera.main.ScreenToWorldPoint(finger.PreviousPosition);
 		Vector3 position = Camera.main.ScreenToWorldPoint(finger.Position);
+		// Both finger points are put at the item's Z, so the angle only uses screen-plane motion.
+		previousPosition = new Vector3(previousPosition.x, previousPosition.y, tryonObject.transform.position.z);
+		position = new Vector3(position.x, position.y, tryonObject.transform.position.z);
 
 		Vector3 start = previousPosition - tryonObject.transform.position;
 		Vector3 end = position - tryonObject.transform.position;

@@ -133,11 +133,13 @@ namespace UnityEngine {
 		internal override Bounds LocalBounds { get { return new Bounds(center, Vector3.one * radius * 2f); } }
 		internal override bool LocalHit(Vector3 o, Vector3 d, out float t) {
 			Vector3 oc = o - center;
-			float a = Vector3.Dot(d, d), b = 2f * Vector3.Dot(oc, d), c = Vector3.Dot(oc, oc) - radius * radius, disc = b * b - 4 * a * c;
+			// In doubles: a far camera makes b * b and 4 * a * c nearly equal, and floats would lose the difference.
+			double a = Vector3.Dot(d, d), b = 2.0 * ((double)oc.x * d.x + (double)oc.y * d.y + (double)oc.z * d.z);
+			double c = (double)oc.x * oc.x + (double)oc.y * oc.y + (double)oc.z * oc.z - (double)radius * radius, disc = b * b - 4 * a * c;
 			t = 0;
 			if (disc < 0) return false;
-			float s = Mathf.Sqrt(disc), t1 = (-b - s) / (2 * a), t2 = (-b + s) / (2 * a);
-			t = t1 >= 0 ? t1 : t2;
+			double s = Math.Sqrt(disc), t1 = (-b - s) / (2 * a), t2 = (-b + s) / (2 * a);
+			t = (float)(t1 >= 0 ? t1 : t2);
 			return t >= 0;
 		}
 	}

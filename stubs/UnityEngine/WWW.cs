@@ -58,6 +58,9 @@ namespace UnityEngine {
 
 	public class WWW : CustomYieldInstruction, IDisposable {
 		static readonly HttpClient http = new HttpClient();
+		static int pending;
+		/// <summary>True while some request is still being read (the frame loop counts it as work).</summary>
+		internal static bool AnyPending { get { return Volatile.Read(ref pending) > 0; } }
 
 		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		readonly bool fromCache;
@@ -94,6 +97,7 @@ namespace UnityEngine {
 		void Start(byte[] postData, Dictionary<string, string> headers, Action<byte[]> onSuccess) {
 			string u = url ?? "";
 			CancellationToken token = cancel.Token;
+			Interlocked.Increment(ref pending);
 			Task.Run(async () => {
 				byte[] data = null; string err = null;
 				try {
@@ -132,7 +136,7 @@ namespace UnityEngine {
 				if (token.IsCancellationRequested) return;
 				if (err == null && onSuccess != null) onSuccess(data);
 				Finish(data, err);
-			});
+			}).ContinueWith(t => Interlocked.Decrement(ref pending));
 		}
 
 		void CheckCached(string what) {
