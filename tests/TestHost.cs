@@ -23,6 +23,7 @@ public static class TestHost {
 					if (!f.IsLiteral && !f.IsInitOnly) initial[f] = Fresh(f.GetValue(null));
 			}
 		}
+		Engine.Reset(); // the old scene's OnDestroy may still set statics (e.g. the erasure object), so clear it before they are reset
 		foreach (var pair in initial) pair.Key.SetValue(null, Fresh(pair.Value));
 		Caching.CleanCache();
 		AndroidHost.Clear();
