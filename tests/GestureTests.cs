@@ -26,6 +26,7 @@ public class GestureTests {
 		TestHost.Run("PlatformMessageHandler NotifyEnterCombineTryonScene x",
 			"PlatformMessageHandler NotifyLoadImage {\"tag\":\"BACKGROUND_IMAGE\",\"path\":\"" + Png() + "\"}");
 		TestHost.Run(models);
+		Assert.True(TestHost.Find("BackgroundImage").activeSelf);
 		AndroidHost.Clear();
 	}
 
@@ -49,7 +50,7 @@ public class GestureTests {
 	static void Near(float expected, float actual) { Assert.InRange(actual, expected - 0.01f, expected + 0.01f); }
 
 	[Fact]
-	public void TapSelectsModelUnderFloatMenuAndEmptyTapClears() {
+	public void TapSelectsModelWithFloatMenuOnItAndEmptyTapClears() {
 		Tryon(Model(Ring, "gesture-ring.unity3d", 291));
 		TestHost.Run("drag 100 100 64 64");
 		TestHost.Run("tap " + At(Ring));
@@ -298,5 +299,46 @@ public class GestureTests {
 		TestHost.Run("up 360 640");
 		Assert.True(sparkle.activeSelf);
 		Assert.NotEqual(held, root.rotation);
+	}
+
+	[Fact]
+	public void GesturesOutsideTheirStateOrDragDoNothing() {
+		Tryon(Model(Ring, "gesture-ring.unity3d", 291));
+		Transform photo = TestHost.Find("PersonImage").transform;
+		TestHost.Run("drag 100 100 64 0", "tap 360 640");
+		AndroidHost.Clear();
+		TestHost.Run("longpress 100 100", "doubletap 100 100", "move 360 640 64 0");
+		Assert.Empty(TestHost.Calls());
+		Near(0.1f, photo.position.x);
+		Assert.Equal(Vector3.zero, Obj(Ring).transform.localPosition);
+
+		string move = At("BtnMove");
+		TestHost.Run("down " + move, "pinch 360 640 0", "move " + move + " 64 0");
+		Assert.Equal(Vector3.zero, Obj(Ring).transform.localPosition);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TapHitsOnlyActiveCollidersNearestFirst() {
+		Tryon(Model(Ring, "gesture-ring.unity3d", 291));
+		TestHost.Run("tap 360 640");
+		TestHost.Run("tap " + At("BtnMidMenu"));
+		string delete = At("BtnDelete");
+		TestHost.Run("tap " + At("BtnMidMenuClose"));
+		AndroidHost.Clear();
+		TestHost.Run("tap " + delete);
+		Assert.Equal(new[] { "onUIStateChanged(NORMAL)", "onSelectedModelChanged()" }, TestHost.Calls());
+		Assert.NotNull(Obj(Ring));
+	}
+
+	[Fact]
+	public void DragFingerCountPicksOneOrTwoFingerRecognizer() {
+		Tryon(Model(Top, "gesture-top.unity3d", 17));
+		Transform photo = TestHost.Find("PersonImage").transform;
+		TestHost.Run("drag 100 100 64 0 2");
+		Assert.Equal(0, photo.position.x);
+		TestHost.Run("tap 360 640", "PlatformMessageHandler NotifyChangeSelectedModelState IK", "drag 100 100 64 0", "drag 100 100 0 64 2");
+		Assert.Equal(0, photo.position.x);
+		Near(0.1f, photo.position.y);
 	}
 }
