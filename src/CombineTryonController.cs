@@ -1891,6 +1891,8 @@ public class CombineTryonController : BaseController {
         if( IKMenu == null ) {
             return;
         }
+
+        IKMenu.SetActive(true);
     }
 
     public void HideIKMenu() {
