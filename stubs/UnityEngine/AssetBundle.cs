@@ -232,6 +232,7 @@ namespace UnityEngine {
 					};
 				}
 				if (t == typeof(Shader)) return r => Shader.Find(v);
+				if (t == typeof(Material)) return r => new Material(Shader.Find("Standard")) { name = v };
 				throw bad("write @path or null");
 			}
 			try {
