@@ -91,9 +91,14 @@ namespace UnityEngine {
 			result = data; errorText = err; progressValue = 1f; done = true;
 		}
 
+		// Loads still on their background task; the engine counts as busy while there are any.
+		static int inFlight;
+		internal static bool Loading { get { return Volatile.Read(ref inFlight) > 0; } }
+
 		void Start(byte[] postData, Dictionary<string, string> headers, Action<byte[]> onSuccess) {
 			string u = url ?? "";
 			CancellationToken token = cancel.Token;
+			Interlocked.Increment(ref inFlight);
 			Task.Run(async () => {
 				byte[] data = null; string err = null;
 				try {
@@ -132,7 +137,7 @@ namespace UnityEngine {
 				if (token.IsCancellationRequested) return;
 				if (err == null && onSuccess != null) onSuccess(data);
 				Finish(data, err);
-			});
+			}).ContinueWith(t => Interlocked.Decrement(ref inFlight));
 		}
 
 		void CheckCached(string what) {
