@@ -83,22 +83,32 @@ namespace UnityEngine {
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, version); }
 
-		public bool isDone { get { return done; } }
+		public bool isDone { get { if (done) seen = true; return done; } }
 		public float progress { get { return done ? 1f : progressValue; } }
 		public string error { get { return done ? errorText : null; } }
 
 		void Finish(byte[] data, string err) {
-			result = data; errorText = err; progressValue = 1f; done = true;
+			result = data; errorText = err; progressValue = 1f; doneAt = Environment.TickCount64; done = true;
 		}
 
-		// Loads still on their background task; the engine counts as busy while there are any.
-		static int inFlight;
-		internal static bool Loading { get { return Volatile.Read(ref inFlight) > 0; } }
+		// Loads whose end no script has seen yet (through isDone or a yield); the engine counts as busy
+		// while there are any. A finished load nobody looks at stops counting after a second.
+		static readonly List<WWW> unseen = new List<WWW>();
+		volatile bool seen;
+		long doneAt;
+		internal static bool Loading {
+			get {
+				lock (unseen) {
+					unseen.RemoveAll(w => w.seen || w.disposed || w.done && Environment.TickCount64 - w.doneAt > 1000);
+					return unseen.Count > 0;
+				}
+			}
+		}
 
 		void Start(byte[] postData, Dictionary<string, string> headers, Action<byte[]> onSuccess) {
 			string u = url ?? "";
 			CancellationToken token = cancel.Token;
-			Interlocked.Increment(ref inFlight);
+			lock (unseen) unseen.Add(this);
 			Task.Run(async () => {
 				byte[] data = null; string err = null;
 				try {
@@ -137,7 +147,7 @@ namespace UnityEngine {
 				if (token.IsCancellationRequested) return;
 				if (err == null && onSuccess != null) onSuccess(data);
 				Finish(data, err);
-			}).ContinueWith(t => Interlocked.Decrement(ref inFlight));
+			});
 		}
 
 		void CheckCached(string what) {
