@@ -30,6 +30,9 @@ public static class Scenes {
 			show.positionText = Go("PositionText", canvas, typeof(Text)).GetComponent<Text>();
 			show.intervalAngleInput = Go("IntervalAngleInput", canvas, typeof(InputField)).GetComponent<InputField>();
 			show.intervalAngleInput.onEndEdit.AddListener(show.OnIntervalAngleChange);
+			show.Material_White_KGold = Gold("white_kgold", new Color(0.9f, 0.9f, 0.88f));
+			show.Material_Red_KGold = Gold("red_kgold", new Color(0.9f, 0.6f, 0.5f));
+			show.Material_Yellow_KGold = Gold("yellow_kgold", new Color(0.95f, 0.8f, 0.4f));
 		});
 
 		using (Engine.AssetScope()) {
@@ -46,6 +49,18 @@ public static class Scenes {
 			Go("Index", item, typeof(UILabel));
 			Go("Name", item, typeof(UILabel));
 			Resources.Register("Prefabs/UIs/Items/LayerItem", item);
+			// RingRenderScript's finger (span 1 between its borders), shadow plane and additive material.
+			GameObject finger = new GameObject("finger");
+			Go("leftBorder", finger).transform.localPosition = new Vector3(-0.5f, 0, 0);
+			Go("rightBorder", finger).transform.localPosition = new Vector3(0.5f, 0, 0);
+			Resources.Register("Prefabs/finger", finger);
+			Resources.Register("Prefabs/shadowPlane", Go("shadowPlane", null, typeof(MeshRenderer)));
+			Resources.Register("Materials/AdditiveMaterial", new Material(Shader.Find("Particles/Additive")) { name = "AdditiveMaterial" });
+			// The IK state's bone lines and the joint marks a finger drags (TryonObjectManager.OpenIK).
+			Resources.Register("Prefabs/LineRenderer", Go("LineRenderer", null, typeof(LineRenderer)));
+			GameObject mark = Go("BonesMark", null, typeof(MeshRenderer), typeof(SphereCollider));
+			mark.GetComponent<SphereCollider>().radius = 0.03f;
+			Resources.Register("Prefabs/BonesMark", mark);
 		}
 	}
 
@@ -100,6 +115,14 @@ public static class Scenes {
 		creater.gestureDragEvent = creater.doubleFingersDragEvent = creater.gestureLongPressEvent = true;
 		creater.gesturePinchEvent = creater.gestureTwistEvent = creater.gestureTapEvent = creater.gestureDoubleTapEvent = true;
 		return controller;
+	}
+
+	/// <summary>A gold finish the scene's controller hands to the models for NotifyChangeAllModelMaterial.</summary>
+	static Material Gold(string name, Color color) {
+		Material m = new Material(Shader.Find("Standard"));
+		m.name = name;
+		m.color = color;
+		return m;
 	}
 
 	static GameObject Go(string name, GameObject parent, params Type[] components) {

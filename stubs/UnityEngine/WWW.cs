@@ -69,6 +69,19 @@ namespace UnityEngine {
 		AssetBundle bundle;
 
 		readonly string url;
+		// Loads the player waits on (Engine.Busy): running ones, and ended ones for two frames unless their owner saw the end or disposed them.
+		static readonly List<WWW> loading = new List<WWW>();
+		int doneFrame = -1;
+		internal static bool Loading {
+			get {
+				lock (loading) {
+					foreach (WWW w in loading) if (w.done && w.doneFrame < 0) w.doneFrame = Time.frameCount;
+					loading.RemoveAll(w => w.done && Time.frameCount > w.doneFrame + 2);
+					return loading.Count > 0;
+				}
+			}
+		}
+		void Seen() { lock (loading) loading.Remove(this); }
 		public override bool keepWaiting { get { return !isDone; } }
 
 		public WWW(string url) { this.url = url; Start(null, null, null); }
@@ -83,32 +96,18 @@ namespace UnityEngine {
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, version); }
 
-		public bool isDone { get { if (done) seen = true; return done; } }
+		public bool isDone { get { if (done) Seen(); return done; } }
 		public float progress { get { return done ? 1f : progressValue; } }
 		public string error { get { return done ? errorText : null; } }
 
 		void Finish(byte[] data, string err) {
-			result = data; errorText = err; progressValue = 1f; doneAt = Environment.TickCount64; done = true;
-		}
-
-		// Loads whose end no script has seen yet (through isDone or a yield); the engine counts as busy
-		// while there are any. A finished load nobody looks at stops counting after a second.
-		static readonly List<WWW> unseen = new List<WWW>();
-		volatile bool seen;
-		long doneAt;
-		internal static bool Loading {
-			get {
-				lock (unseen) {
-					unseen.RemoveAll(w => w.seen || w.disposed || w.done && Environment.TickCount64 - w.doneAt > 1000);
-					return unseen.Count > 0;
-				}
-			}
+			result = data; errorText = err; progressValue = 1f; done = true;
 		}
 
 		void Start(byte[] postData, Dictionary<string, string> headers, Action<byte[]> onSuccess) {
 			string u = url ?? "";
+			lock (loading) loading.Add(this);
 			CancellationToken token = cancel.Token;
-			lock (unseen) unseen.Add(this);
 			Task.Run(async () => {
 				byte[] data = null; string err = null;
 				try {
@@ -192,6 +191,7 @@ namespace UnityEngine {
 		public void Dispose() {
 			if (disposed) return;
 			disposed = true;
+			Seen();
 			if (!done) cancel.Cancel();
 			result = null;
 		}
