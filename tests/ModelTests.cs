@@ -167,7 +167,7 @@ public class ModelTests {
 	public void ReplacementTakesTheWornItemsPlace() {
 		EnterTryon();
 		TestHost.Run(Add("r1", "ring.unity3d", 291), Add("top", "top.unity3d", 17));
-		Model("r1").transform.localPosition = new Vector3(0.2f, 0.3f, 0);
+		Model("r1").transform.localPosition = new Vector3(0.2f, 0.3f, 0); // where the user had dragged it
 		TestHost.Run(Add("r2", "ring.unity3d", 291));
 		TestHost.Frames(3);
 		Assert.Equal(new Vector2(0.2f, 0.3f), (Vector2)Model("r2").transform.localPosition);
