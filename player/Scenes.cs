@@ -79,7 +79,8 @@ public static class Scenes {
 
 		GameObject person = Go("PersonImage", null, typeof(MeshRenderer));
 		person.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Unlit/Transparent"));
-		Go("ImageWhole", Go("ColliderMenu", person), typeof(BoxCollider));
+		// The photo is a flat quad: its box collider has no depth, so models in front of it are hit first.
+		Go("ImageWhole", Go("ColliderMenu", person), typeof(BoxCollider)).GetComponent<BoxCollider>().size = new Vector3(1, 1, 0);
 
 		GameObject ui = UIRoot("UI Root (2D)");
 		GameObject window = Widget("UIWindow", ui, 720, 1280);
