@@ -24,7 +24,8 @@ public class GestureTests {
 	static void Tryon(params string[] models) {
 		TestHost.Start();
 		TestHost.Run("PlatformMessageHandler NotifyEnterCombineTryonScene x",
-			"PlatformMessageHandler NotifyLoadImage {\"tag\":\"BACKGROUND_IMAGE\",\"path\":\"" + Png() + "\"}");
+			"PlatformMessageHandler NotifyLoadImage {\"tag\":\"BACKGROUND_IMAGE\",\"path\":\"" + Png() + "\"}",
+			"PlatformMessageHandler NotifyLoadImage {\"tag\":\"PERSON_IMAGE\",\"path\":\"" + Png() + "\"}");
 		TestHost.Run(models);
 		Assert.True(TestHost.Find("BackgroundImage").activeSelf);
 		AndroidHost.Clear();
