@@ -87,9 +87,9 @@ public sealed class U3DUtils
             skinnedMesh = cloneObject.AddComponent<SkinnedMeshRenderer>();
         }
         skinnedMesh.sharedMesh = new Mesh();
-        // mergeSubMeshes is true, so all instances become a single submesh. useMatrices is false,
-        // so transforms are ignored and vertices stay in each mesh's own space.
-        skinnedMesh.sharedMesh.CombineMeshes(combines.ToArray(), true, false);
+        // mergeSubMeshes is false, so each instance stays its own submesh for its material slot.
+        // useMatrices is false, so transforms are ignored and vertices stay in each mesh's own space.
+        skinnedMesh.sharedMesh.CombineMeshes(combines.ToArray(), false, false);
         skinnedMesh.bones = bones.ToArray();
         skinnedMesh.materials = materials.ToArray();
 
