@@ -141,9 +141,10 @@ public class RuleTests {
 		Assert.Equal(sizes, string.Join(" ", levels.Select(t => t.width + "x" + t.height)));
 	}
 
+	/// <summary>A skinned child whose bind pose for each bone is marked by a translation of 1, 2, ... in bone order.</summary>
 	static SkinnedMeshRenderer Skinned(Transform parent, string name, int vertices, int subMeshes, Transform[] bones, params string[] materials) {
 		var smr = Child(parent, name).gameObject.AddComponent<SkinnedMeshRenderer>();
-		smr.sharedMesh = new Mesh { vertices = new Vector3[vertices], subMeshCount = subMeshes };
+		smr.sharedMesh = new Mesh { vertices = new Vector3[vertices], subMeshCount = subMeshes, bindposes = bones.Select((b, i) => new Matrix4x4 { m03 = i + 1, m33 = 1 }).ToArray() };
 		smr.bones = bones;
 		smr.sharedMaterials = materials.Select(m => new Material(Shader.Find("Diffuse")) { name = m }).ToArray();
 		return smr;
@@ -165,6 +166,7 @@ public class RuleTests {
 		Assert.Equal("Hips Spine Hips Spine Spine", string.Join(" ", merged.bones.Select(b => b.name)));
 		Assert.All(merged.bones, b => Assert.Same(clone.transform, U3DUtils.GetRootTransform(b)));
 		Assert.Same(clone.transform.Find("Armature/Hips/Spine"), merged.bones[1]);
+		Assert.Equal("1 2 1 2 1", string.Join(" ", merged.sharedMesh.bindposes.Select(p => p.m03)));
 		Assert.Equal(3 * 2 + 2, merged.sharedMesh.vertices.Length);
 		// One material slot per submesh, each keeping its own submesh.
 		Assert.Equal("skin cloth felt", string.Join(" ", merged.sharedMaterials.Select(m => m.name.Replace(" (Instance)", ""))));

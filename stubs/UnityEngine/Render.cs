@@ -248,19 +248,22 @@ namespace UnityEngine
 			set { mSubMeshCount = Math.Max(1, value); }
 		}
 
-		// Vertices are appended per instance; without matrices they stay in each mesh's own space.
-		// Bind poses are not combined (as in Unity, they must be set afterwards).
+		// Vertices and bind poses are appended per instance; without matrices vertices stay in each
+		// mesh's own space. A renderer's bones line up with the appended bind poses.
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
 		{
 			List<Vector3> all = new List<Vector3>();
+			List<Matrix4x4> poses = new List<Matrix4x4>();
 			int count = 0;
 			foreach (CombineInstance c in combine)
 			{
 				if (c.mesh == null) continue;
 				all.AddRange(c.mesh.vertices);
+				poses.AddRange(c.mesh.bindposes);
 				count++;
 			}
 			vertices = all.ToArray();
+			bindposes = poses.ToArray();
 			subMeshCount = mergeSubMeshes ? 1 : count;
 		}
 	}
