@@ -232,7 +232,11 @@ namespace UnityEngine {
 					};
 				}
 				if (t == typeof(Shader)) return r => Shader.Find(v);
-				if (t == typeof(Material)) return r => new Material(Shader.Find("Standard")) { name = v };
+				if (t == typeof(Material)) {
+					// `name:texture` also gives it a blank placeholder main texture of that name.
+					string[] nt = v.Split(new[] { ':' }, 2);
+					return r => { Material m = new Material(Shader.Find("Standard")) { name = nt[0] }; if (nt.Length > 1) m.mainTexture = new Texture2D(4, 4) { name = nt[1] }; return m; };
+				}
 				// Art is not shipped: a texture field gets a blank placeholder texture of that name.
 				if (typeof(Texture).IsAssignableFrom(t) && t.IsAssignableFrom(typeof(Texture2D))) { Texture tex = new Texture2D(4, 4) { name = v }; return r => tex; }
 				throw bad("write @path, null, or a shader, material or texture name");

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Camera (projection only: Render draws nothing), colliders and Physics.Raycast.
+// Stand-in for Unity's Camera (projection only: Render draws nothing but runs the render callbacks and image effects), colliders and Physics.Raycast.
 using System;
 using System.Linq;
 
@@ -39,6 +39,17 @@ namespace UnityEngine {
 		public void Render() {
 			foreach (string message in new[] { "OnPreCull", "OnPreRender", "OnPostRender" })
 				gameObject.SendMessage(message, SendMessageOptions.DontRequireReceiver);
+			// Image effects: each enabled behaviour's OnRenderImage in turn, the first given the rendered image,
+			// each the one before's output, the last writing to the target (null: the screen).
+			var effects = GetComponents<MonoBehaviour>().Where(b => b.enabled && !b.destroyed)
+				.Select(b => (b, m: b.GetType().GetMethod("OnRenderImage", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(RenderTexture), typeof(RenderTexture) }, null)))
+				.Where(e => e.m != null).ToList();
+			RenderTexture src = effects.Count == 0 ? null : new RenderTexture(pixelWidth, pixelHeight, 24);
+			for (int i = 0; i < effects.Count; i++) {
+				RenderTexture dest = i == effects.Count - 1 ? targetTexture : new RenderTexture(pixelWidth, pixelHeight, 0);
+				Engine.Invoke(effects[i].b, effects[i].m, new object[] { src, dest });
+				src = dest;
+			}
 		}
 
 		// Half extents of the view at distance 1 (perspective) or absolute (orthographic).
