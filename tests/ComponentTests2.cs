@@ -230,6 +230,22 @@ public class ComponentTests2 {
 		Assert.Empty(Engine.Errors);
 	}
 
+	[Fact]
+	public void DragRotateTurnsTheShownRingByDrags() {
+		Load("3DShow", "show-ring.unity3d", 291);
+		// The finger held down stops the auto turn; its first drag adds DragRotate, started before the drag updates.
+		TestHost.Run("down 360 640");
+		Transform root = T("ShowRoot");
+		Quaternion before = root.rotation;
+		TestHost.Run("drag 360 640 100 0");
+		// 100 px of the 720 px side: 50 degrees about its own forward axis; a drag up turns it about the world's left axis.
+		Near(before * Quaternion.AngleAxis(50, Vector3.forward), root.rotation);
+		before = root.rotation;
+		TestHost.Run("drag 360 640 0 72");
+		Near(Quaternion.AngleAxis(-36, Vector3.left) * before, root.rotation);
+		Assert.Empty(Engine.Errors);
+	}
+
 	// ---------- Rules and branches those jobs rest on.
 
 	[Fact]
