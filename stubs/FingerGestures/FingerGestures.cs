@@ -75,17 +75,13 @@ public class FingerGestures : MonoBehaviour
 		return received;
 	}
 
-	// A whole gesture in one call: continuous kinds run Started (no change), a frame, Updated (deltaMove/amount)
+	// A whole gesture in one call: continuous kinds run Started (no change), Updated (deltaMove/amount)
 	// and Ended at the end point; other kinds are delivered once.
 	public static int Perform(Kind kind, Vector2 position, Vector2 deltaMove, float amount, int fingerCount)
 	{
 		if (!IsContinuous(kind))
 			return Deliver(kind, ContinuousGesturePhase.None, position, deltaMove, amount, fingerCount);
 		int n = Deliver(kind, ContinuousGesturePhase.Started, position, Vector2.zero, 0f, fingerCount);
-		// A real gesture updates in a later frame than it starts (what its start added has started by then); the touch stays down.
-		Touch[] held = Input.touches;
-		Engine.RunFrame();
-		Input.SetTouches(held);
 		Deliver(kind, ContinuousGesturePhase.Updated, position, deltaMove, amount, fingerCount);
 		Deliver(kind, ContinuousGesturePhase.Ended, position + deltaMove, Vector2.zero, 0f, fingerCount);
 		return n;
