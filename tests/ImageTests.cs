@@ -11,8 +11,7 @@ using Xunit;
 /// <summary>Issue 3: the try-on scene's background and person photos: load from file and http, place, replace, queue, fail, remove.</summary>
 public class ImageTests : IDisposable {
 	static readonly string dir = Directory.CreateTempSubdirectory("img-").FullName;
-	HttpListener server;
-	int requests;
+	LocalHttp server;
 
 	/// <summary>A photo made now: a colour ramp of the given size, PNG or JPEG by the name's extension.</summary>
 	static string Photo(string name, int width, int height) {
@@ -26,28 +25,14 @@ public class ImageTests : IDisposable {
 
 	/// <summary>Serves the photo folder on 127.0.0.1 (404 for what is not there); returns the base url.</summary>
 	string Serve() {
-		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		server = new HttpListener();
-		server.Prefixes.Add("http://127.0.0.1:" + port + "/");
-		server.Start();
-		new Thread(() => {
-			while (server.IsListening) {
-				HttpListenerContext c;
-				try { c = server.GetContext(); } catch { return; }
-				Interlocked.Increment(ref requests);
-				string file = Path.Combine(dir, c.Request.Url.AbsolutePath.TrimStart('/'));
-				if (File.Exists(file)) { byte[] b = File.ReadAllBytes(file); c.Response.OutputStream.Write(b, 0, b.Length); }
-				else c.Response.StatusCode = 404;
-				c.Response.Close();
-			}
-		}) { IsBackground = true }.Start();
-		return "http://127.0.0.1:" + port + "/";
+		server = new LocalHttp((r, body) => {
+			string file = Path.Combine(dir, r.Url.AbsolutePath.TrimStart('/'));
+			return File.Exists(file) ? File.ReadAllBytes(file) : null;
+		});
+		return server.Url;
 	}
 
-	public void Dispose() { if (server != null) server.Close(); }
+	public void Dispose() { if (server != null) server.Dispose(); }
 
 	static string Load(string tag, string source, string extra = "") {
 		string key = source.StartsWith("http") ? "url" : "path";
@@ -193,7 +178,7 @@ public class ImageTests : IDisposable {
 		TestHost.Run(Load("BACKGROUND_IMAGE", root + "shared.png"), Load("PERSON_IMAGE", root + "shared.png"));
 		TestHost.Run("PlatformMessageHandler NotifyEnterCombineTryonScene x");
 		Assert.Equal(2, Loaded().Count);
-		Assert.Equal(1, requests);
+		Assert.Single(server.Requests);
 		Assert.Same(Background().mainTexture, PersonTexture());
 	}
 }

@@ -155,34 +155,6 @@ public class LibraryTests {
 		Assert.False(refused.IsConnected());
 	}
 
-	/// <summary>An HTTP server on 127.0.0.1 answering each request with what the handler makes of it.</summary>
-	sealed class HttpPeer : IDisposable {
-		readonly HttpListener listener = new HttpListener();
-		public readonly string Url;
-		public HttpPeer(Func<HttpListenerRequest, byte[], byte[]> reply) {
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-			probe.Stop();
-			listener.Prefixes.Add(Url);
-			listener.Start();
-			new Thread(() => {
-				try {
-					while (true) {
-						HttpListenerContext c = listener.GetContext();
-						var body = new MemoryStream();
-						c.Request.InputStream.CopyTo(body);
-						byte[] answer = reply(c.Request, body.ToArray());
-						if (answer == null) c.Response.StatusCode = 404;
-						else c.Response.OutputStream.Write(answer, 0, answer.Length);
-						c.Response.Close();
-					}
-				} catch (Exception) { }
-			}) { IsBackground = true }.Start();
-		}
-		public void Dispose() { listener.Close(); }
-	}
-
 	/// <summary>Echoes the request as text in the charset the X-Charset header names.</summary>
 	static byte[] Echo(HttpListenerRequest r, byte[] body) {
 		Encoding enc = Encoding.GetEncoding(r.Headers["X-Charset"] ?? "utf-8");
@@ -195,7 +167,7 @@ public class LibraryTests {
 		var pairs = new Dictionary<string, string> { { "id", "7" }, { "name", "ring" } };
 		Assert.Equal("http://h/a?id=7&name=ring", HttpUtils.MakeHttpGetUrl("http://h/a?", pairs));
 		Assert.Equal("http://h/a", HttpUtils.MakeHttpGetUrl("http://h/a", new Dictionary<string, string>()));
-		using (var server = new HttpPeer(Echo)) {
+		using (var server = new LocalHttp(Echo)) {
 			foreach (string cs in new[] { "utf-8", "GB2312" }) {
 				string text = HttpUtils.ReadHttpGetToText(server.Url + "get", new Dictionary<string, string> { { "X-Charset", cs } }, pairs, cs);
 				Assert.Equal("GET /get?id=7&name=ring  [] 试穿", text);
@@ -208,7 +180,7 @@ public class LibraryTests {
 		TestHost.Start();
 		var form = new Dictionary<string, string> { { "a", "1" }, { "b", "衣服" } };
 		Assert.Equal("a=1&b=衣服", HttpUtils.MakeKeyValuePairsToText(form));
-		using (var server = new HttpPeer((r, body) => r.RawUrl == "/raw" ? body.Concat(Encoding.ASCII.GetBytes(r.ContentType)).ToArray() : Echo(r, body))) {
+		using (var server = new LocalHttp((r, body) => r.RawUrl == "/raw" ? body.Concat(Encoding.ASCII.GetBytes(r.ContentType)).ToArray() : Echo(r, body))) {
 			foreach (string cs in new[] { "utf-8", "gb2312" }) {
 				string text = HttpUtils.ReadHttpPostToText(server.Url + "form", new Dictionary<string, string> { { "X-Charset", cs } }, form, cs);
 				Assert.Equal("POST /form application/x-www-form-urlencoded;charset=" + cs + " [a=1&b=衣服] 试穿", text);
@@ -265,7 +237,7 @@ public class LibraryTests {
 		TestHost.Start();
 		string file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "a.txt");
 		File.WriteAllText(file, "file text");
-		using (var server = new HttpPeer((r, body) => { Thread.Sleep(300); return Encoding.UTF8.GetBytes("http text"); })) {
+		using (var server = new LocalHttp((r, body) => { Thread.Sleep(300); return Encoding.UTF8.GetBytes("http text"); })) {
 			LoadLog http = Load(l => LoadManager.DoWWWLoad("t", server.Url + "x", null, l));
 			Assert.Equal("Start Started Progress* Finished http text", http.Sequence());
 			Assert.Empty(http.Final.bytes);
@@ -279,7 +251,7 @@ public class LibraryTests {
 		TestHost.Start();
 		string file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "lib-ring.unity3d");
 		File.WriteAllText(file, "ring BoxCollider\n");
-		using (var server = new HttpPeer((r, body) => { Thread.Sleep(300); return Encoding.UTF8.GetBytes("shoe\n"); })) {
+		using (var server = new LocalHttp((r, body) => { Thread.Sleep(300); return Encoding.UTF8.GetBytes("shoe\n"); })) {
 			LoadLog http = Load(l => LoadManager.DoWWWLoadFromCacheOrDownload("t", server.Url + "shoe.unity3d", 1, l));
 			Assert.Equal("Start Started Progress* Finished shoe", http.Sequence());
 		}

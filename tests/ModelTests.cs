@@ -34,34 +34,9 @@ public class ModelTests {
 
 	static byte[] Png(int w, int h) { return new Texture2D(w, h).EncodeToPNG(); }
 
-	/// <summary>A local server for the given paths (404 otherwise) that answers after a short delay and records the paths asked for.</summary>
-	sealed class Server : IDisposable {
-		readonly HttpListener listener = new HttpListener();
-		public readonly List<string> Requests = new List<string>();
-		public readonly string Url;
-
-		public Server(Dictionary<string, byte[]> files) {
-			var probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			Url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port + "/";
-			probe.Stop();
-			listener.Prefixes.Add(Url);
-			listener.Start();
-			new Thread(() => {
-				while (listener.IsListening) {
-					HttpListenerContext c;
-					try { c = listener.GetContext(); } catch { return; }
-					lock (Requests) Requests.Add(c.Request.Url.AbsolutePath);
-					Thread.Sleep(50);
-					byte[] body;
-					c.Response.StatusCode = files.TryGetValue(c.Request.Url.AbsolutePath, out body) ? 200 : 404;
-					if (body != null) c.Response.OutputStream.Write(body, 0, body.Length);
-					c.Response.Close();
-				}
-			}) { IsBackground = true }.Start();
-		}
-
-		public void Dispose() { listener.Close(); }
+	/// <summary>A local server for the given paths (404 otherwise) that answers after a short delay.</summary>
+	static LocalHttp Server(Dictionary<string, byte[]> files) {
+		return new LocalHttp((r, body) => { Thread.Sleep(50); byte[] b; return files.TryGetValue(r.Url.AbsolutePath, out b) ? b : null; });
 	}
 
 	[Fact]
@@ -83,7 +58,7 @@ public class ModelTests {
 	[Fact]
 	public void AddFromHttpByTypeNameLoadsTexturesInOrderFirst() {
 		var files = new Dictionary<string, byte[]> { ["/ring.unity3d"] = File.ReadAllBytes(TestHost.Data("ring.unity3d")), ["/a.png"] = Png(4, 2), ["/b.png"] = Png(2, 6) };
-		using (var server = new Server(files)) {
+		using (var server = Server(files)) {
 			EnterTryon();
 			TestHost.Run(Handler + "NotifyAddModel {\"id\":\"r1\",\"url\":\"" + server.Url + "ring.unity3d\",\"typeName\":\"戒指\",\"textureUrl\":[\"" + server.Url + "a.png\",\"" + server.Url + "b.png\"]}");
 			Assert.Equal(new[] { "/ring.unity3d", "/a.png", "/b.png" }, server.Requests);
@@ -134,7 +109,7 @@ public class ModelTests {
 
 	[Fact]
 	public void UnloadableUrlReportsFailure() {
-		using (var server = new Server(new Dictionary<string, byte[]>())) {
+		using (var server = Server(new Dictionary<string, byte[]>())) {
 			EnterTryon();
 			TestHost.Run(Add("bad", "model-none.unity3d", 291), Handler + "NotifyAddModel {\"id\":\"gone\",\"url\":\"" + server.Url + "x.unity3d\",\"type\":291}");
 		}
