@@ -30,9 +30,7 @@ public static class Scenes {
 			show.positionText = Go("PositionText", canvas, typeof(Text)).GetComponent<Text>();
 			show.intervalAngleInput = Go("IntervalAngleInput", canvas, typeof(InputField)).GetComponent<InputField>();
 			show.intervalAngleInput.onEndEdit.AddListener(show.OnIntervalAngleChange);
-			show.Material_White_KGold = Gold("white_kgold", new Color(0.9f, 0.9f, 0.88f));
-			show.Material_Red_KGold = Gold("red_kgold", new Color(0.9f, 0.6f, 0.5f));
-			show.Material_Yellow_KGold = Gold("yellow_kgold", new Color(0.95f, 0.8f, 0.4f));
+			Golds(show);
 		});
 
 		using (Engine.AssetScope()) {
@@ -104,7 +102,7 @@ public static class Scenes {
 		grid.arrangement = UIGrid.Arrangement.Vertical;
 		grid.cellHeight = 100;
 
-		WithGestures(Go(name, null, typeof(T)));
+		Golds(WithGestures(Go(name, null, typeof(T))).GetComponent<T>());
 	}
 
 	/// <summary>The scene's gesture set-up: every event on, each message sent to the controller (the selection found by raycast rides in the gesture).</summary>
@@ -118,6 +116,13 @@ public static class Scenes {
 		creater.gestureDragSendMessageToSelection = creater.doubleFingersDragSendMessageToSelection = creater.gestureLongPressSendMessageToSelection = GestureRecognizer.SelectionType.None;
 		creater.gesturePinchSendMessageToSelection = creater.gestureTwistSendMessageToSelection = creater.gestureTapSendMessageToSelection = creater.gestureDoubleTapSendMessageToSelection = GestureRecognizer.SelectionType.None;
 		return controller;
+	}
+
+	/// <summary>The controller's gold finishes (white, red, yellow), which it hands to the models for NotifyChangeAllModelMaterial.</summary>
+	static void Golds(CombineTryonController controller) {
+		controller.Material_White_KGold = Gold("white_kgold", new Color(0.9f, 0.9f, 0.88f));
+		controller.Material_Red_KGold = Gold("red_kgold", new Color(0.9f, 0.6f, 0.5f));
+		controller.Material_Yellow_KGold = Gold("yellow_kgold", new Color(0.95f, 0.8f, 0.4f));
 	}
 
 	/// <summary>A gold finish the scene's controller hands to the models for NotifyChangeAllModelMaterial.</summary>

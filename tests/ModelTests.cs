@@ -68,7 +68,7 @@ public class ModelTests {
 	public void AddRingFromFileBuildsBoundModel() {
 		EnterTryon();
 		TestHost.Run(Add("r1", "ring.unity3d", 291));
-		var calls = TestHost.Calls();
+		var calls = TestHost.Calls().Where(c => !c.StartsWith("onModelMaterialChanged")).ToList();  // the default finish: ModelTests2
 		Assert.Equal("onModelLoadStarted(r1)", calls.First());
 		Assert.Equal("onModelLoadFinished(r1, 0, null, False)", calls.Last());
 		GameObject ring = Models().Single();
@@ -88,7 +88,7 @@ public class ModelTests {
 			TestHost.Run(Handler + "NotifyAddModel {\"id\":\"r1\",\"url\":\"" + server.Url + "ring.unity3d\",\"typeName\":\"戒指\",\"textureUrl\":[\"" + server.Url + "a.png\",\"" + server.Url + "b.png\"]}");
 			Assert.Equal(new[] { "/ring.unity3d", "/a.png", "/b.png" }, server.Requests);
 		}
-		var calls = TestHost.Calls();
+		var calls = TestHost.Calls().Where(c => !c.StartsWith("onModelMaterialChanged")).ToList();
 		Assert.StartsWith("onModelLoadProgress(r1, ", calls[1]);
 		Assert.Equal("onModelLoadFinished(r1, 0, null, False)", calls.Last());
 		TryonObjectManager ring = Model("r1");
@@ -154,7 +154,7 @@ public class ModelTests {
 			"onModelLayerChanged(coat, 1)", "onModelLoadFinished(top, 0, null, True)",
 			"onModelLayerChanged(top, 1)", "onModelLayerChanged(coat, 2)", "onModelLoadFinished(pants, 0, null, True)",
 			"onModelLoadFinished(ring, 0, null, False)", "onModelLoadFinished(ear, 1, null, False)" },
-			TestHost.Calls().Where(c => !c.StartsWith("onModelLoadStarted") && !c.StartsWith("onModelLoadProgress")));
+			TestHost.Calls().Where(c => !c.StartsWith("onModelLoadStarted") && !c.StartsWith("onModelLoadProgress") && !c.StartsWith("onModelMaterialChanged")));
 		Assert.Equal(-2f, Model("coat").transform.position.z);
 		Assert.Equal(-1f, Model("top").transform.position.z);
 		Assert.Equal(0f, Model("pants").transform.position.z);
