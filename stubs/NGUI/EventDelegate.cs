@@ -54,8 +54,6 @@ public class EventDelegate
 	public EventDelegate (Callback call) { mCallback = call; }
 	public EventDelegate (MonoBehaviour target, string methodName) { this.target = target; this.methodName = methodName; }
 
-	public bool isValid { get { return mCallback != null || (target != null && !string.IsNullOrEmpty(methodName)); } }
-
 	public bool Execute ()
 	{
 		if (mCallback != null) { mCallback(); return true; }

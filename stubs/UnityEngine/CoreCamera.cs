@@ -19,13 +19,11 @@ namespace UnityEngine {
 		public static Camera main {
 			get { return Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.gameObject.tag == "MainCamera"); }
 		}
-		public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>(); } }
 
 		public int pixelWidth { get { return (int)((targetTexture != null ? targetTexture.width : Screen.width) * rect.width); } }
 		public int pixelHeight { get { return (int)((targetTexture != null ? targetTexture.height : Screen.height) * rect.height); } }
 		public float aspect { get { return mAspect ?? (float)pixelWidth / pixelHeight; } set { mAspect = value; } }
 		public void SetTargetBuffers(RenderBuffer colorBuffer, RenderBuffer depthBuffer) { targetTexture = colorBuffer.owner; }
-		public void ResetAspect() { mAspect = null; }
 
 		public void CopyFrom(Camera other) {
 			fieldOfView = other.fieldOfView; nearClipPlane = other.nearClipPlane; farClipPlane = other.farClipPlane;
@@ -93,7 +91,6 @@ namespace UnityEngine {
 	public abstract class Collider : Component {
 		bool mEnabled = true;
 		public bool enabled { get { return mEnabled; } set { mEnabled = value; } }
-		public bool isTrigger;
 		internal abstract bool LocalHit(Vector3 origin, Vector3 dir, out float t);
 		internal abstract Bounds LocalBounds { get; }
 

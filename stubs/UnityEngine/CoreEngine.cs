@@ -24,7 +24,6 @@ namespace UnityEngine {
 		public static IDisposable AssetScope() { return new Scope(); }
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
-		public static bool HasScene(string name) { return scenes.ContainsKey(name); }
 
 		internal static void Register(GameObject go) { lock (objects) objects.Add(go); }
 		/// <summary>The scene's objects, active or not, in creation order.</summary>
@@ -316,7 +315,6 @@ namespace UnityEngine {
 		public static float time { get; internal set; }
 		public static int frameCount { get; internal set; }
 		public static float deltaTime { get { return timeScale / 60f; } }
-		public static float unscaledDeltaTime { get { return 1f / 60f; } }
 		public static float fixedDeltaTime { get { return 1f / 60f; } set { } }
 		public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
 	}
@@ -328,7 +326,6 @@ namespace UnityEngine {
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch {
-		public int fingerId;
 		public Vector2 position, deltaPosition;
 		public float deltaTime;
 		public int tapCount;
@@ -341,7 +338,6 @@ namespace UnityEngine {
 		static bool mouseDown;
 		static Vector2 mouseDelta;
 		public static Vector3 mousePosition { get; private set; }
-		public static bool multiTouchEnabled = true;
 		/// <summary>Sets the touches (and the mouse, from the first touch) for the next frame.</summary>
 		public static void SetTouches(params Touch[] touches) {
 			frameTouches = touches;
@@ -375,7 +371,6 @@ namespace UnityEngine {
 		static readonly string[] layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Model", "3DShow", "Invisible", "Erasure" };
 		public int value;
 		public static int NameToLayer(string layerName) { return Array.IndexOf(layers, layerName); }
-		public static string LayerToName(int layer) { return layer >= 0 && layer < layers.Length ? layers[layer] : ""; }
 		public static implicit operator int(LayerMask mask) { return mask.value; }
 		public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
 	}

@@ -83,7 +83,6 @@ namespace UnityEngine {
 			}
 		}
 		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public bool inScene { get { return !isAsset && !destroyed; } }
 
 		public void SetActive(bool value) {
 			if (activeSelfFlag == value) return;
@@ -183,7 +182,6 @@ namespace UnityEngine {
 			foreach (GameObject g in Engine.SceneObjects()) if (g.name == name && g.activeInHierarchy) return g;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
 		public static GameObject[] FindGameObjectsWithTag(string tag) {
 			return Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
@@ -234,13 +232,11 @@ namespace UnityEngine {
 					Engine.EnabledChanged(this, value);
 			}
 		}
-		public bool isActiveAndEnabled { get { return mEnabled && gameObjectRef.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour {
 		internal bool awoken, started;
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-		public bool useGUILayout = true;
 
 		public Coroutine StartCoroutine(IEnumerator routine) {
 			Coroutine co = new Coroutine(this, routine);

@@ -224,7 +224,6 @@ namespace UnityEngine
 	public class SkinnedMeshRenderer : Renderer
 	{
 		public Transform[] bones = new Transform[0];
-		public Transform rootBone;
 		public Mesh sharedMesh;
 	}
 
@@ -271,7 +270,6 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		[SerializeField] Vector3[] mPositions = new Vector3[] { Vector3.zero, new Vector3(0f, 0f, 1f) };
-		public bool useWorldSpace = true;
 		public float startWidth = 1f;
 		public float endWidth = 1f;
 		public Color startColor = Color.white;
@@ -301,15 +299,6 @@ namespace UnityEngine
 		}
 
 		public Vector3 GetPosition(int index) { return mPositions[index]; }
-
-		public void SetPositions(Vector3[] positions)
-		{
-			Array.Copy(positions, mPositions, Math.Min(positions.Length, mPositions.Length));
-		}
-
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
-
-		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
 	}
 
 	// Unity gives every particle system its renderer.
@@ -336,7 +325,6 @@ namespace UnityEngine
 		public ShapeModule shape { get { return new ShapeModule(this); } }
 
 		public bool isPlaying { get { return mPlaying; } }
-		public bool isStopped { get { return !mPlaying; } }
 
 		public void Play() { Play(true); }
 

@@ -96,15 +96,6 @@ namespace UnityEngine {
 			}
 		}
 
-		int Index(int x, int y) {
-			if (wrapMode == TextureWrapMode.Repeat) {
-				x = ((x % width) + width) % width; y = ((y % height) + height) % height;
-			} else {
-				x = Math.Max(0, Math.Min(width - 1, x)); y = Math.Max(0, Math.Min(height - 1, y));
-			}
-			return (y * width + x) * 4;
-		}
-
 		static byte ToByte(float v) { return (byte)Math.Round(Math.Max(0f, Math.Min(1f, v)) * 255f); }
 
 		void Write(int i, Color c) {
@@ -112,25 +103,10 @@ namespace UnityEngine {
 			pixels[i + 3] = HasAlpha ? ToByte(c.a) : (byte)255;
 		}
 
-		Color Read(int i) { return new Color(pixels[i] / 255f, pixels[i + 1] / 255f, pixels[i + 2] / 255f, pixels[i + 3] / 255f); }
-
-		public Color GetPixel(int x, int y) {
-			CheckReadable();
-			if (width == 0 || height == 0) return new Color(0, 0, 0, 0);
-			return Read(Index(x, y));
-		}
-
 		public void SetPixel(int x, int y, Color color) {
 			CheckReadable();
 			if (x < 0 || y < 0 || x >= width || y >= height) return;
 			Write((y * width + x) * 4, color);
-		}
-
-		public Color[] GetPixels() {
-			CheckReadable();
-			Color[] result = new Color[width * height];
-			for (int i = 0; i < result.Length; i++) result[i] = Read(i * 4);
-			return result;
 		}
 
 		public void SetPixels(Color[] colors) {

@@ -14,8 +14,6 @@ namespace UnityEngine {
 		readonly List<Tuple<string, byte[], string, string>> files = new List<Tuple<string, byte[], string, string>>();
 		readonly string boundary = "----WWWFormBoundary" + Guid.NewGuid().ToString("N");
 
-		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-
 		// Without a file name the part is called "file.dat"; without a type it is application/octet-stream.
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) {
 			files.Add(Tuple.Create(fieldName, contents ?? new byte[0], fileName ?? "file.dat", mimeType ?? "application/octet-stream"));
