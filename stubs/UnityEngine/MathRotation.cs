@@ -1,4 +1,4 @@
-// Stand-in for Unity's Quaternion and Matrix4x4 (left-handed; Euler order Z, then X, then Y; column vectors, OpenGL-style projection).
+// Stand-in for Unity's Quaternion and Matrix4x4 (left-handed; Euler order Z, then X, then Y).
 using System;
 using System.Globalization;
 using N = System.Numerics;
@@ -137,101 +137,9 @@ namespace UnityEngine
 		public string ToString(string format) { return VecFormat.F(format, x, y, z, w); }
 	}
 
-	// Column-vector convention: mRC is row R, column C; translation sits in m03, m13, m23.
-	public struct Matrix4x4 : IEquatable<Matrix4x4>
+	// Column-vector convention: mRC is row R, column C; translation sits in m03, m13, m23. Held as data only (a mesh's bind poses).
+	public struct Matrix4x4
 	{
 		public float m00, m10, m20, m30, m01, m11, m21, m31, m02, m12, m22, m32, m03, m13, m23, m33;
-
-		public Matrix4x4(Vector4 c0, Vector4 c1, Vector4 c2, Vector4 c3)
-		{
-			m00 = c0.x; m10 = c0.y; m20 = c0.z; m30 = c0.w;
-			m01 = c1.x; m11 = c1.y; m21 = c1.z; m31 = c1.w;
-			m02 = c2.x; m12 = c2.y; m22 = c2.z; m32 = c2.w;
-			m03 = c3.x; m13 = c3.y; m23 = c3.z; m33 = c3.w;
-		}
-
-		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
-		public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1f, m11 = 1f, m22 = 1f, m33 = 1f }; } }
-
-		// Column-major index, as Unity: index = row + column * 4.
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return m00; case 1: return m10; case 2: return m20; case 3: return m30;
-					case 4: return m01; case 5: return m11; case 6: return m21; case 7: return m31;
-					case 8: return m02; case 9: return m12; case 10: return m22; case 11: return m32;
-					case 12: return m03; case 13: return m13; case 14: return m23; case 15: return m33;
-					default: throw new IndexOutOfRangeException("Invalid matrix index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: m00 = value; break; case 1: m10 = value; break; case 2: m20 = value; break; case 3: m30 = value; break;
-					case 4: m01 = value; break; case 5: m11 = value; break; case 6: m21 = value; break; case 7: m31 = value; break;
-					case 8: m02 = value; break; case 9: m12 = value; break; case 10: m22 = value; break; case 11: m32 = value; break;
-					case 12: m03 = value; break; case 13: m13 = value; break; case 14: m23 = value; break; case 15: m33 = value; break;
-					default: throw new IndexOutOfRangeException("Invalid matrix index!");
-				}
-			}
-		}
-		public float this[int row, int column] { get { return this[row + column * 4]; } set { this[row + column * 4] = value; } }
-
-		public Vector4 GetColumn(int i) { return new Vector4(this[0, i], this[1, i], this[2, i], this[3, i]); }
-
-		// System.Numerics stores the same 16 numbers as Mrc = m(r-1)(c-1); products and inverses agree element for element.
-		N.Matrix4x4 ToN() { return new N.Matrix4x4(m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33); }
-		static Matrix4x4 FromN(N.Matrix4x4 n)
-		{
-			return new Matrix4x4
-			{
-				m00 = n.M11, m01 = n.M12, m02 = n.M13, m03 = n.M14,
-				m10 = n.M21, m11 = n.M22, m12 = n.M23, m13 = n.M24,
-				m20 = n.M31, m21 = n.M32, m22 = n.M33, m23 = n.M34,
-				m30 = n.M41, m31 = n.M42, m32 = n.M43, m33 = n.M44,
-			};
-		}
-		public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b) { return FromN(N.Matrix4x4.Multiply(a.ToN(), b.ToN())); }
-		public static Vector4 operator *(Matrix4x4 m, Vector4 v)
-		{
-			return new Vector4(
-				m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-				m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-				m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-				m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-		}
-		public Matrix4x4 inverse
-		{
-			get { N.Matrix4x4 r; return N.Matrix4x4.Invert(ToN(), out r) ? FromN(r) : zero; }
-		}
-
-		public static Matrix4x4 Translate(Vector3 v) { Matrix4x4 m = identity; m.m03 = v.x; m.m13 = v.y; m.m23 = v.z; return m; }
-		public static Matrix4x4 Scale(Vector3 v) { Matrix4x4 m = identity; m.m00 = v.x; m.m11 = v.y; m.m22 = v.z; return m; }
-		public static Matrix4x4 Rotate(Quaternion q)
-		{
-			float x = q.x, y = q.y, z = q.z, w = q.w;
-			Matrix4x4 m = identity;
-			m.m00 = 1f - 2f * (y * y + z * z); m.m01 = 2f * (x * y - w * z); m.m02 = 2f * (x * z + w * y);
-			m.m10 = 2f * (x * y + w * z); m.m11 = 1f - 2f * (x * x + z * z); m.m12 = 2f * (y * z - w * x);
-			m.m20 = 2f * (x * z - w * y); m.m21 = 2f * (y * z + w * x); m.m22 = 1f - 2f * (x * x + y * y);
-			return m;
-		}
-
-		public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { return a.Equals(b); }
-		public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !a.Equals(b); }
-		public bool Equals(Matrix4x4 o) { return GetColumn(0).Equals(o.GetColumn(0)) && GetColumn(1).Equals(o.GetColumn(1)) && GetColumn(2).Equals(o.GetColumn(2)) && GetColumn(3).Equals(o.GetColumn(3)); }
-		public override bool Equals(object o) { return o is Matrix4x4 m && Equals(m); }
-		public override int GetHashCode() { return HashCode.Combine(GetColumn(0), GetColumn(1), GetColumn(2), GetColumn(3)); }
-		public override string ToString()
-		{
-			string s = "";
-			for (int r = 0; r < 4; r++)
-				s += string.Format(CultureInfo.InvariantCulture, "{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n", this[r, 0], this[r, 1], this[r, 2], this[r, 3]);
-			return s;
-		}
 	}
 }

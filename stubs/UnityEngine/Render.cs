@@ -270,10 +270,6 @@ namespace UnityEngine
 	public class LineRenderer : Renderer
 	{
 		[SerializeField] Vector3[] mPositions = new Vector3[] { Vector3.zero, new Vector3(0f, 0f, 1f) };
-		public float startWidth = 1f;
-		public float endWidth = 1f;
-		public Color startColor = Color.white;
-		public Color endColor = Color.white;
 
 		public int positionCount
 		{

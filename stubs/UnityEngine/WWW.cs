@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 namespace UnityEngine {
 
 	public class WWWForm {
-		readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
 		readonly List<Tuple<string, byte[], string, string>> files = new List<Tuple<string, byte[], string, string>>();
 		readonly string boundary = "----WWWFormBoundary" + Guid.NewGuid().ToString("N");
 
@@ -19,29 +18,18 @@ namespace UnityEngine {
 			files.Add(Tuple.Create(fieldName, contents ?? new byte[0], fileName ?? "file.dat", mimeType ?? "application/octet-stream"));
 		}
 
-		// As in Unity: multipart/form-data once binary data is added, url-encoded otherwise.
 		public Dictionary<string, string> headers {
 			get {
 				var h = new Dictionary<string, string>();
-				h["Content-Type"] = files.Count > 0 ? "multipart/form-data; boundary=" + boundary : "application/x-www-form-urlencoded";
+				h["Content-Type"] = "multipart/form-data; boundary=" + boundary;
 				return h;
 			}
 		}
 
 		public byte[] data {
 			get {
-				if (files.Count == 0) {
-					var sb = new StringBuilder();
-					foreach (var f in fields) {
-						if (sb.Length > 0) sb.Append('&');
-						sb.Append(Uri.EscapeDataString(f.Key)).Append('=').Append(Uri.EscapeDataString(f.Value));
-					}
-					return Encoding.UTF8.GetBytes(sb.ToString());
-				}
 				using (var ms = new MemoryStream()) {
 					Action<string> w = s => { byte[] b = Encoding.UTF8.GetBytes(s); ms.Write(b, 0, b.Length); };
-					foreach (var f in fields)
-						w("--" + boundary + "\r\nContent-Type: text/plain; charset=\"utf-8\"\r\nContent-Disposition: form-data; name=\"" + f.Key + "\"\r\n\r\n" + f.Value + "\r\n");
 					foreach (var f in files) {
 						w("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + f.Item1 + "\"; filename=\"" + f.Item3 + "\"\r\nContent-Type: " + f.Item4 + "\r\n\r\n");
 						ms.Write(f.Item2, 0, f.Item2.Length);
