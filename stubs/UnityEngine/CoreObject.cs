@@ -182,9 +182,6 @@ namespace UnityEngine {
 			foreach (GameObject g in Engine.SceneObjects()) if (g.name == name && g.activeInHierarchy) return g;
 			return null;
 		}
-		public static GameObject[] FindGameObjectsWithTag(string tag) {
-			return Engine.SceneObjects().Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
-		}
 
 		public static GameObject CreatePrimitive(PrimitiveType type) {
 			GameObject go = new GameObject(type.ToString());
