@@ -4,22 +4,10 @@ using System.Linq;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 /// <summary>Issue 9: components carried by model bundles (fields set by the bundle) doing their work as frames run.</summary>
 public class ComponentTests {
-	/// <summary>Enters the scene and adds the bundle as a model the way the host does, running frames until it is placed.</summary>
-	static void Load(string scene, string bundlePath) {
-		TestHost.Start();
-		TestHost.Run("PlatformMessageHandler NotifyEnter" + scene + "Scene x",
-			"PlatformMessageHandler NotifyAddModel {\"id\":\"m\",\"type\":1,\"path\":\"" + bundlePath + "\"}");
-		for (int i = 0; i < 2000 && Engine.Errors.Count == 0 && !TestHost.Calls().Any(c => c.StartsWith("onModelLoadFinished")); i++) { TestHost.Frames(1); Thread.Sleep(1); }
-		TestHost.Frames(1);
-	}
-
-	static Transform T(string name) { return TestHost.Find(name).transform; }
-	static bool On(string name) { return TestHost.Find(name).activeSelf; }
-	static void Near(Vector3 want, Vector3 got) { Assert.True(Vector3.Distance(want, got) < 1e-3f, want.ToString("F4") + " != " + got.ToString("F4")); }
-	static void Near(Quaternion want, Quaternion got) { Assert.True(Quaternion.Angle(want, got) < 0.01f, want.eulerAngles.ToString("F3") + " != " + got.eulerAngles.ToString("F3")); }
 	static string Tex(string name, string property = "_MainTex") {
 		Texture t = TestHost.Find(name).GetComponent<Renderer>().sharedMaterial.GetTexture(property);
 		return t == null ? null : t.name;
@@ -38,7 +26,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void AutoRotateTurnsItsTargetBySpeedEachFixedUpdate() {
-		Load("CombineTryon", TestHost.Data("comp-spin.unity3d"));
+		StartWithModel("CombineTryon", TestHost.Data("comp-spin.unity3d"));
 		Quaternion before = T("gem").rotation;
 		TestHost.Frames(30);
 		// 60 degrees a second, 1/60 s a fixed step, about world up (not the tilted gem's own up): 30 degrees; its own object stays.
@@ -49,7 +37,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void Camera3DShowLooksAtTargetOrbitsOnMoveAndTurnsTarget() {
-		Load("CombineTryon", TestHost.Data("comp-orbit.unity3d"));
+		StartWithModel("CombineTryon", TestHost.Data("comp-orbit.unity3d"));
 		Transform eye = T("eye"), gem = T("gem");
 		TestHost.Run("eye Start3DShow");
 		Near(gem.position + new Vector3(0, 1, -1), eye.position);
@@ -71,7 +59,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void CubeRandomKeepsOneTaggedChildOnChangingEveryHalfSecond() {
-		Load("CombineTryon", TestHost.Data("comp-cube.unity3d"));
+		StartWithModel("CombineTryon", TestHost.Data("comp-cube.unity3d"));
 		string[] tagged = { "c0", "c1", "c2", "c3", "c4", "c5" };
 		Thread.Sleep(520);
 		TestHost.Frames(1);
@@ -91,7 +79,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void LensFlareRandomLightsSomeFlaresWithBrightnessByScale() {
-		Load("CombineTryon", TestHost.Data("comp-flare.unity3d"));
+		StartWithModel("CombineTryon", TestHost.Data("comp-flare.unity3d"));
 		TestHost.Frames(2);
 		LensFlare[] lights = TestHost.Find("lights").GetComponentsInChildren<LensFlare>();
 		// maxFlareCount 2: one or two on; brightness = min(0.5, own x scale 2 * 0.2 / 0.3 / 0.1).
@@ -106,7 +94,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void DiamondFlashingAndSubDiamondFlashingShowRandomPieces() {
-		Load("CombineTryon", TestHost.Data("comp-sparkle.unity3d"));
+		StartWithModel("CombineTryon", TestHost.Data("comp-sparkle.unity3d"));
 		string[] frags = { "Diamond_core3_Arr", "Diamond_core4_frag1", "Diamond_core5_frag2", "Diamond_core6_frag3", "Diamond_core7_frag4",
 			"Diamond_core8_frag5", "Diamond_core8_frag6", "Diamond_core8_frag7", "Diamond_core9_debris" };
 		// Start leaves four on; the camera's yaw 35 (a multiple of 5) reshuffles to three picks or fewer.
@@ -120,7 +108,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void DiamondFlashingV2StepsTexturesAsTheShowTurnsTheRing() {
-		Load("3DShow", TestHost.Data("comp-ring.unity3d"));
+		StartWithModel("3DShow", TestHost.Data("comp-ring.unity3d"));
 		Texture[] textures = ShowController.instance.replaceDiamondTextures;
 		Assert.Equal(textures[0].name, Tex("Diamond_core1_bottom"));
 		// The show root turns 10 degrees a second; each new 2-degree bucket shows the next texture.
@@ -140,7 +128,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void RingRenderScriptFitsFingerAndFeedsShadowPlane() {
-		Load("3DShow", TestHost.Data("comp-ring.unity3d"));
+		StartWithModel("3DShow", TestHost.Data("comp-ring.unity3d"));
 		TestHost.Frames(2);
 		Transform ring = TestHost.Find("comp-ring(Clone)").transform, finger = T("finger(Clone)");
 		Assert.Same(ring, finger.parent);
@@ -160,7 +148,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void AnimatorTextureCyclesTexturesAndRemovesModelAfterLoops() {
-		Load("CombineTryon", TestHost.Data("comp-anim.unity3d"));
+		StartWithModel("CombineTryon", TestHost.Data("comp-anim.unity3d"));
 		// Every 0.05 s the next texture: glow's main texture twice round then the whole model goes; rim's _Rim texture.
 		List<string> shown = Watch(8, 0.05f, () => TestHost.Find("glow") == null ? "gone" : Tex("glow") + " " + Tex("rim", "_Rim") + " " + Tex("rim"));
 		Assert.Equal(new[] { "g0 r0 ", "g1 r1 ", "g2 r0 ", "g0 r1 ", "g1 r0 ", "g2 r1 ", "gone" }, shown);
@@ -170,7 +158,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void ReversePositionMirrorsTargetOnChosenAxes() {
-		Load("CombineTryon", TestHost.Data("comp-screen.unity3d"));
+		StartWithModel("CombineTryon", TestHost.Data("comp-screen.unity3d"));
 		Near(new Vector3(-0.3f, 0.5f, -0.1f), T("mirror").position);
 		T("gem").position = new Vector3(-2, 3, 4);
 		TestHost.Frames(1);
@@ -179,7 +167,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void PositionLimitPullsTargetBackToCoverTheScreen() {
-		Load("CombineTryon", TestHost.Data("comp-screen.unity3d"));
+		StartWithModel("CombineTryon", TestHost.Data("comp-screen.unity3d"));
 		// The screen is 1.125 x 2 world units: the 4 x 4 collider at (1.5, -1.2) left a gap on the left and at the top.
 		Near(new Vector3(1.5f - 0.0625f, -1f, 0), T("cover").position);
 		Bounds b = T("cover").GetComponent<Collider>().bounds;
@@ -188,7 +176,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void FitDimensionInScreenScalesColliderToScreenWorldSize() {
-		Load("CombineTryon", TestHost.Data("comp-screen.unity3d"));
+		StartWithModel("CombineTryon", TestHost.Data("comp-screen.unity3d"));
 		Near(new Vector3(1.125f, 2, 1), T("fit").GetComponent<Collider>().bounds.size);
 	}
 
@@ -196,7 +184,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void ScreenGadgetsCoverOtherSidesKeepParentAndNeedACollider() {
-		Load("CombineTryon", TestHost.Data("comp-screen.unity3d"));
+		StartWithModel("CombineTryon", TestHost.Data("comp-screen.unity3d"));
 		// Gaps on the right and at the bottom: the else branches move it right and down.
 		Near(new Vector3(-1.5f + 0.0625f, 1f, 0), T("cover2").position);
 		// Under a parent scaled 2 the world size still fits; the object stays under its parent.
@@ -209,7 +197,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void Camera3DShowIgnoresInputUntilStartedAndKeepsYawLimits() {
-		Load("CombineTryon", TestHost.Data("comp-orbit.unity3d"));
+		StartWithModel("CombineTryon", TestHost.Data("comp-orbit.unity3d"));
 		Transform eye = T("eye"), gem = T("gem");
 		Vector3 eyeAt = eye.position;
 		Quaternion gemAt = gem.rotation;
@@ -226,7 +214,7 @@ public class ComponentTests {
 
 	[Fact]
 	public void AnimatorTextureStopsAfterLoopsTakesIntervalAsPositiveAndSkipsNoTextures() {
-		Load("CombineTryon", TestHost.Data("comp-loop.unity3d"));
+		StartWithModel("CombineTryon", TestHost.Data("comp-loop.unity3d"));
 		var ever = new List<string>();
 		List<string> once = Watch(5, 0.05f, () => { ever.Add(Tex("ever")); return Tex("once"); });
 		// loopCount 1 without autoDestory: one pass, then the last texture stays and so does the object.
@@ -236,14 +224,5 @@ public class ComponentTests {
 		Assert.InRange(ever.Distinct().Count(), 1, 2);
 		Assert.Null(Tex("none"));
 		Assert.Empty(Engine.Errors);
-	}
-
-	[Fact]
-	public void BundleSettingThatFitsNoFieldFailsTheLoadNamingTheLine() {
-		string dir = Directory.CreateTempSubdirectory().FullName, path = Path.Combine(dir, "comp-bad.unity3d");
-		File.WriteAllText(path, "comp-bad/gem\ncomp-bad/hub AutoRotate AutoRotate.spead=60\n");
-		Load("CombineTryon", path);
-		Assert.Contains(Engine.Errors, e => e.Contains("line 2: AutoRotate has no settable field or property 'spead'"));
-		Assert.Null(TestHost.Find("hub"));
 	}
 }

@@ -4,28 +4,19 @@ using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 /// <summary>Issue 9 (second part): binds, IK, materials, cameras and NGUI pieces doing their work as frames run.</summary>
 public class ComponentTests2 {
-	/// <summary>Enters the scene and adds the bundle as a model of the type the way the host does, running frames until it is placed.</summary>
-	static void Load(string scene, string bundle, int type = 1) {
-		TestHost.Start();
-		TestHost.Run("PlatformMessageHandler NotifyEnter" + scene + "Scene x",
-			"PlatformMessageHandler NotifyAddModel {\"id\":\"m\",\"type\":" + type + ",\"path\":\"" + TestHost.Data(bundle) + "\"}");
-		for (int i = 0; i < 2000 && Engine.Errors.Count == 0 && !TestHost.Calls().Any(c => c.StartsWith("onModelLoadFinished")); i++) { TestHost.Frames(1); Thread.Sleep(1); }
-		TestHost.Frames(1);
-	}
-
-	static Transform T(string name) { return TestHost.Find(name).transform; }
 	static T C<T>(string name) where T : Component { return TestHost.Find(name).GetComponent<T>(); }
-	static void Near(Vector3 want, Vector3 got) { Assert.True(Vector3.Distance(want, got) < 1e-3f, want.ToString("F4") + " != " + got.ToString("F4")); }
-	static void Near(Quaternion want, Quaternion got) { Assert.True(Quaternion.Angle(want, got) < 0.05f, want.eulerAngles.ToString("F3") + " != " + got.eulerAngles.ToString("F3")); }
+	/// <summary>Turns compared within 0.05 degrees here.</summary>
+	const float Turn = 0.05f;
 	static Quaternion Z(float degrees) { return Quaternion.Euler(0, 0, degrees); }
 	static float Dir(Vector3 from, Vector3 to) { return Mathf.Atan2(to.y - from.y, to.x - from.x) * Mathf.Rad2Deg; }
 
 	[Fact]
 	public void BindToTargetFollowsTargetPositionScaleAndRotation() {
-		Load("CombineTryon", "comp2-bind.unity3d");
+		StartWithModel("CombineTryon", "comp2-bind.unity3d");
 		Transform lead = T("lead"), follow = T("follow");
 		Near(lead.position + new Vector3(0, 0.5f, 0), follow.position);
 		lead.position = new Vector3(0.3f, -0.2f, lead.position.z);
@@ -35,56 +26,56 @@ public class ComponentTests2 {
 		// The offset grows with the target's scale; scale is twice the target's; z rotation 10 past it.
 		Near(lead.position + new Vector3(0, 0.5f * lead.lossyScale.y, 0), follow.position);
 		Near(lead.lossyScale * 2, follow.lossyScale);
-		Near(Z(50), follow.rotation);
+		Near(Z(50), follow.rotation, Turn);
 		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
 	public void BindAroundToTargetOrbitsTargetByItsTurn() {
-		Load("CombineTryon", "comp2-bind.unity3d");
+		StartWithModel("CombineTryon", "comp2-bind.unity3d");
 		Transform lead = T("lead"), orbit = T("orbit");
 		Near(lead.position + new Vector3(0.5f, 0, 0), orbit.position);
 		lead.position += new Vector3(0.2f, 0.1f, 0);
 		lead.rotation = Z(40);
 		TestHost.Frames(1);
 		Near(lead.position + Z(40) * new Vector3(0.5f, 0, 0), orbit.position);
-		Near(Quaternion.identity, orbit.rotation);
+		Near(Quaternion.identity, orbit.rotation, Turn);
 		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
 	public void Arm2DIKBendsBonesSoTheHandReachesTheTarget() {
-		Load("CombineTryon", "comp2-ik.unity3d");
+		StartWithModel("CombineTryon", "comp2-ik.unity3d");
 		Transform upper = T("upper"), aim = T("aim");
 		Near(aim.position, T("hand").position);
 		aim.position = upper.position + new Vector3(0, 1.2f, 0);
 		TestHost.Frames(1);
 		// Elbow bent clockwise: the shoulder turns 36.87 degrees, the forearm 143.13.
 		Near(aim.position, T("hand").position);
-		Near(Z(36.87f), upper.rotation);
-		Near(Z(143.13f), T("lower").rotation);
+		Near(Z(36.87f), upper.rotation, Turn);
+		Near(Z(143.13f), T("lower").rotation, Turn);
 		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
 	public void Necklace2DIKKeepsPendantHangingBetweenMovedEnds() {
-		Load("CombineTryon", "comp2-ik.unity3d");
+		StartWithModel("CombineTryon", "comp2-ik.unity3d");
 		Transform l = T("l"), r = T("r"), b = T("b");
-		Near(Z(-135), l.rotation);
+		Near(Z(-135), l.rotation, Turn);
 		l.position -= new Vector3(0.4f, 0, 0);
 		TestHost.Frames(1);
 		// The legs keep their length sqrt 2; the pendant hangs midway below; each end points at it.
 		Assert.Equal(Mathf.Sqrt(2), Vector3.Distance(l.position, b.position), 3);
 		Assert.Equal(Mathf.Sqrt(2), Vector3.Distance(r.position, b.position), 3);
 		Near(new Vector3((l.position.x + r.position.x) / 2, l.position.y - Mathf.Sqrt(2 - 0.64f), l.position.z), b.position);
-		Near(Z(Dir(l.position, b.position)), l.rotation);
-		Near(Z(Dir(r.position, b.position)), r.rotation);
+		Near(Z(Dir(l.position, b.position)), l.rotation, Turn);
+		Near(Z(Dir(r.position, b.position)), r.rotation, Turn);
 		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
 	public void SetRenderQueuePutsQueueOnMaterialsAndChildrensWhenAsked() {
-		Load("3DShow", "comp2-queue.unity3d");
+		StartWithModel("3DShow", "comp2-queue.unity3d");
 		Assert.Equal(new[] { 3100, 3100 }, C<Renderer>("all").sharedMaterials.Select(m => m.renderQueue));
 		Assert.Equal(3100, C<Renderer>("kid").sharedMaterial.renderQueue);
 		Assert.Equal(3200, C<Renderer>("one").sharedMaterial.renderQueue);
@@ -100,7 +91,7 @@ public class ComponentTests2 {
 
 	[Fact]
 	public void PlaneShadowCasterFeedsItsPositionToShadowMaterials() {
-		Load("CombineTryon", "comp2-mat.unity3d");
+		StartWithModel("CombineTryon", "comp2-mat.unity3d");
 		Transform floor = T("floor");
 		floor.position += new Vector3(0.2f, 0.1f, 0);
 		TestHost.Frames(1);
@@ -112,7 +103,7 @@ public class ComponentTests2 {
 
 	[Fact]
 	public void ChangeBSCClampsAmountsAndPassesThemEvery300Ms() {
-		Load("CombineTryon", "comp2-mat.unity3d");
+		StartWithModel("CombineTryon", "comp2-mat.unity3d");
 		ChangeBSC bsc = C<ChangeBSC>("photo");
 		Material bscMat = (Material)typeof(ChangeBSC).GetField("bscMat", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(bsc);
 		// The renderer shows a render texture the size of the photo, the effect reads the photo.
@@ -135,7 +126,7 @@ public class ComponentTests2 {
 
 	[Fact]
 	public void HDRCameraBuildsInnerCameraAndCaptureRendersThroughImageEffects() {
-		Load("CombineTryon", "comp2-cam.unity3d");
+		StartWithModel("CombineTryon", "comp2-cam.unity3d");
 		HDRCamera hdr = C<HDRCamera>("eye");
 		var seen = new List<(RenderTexture src, RenderTexture dest)>();
 		C<CameraRenderObserver>("eye").onRenderImageEvent += (s, d) => seen.Add((s, d));
@@ -170,7 +161,7 @@ public class ComponentTests2 {
 
 	[Fact]
 	public void UIButtonActivateSetsTargetActiveToStateOnClick() {
-		Load("CombineTryon", "comp2-ui.unity3d");
+		StartWithModel("CombineTryon", "comp2-ui.unity3d");
 		TestHost.Run("click btnHide");
 		Assert.False(TestHost.Find("panel").activeSelf);
 		TestHost.Run("click btnHide");
@@ -184,7 +175,7 @@ public class ComponentTests2 {
 	public void LanguageSelectionListsKnownLanguagesAndAChoiceSetsTheLanguage() {
 		Localization.Set("English", null);
 		Localization.Set("Deutsch", null);
-		Load("CombineTryon", "comp2-ui.unity3d");
+		StartWithModel("CombineTryon", "comp2-ui.unity3d");
 		UIPopupList list = C<UIPopupList>("lang");
 		Assert.Equal(new[] { "English", "Deutsch" }, list.items);
 		Assert.Equal("English", list.value);
@@ -195,7 +186,7 @@ public class ComponentTests2 {
 
 	[Fact]
 	public void UIArcThumbMovesThumbAlongTheArcWithTheBar() {
-		Load("CombineTryon", "comp2-ui.unity3d");
+		StartWithModel("CombineTryon", "comp2-ui.unity3d");
 		Transform thumb = T("thumb");
 		// Unanchored and put under the bar; at 0 it sits at -90 degrees: radius 100 left of the centre (0, 10).
 		Assert.Null(thumb.GetComponent<UISprite>().anchorTarget);
@@ -213,14 +204,14 @@ public class ComponentTests2 {
 	[Fact]
 	public void GravityInNGUIWidgetPlacesMenuButtonsAtTheFrameSides() {
 		// A bag (not clothes): its middle-menu button goes to the bottom centre. Tapped then twisted, the menu turns with it.
-		Load("CombineTryon", "comp2-bag.unity3d", 272);
+		StartWithModel("CombineTryon", "comp2-bag.unity3d", 272);
 		TestHost.Run("tap 360 640", "twist 360 640 30", "frames 2");
 		UIWidget frame = C<UIWidget>("MenuFrame");
 		Transform ft = frame.transform;
 		Assert.NotEqual(0, ft.eulerAngles.z, 1);
 		System.Action<string, int, int> at = (button, x, y) => {
 			Near(ft.position + ft.rotation * Vector3.Scale(new Vector3(x, y, 0), ft.lossyScale), T(button).position);
-			Near(ft.rotation, T(button).rotation);
+			Near(ft.rotation, T(button).rotation, Turn);
 		};
 		at("BtnMove", -frame.width / 2, frame.height / 2);
 		at("BtnScale", frame.width / 2, -frame.height / 2);
@@ -230,27 +221,11 @@ public class ComponentTests2 {
 		Assert.Empty(Engine.Errors);
 	}
 
-	[Fact]
-	public void DragRotateTurnsTheShownRingByDrags() {
-		Load("3DShow", "show-ring.unity3d", 291);
-		// The finger held down stops the auto turn; its first drag adds DragRotate, started before the drag updates.
-		TestHost.Run("down 360 640");
-		Transform root = T("ShowRoot");
-		Quaternion before = root.rotation;
-		TestHost.Run("drag 360 640 100 0");
-		// 100 px of the 720 px side: 50 degrees about its own forward axis; a drag up turns it about the world's left axis.
-		Near(before * Quaternion.AngleAxis(50, Vector3.forward), root.rotation);
-		before = root.rotation;
-		TestHost.Run("drag 360 640 0 72");
-		Near(Quaternion.AngleAxis(-36, Vector3.left) * before, root.rotation);
-		Assert.Empty(Engine.Errors);
-	}
-
 	// ---------- Rules and branches those jobs rest on.
 
 	[Fact]
 	public void BindsTakePerAxisPerKindTargetsAndOrbitMirroredOrInXZ() {
-		Load("CombineTryon", "comp2-bind.unity3d");
+		StartWithModel("CombineTryon", "comp2-bind.unity3d");
 		Transform lead = T("lead"), other = T("other"), follow2 = T("follow2");
 		float y = follow2.position.y;
 		// Position from its own target, x only; scale made uniform from z, then y from the (fallback) target.
@@ -258,10 +233,10 @@ public class ComponentTests2 {
 		Near(new Vector3(3, lead.lossyScale.y, 3), follow2.lossyScale);
 		lead.rotation = Quaternion.Euler(0, 30, 40);
 		TestHost.Frames(1);
-		Near(Quaternion.identity, follow2.rotation);
+		Near(Quaternion.identity, follow2.rotation, Turn);
 		// reverse turns the other way, followRotate keeps the turn; XZ orbits about up by the y turn, keeping its own y.
 		Near(lead.position + Z(-40) * new Vector3(0.5f, 0, 0), T("orbit2").position);
-		Near(Z(-40), T("orbit2").rotation);
+		Near(Z(-40), T("orbit2").rotation, Turn);
 		Vector3 o3 = lead.position + Quaternion.Euler(0, 30, 0) * new Vector3(0, 0, 0.5f);
 		Near(new Vector3(o3.x, T("orbit3").position.y, o3.z), T("orbit3").position);
 		Assert.Empty(Engine.Errors);
@@ -269,10 +244,10 @@ public class ComponentTests2 {
 
 	[Fact]
 	public void IKBendsOtherWayClampsOutOfReachAndLeavesBonesWhileTargetsStay() {
-		Load("CombineTryon", "comp2-ik.unity3d");
+		StartWithModel("CombineTryon", "comp2-ik.unity3d");
 		Transform upper2 = T("upper2"), aim2 = T("aim2"), hand2 = T("hand2");
 		// BendCCW: the elbow goes above, shoulder at 90 and forearm at 0.
-		Near(Z(90), upper2.rotation);
+		Near(Z(90), upper2.rotation, Turn);
 		Near(aim2.position, hand2.position);
 		// Out of reach with ClampTargetPosition: the target is pulled in to 2, the arm straight toward it (solved again the frame after, the target having moved).
 		aim2.position = upper2.position + new Vector3(3, 0, 0);
@@ -282,7 +257,7 @@ public class ComponentTests2 {
 		// A target that did not move leaves bones others turned.
 		upper2.rotation = Z(5);
 		TestHost.Frames(1);
-		Near(Z(5), upper2.rotation);
+		Near(Z(5), upper2.rotation, Turn);
 
 		// Necklace: the right end moved alone gives the same hang; a left end pulled too far comes back to 2 sqrt 2 from the right.
 		Transform l = T("l"), r = T("r"), b = T("b");

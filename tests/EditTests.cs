@@ -7,15 +7,11 @@ using Xunit;
 public class EditTests {
 	static string H(string message) { return "PlatformMessageHandler " + message; }
 
-	static string Add(string id, int type, string bundle) {
-		return H("NotifyAddModel {\"id\":\"" + id + "\",\"type\":" + type + ",\"path\":\"" + TestHost.Data(bundle) + "\"}");
-	}
-
 	/// <summary>CombineTryOn with the ring (type 291) or the long-sleeved top (type 17) added and selected.</summary>
 	static Transform Selected(bool top) {
 		TestHost.Start();
 		string id = top ? "t1" : "r1";
-		TestHost.Run(H("NotifyEnterCombineTryonScene x"), top ? Add(id, 17, "edit-top.unity3d") : Add(id, 291, "edit-ring.unity3d"), H("NotifySetSelectModel " + id));
+		TestHost.Run(H("NotifyEnterCombineTryonScene x"), top ? TestHost.AddModel(id, "edit-top.unity3d", 17) : TestHost.AddModel(id, "edit-ring.unity3d", 291), H("NotifySetSelectModel " + id));
 		Assert.Contains("onSelectedModelChanged(" + id + ")", TestHost.Calls());
 		AndroidHost.Clear();
 		return Model(top ? "edit-top" : "edit-ring");
@@ -113,15 +109,6 @@ public class EditTests {
 	}
 
 	[Fact]
-	public void AttributeCallBackTellsTheHostThePercent() {
-		Selected(false);
-		TestHost.Run(H("NotifySetSelectedTryonObjectAttribute 缩放@80"));
-		AndroidHost.Clear();
-		TestHost.Run(H("NotifyCallBackSelectedTryonObjectAttribute 缩放"));
-		Assert.Equal(new[] { "onTryonObjectAttributeChanged(缩放, 80)" }, TestHost.Calls());
-	}
-
-	[Fact]
 	public void TransformAttributesMoveTheObjectAfterAFrame() {
 		Transform ring = Selected(false);
 		TestHost.Run(H("NotifySetSelectedTryonObjectAttribute 缩放@80"), H("NotifySetSelectedTryonObjectAttribute 水平旋转@75"),
@@ -133,6 +120,9 @@ public class EditTests {
 		Near(30f, e.y);
 		Near(30f, e.x);
 		Assert.Contains("onTryonObjectAttributeChanged(纵向旋转, 25)", TestHost.Calls());
+		AndroidHost.Clear();
+		TestHost.Run(H("NotifyCallBackSelectedTryonObjectAttribute 缩放"));
+		Assert.Equal(new[] { "onTryonObjectAttributeChanged(缩放, 80)" }, TestHost.Calls());
 	}
 
 	[Fact]
@@ -175,18 +165,12 @@ public class EditTests {
 		Near(0.5f, (float)CombineTryonController.CommonClothesModel.scaleSliderValue[0]);
 	}
 
-	static string Photo() {
-		string path = Path.Combine(Path.GetTempPath(), "edit-photo-" + System.Guid.NewGuid().ToString("N") + ".png");
-		File.WriteAllBytes(path, new Texture2D(40, 30).EncodeToPNG());
-		return path;
-	}
-
 	[Fact]
 	public void SaveTryonDataSendsWhatParsesBack() {
 		TestHost.Start();
-		string photo = Photo();
+		string photo = TestHost.Photo("edit-photo.png", 40, 30);
 		TestHost.Run(H("NotifyEnterCombineTryonScene x"), H("NotifyLoadImage {\"tag\":\"BACKGROUND_IMAGE\",\"path\":\"" + photo + "\"}"),
-			Add("t1", 17, "edit-top.unity3d"), Add("r1", 291, "edit-ring.unity3d"),
+			TestHost.AddModel("t1", "edit-top.unity3d", 17), TestHost.AddModel("r1", "edit-ring.unity3d", 291),
 			H("NotifySetSelectModel t1"), H("NotifySetSelectedTryonObjectAttribute 缩放@80"),
 			H("NotifyUpdataModelData {\"id\":\"r1\",\"xPosition\":[0.1],\"yPosition\":[-0.2],\"scaleSliderValue\":[0.25],\"rotateZSliderValue\":[0],\"rotateYSliderValue\":[0],\"rotateXSliderValue\":[0.5]}"),
 			H("NotifySaveTryonData 12"));

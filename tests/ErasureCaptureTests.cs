@@ -5,8 +5,6 @@ using Xunit;
 
 /// <summary>Issue 6: erasure states and brush sizes, the brush under the finger, screenshots to file, and their upload.</summary>
 public class ErasureCaptureTests {
-	const string Enter = "PlatformMessageHandler NotifyEnterCombineTryonScene x";
-
 	static ErasureController Erasure() { return TestHost.Find("otherErasureObject").GetComponentInChildren<ErasureController>(true); }
 
 	static Texture2D Image(string file, params byte[] magic) {
@@ -23,8 +21,8 @@ public class ErasureCaptureTests {
 
 	[Fact]
 	public void OtherErasureStateSwitchesControllerAndTellsHost() {
-		TestHost.Start();
-		TestHost.Run(Enter, "PlatformMessageHandler NotifySetOtherErasureState EDITOR");
+		TestHost.StartTryon();
+		TestHost.Run("PlatformMessageHandler NotifySetOtherErasureState EDITOR");
 		ErasureController erasure = Erasure();
 		Assert.Equal(ErasureController.State.EDITOR, erasure.state);
 		Assert.True(erasure.GetComponent<Collider>().enabled);
@@ -48,8 +46,8 @@ public class ErasureCaptureTests {
 
 	[Fact]
 	public void OtherBrushSizeByPercentIsClampedAndCloseReturnsToNormal() {
-		TestHost.Start();
-		TestHost.Run(Enter, "PlatformMessageHandler NotifySetOtherErasureState EDITOR", "PlatformMessageHandler NotifySetOtherErasureBrushSize 50");
+		TestHost.StartTryon();
+		TestHost.Run("PlatformMessageHandler NotifySetOtherErasureState EDITOR", "PlatformMessageHandler NotifySetOtherErasureBrushSize 50");
 		Assert.Equal(0.055f, Erasure().brushSize, 5);
 		Assert.Equal(0.055f, TestHost.Find("Sphere").transform.localScale.x, 5);
 		TestHost.Run("PlatformMessageHandler NotifySetOtherErasureBrushSize 150");
@@ -61,12 +59,12 @@ public class ErasureCaptureTests {
 
 	[Fact]
 	public void SelectionGatedErasureSettersWaitForAModel() {
-		TestHost.Start();
-		TestHost.Run(Enter, "PlatformMessageHandler NotifySetErasureState EDITOR", "PlatformMessageHandler NotifySetErasureBrushSize 100");
+		TestHost.StartTryon();
+		TestHost.Run("PlatformMessageHandler NotifySetErasureState EDITOR", "PlatformMessageHandler NotifySetErasureBrushSize 100");
 		Assert.Equal(ErasureController.State.NORMAL, Erasure().state);
 		Assert.DoesNotContain(TestHost.Calls(), c => c.StartsWith("onErasure"));
 
-		TestHost.Run("PlatformMessageHandler NotifyAddModel {\"id\":\"r1\",\"type\":291,\"path\":\"" + TestHost.Data("erase-ring.unity3d") + "\"}",
+		TestHost.Run(TestHost.AddModel("r1", "erase-ring.unity3d", 291),
 			"PlatformMessageHandler NotifySetSelectModel r1", "PlatformMessageHandler NotifySetErasureState REMOVE", "PlatformMessageHandler NotifySetErasureBrushSize 0");
 		Assert.Equal(ErasureController.State.REMOVE, Erasure().state);
 		Assert.Equal(0.01f, Erasure().brushSize, 5);
@@ -75,8 +73,8 @@ public class ErasureCaptureTests {
 
 	[Fact]
 	public void FingerMovesBrushInEditorOnly() {
-		TestHost.Start();
-		TestHost.Run(Enter, "down 100 200");
+		TestHost.StartTryon();
+		TestHost.Run("down 100 200");
 		Assert.Equal(new Vector3(1000, 1000, 0), TestHost.Find("Sphere").transform.position);
 		// Screen 720 x 1280 under an orthographic camera of size 1 at z -2000: x (100/360-1)*0.5625, y 200/640-1, then 0.2 higher.
 		TestHost.Run("PlatformMessageHandler NotifySetOtherErasureState EDITOR", "down 100 200");
@@ -89,9 +87,9 @@ public class ErasureCaptureTests {
 
 	[Fact]
 	public void CaptureWritesScreenSizedJpeg() {
-		TestHost.Start();
+		TestHost.StartTryon();
 		string file = Path.Combine(Temp(), "shot.jpg");
-		TestHost.Run(Enter, "PlatformMessageHandler NotifyCaptureScreenShot " + file);
+		TestHost.Run("PlatformMessageHandler NotifyCaptureScreenShot " + file);
 		Texture2D image = Image(file, Jpeg);
 		Assert.Equal((720, 1280), (image.width, image.height));
 		Assert.Equal("onScreenShotSucceed(" + file + ")", TestHost.Calls().Last());
@@ -99,9 +97,9 @@ public class ErasureCaptureTests {
 
 	[Fact]
 	public void SmallScreenCaptureIsPngScaledTo720() {
-		TestHost.Start();
+		TestHost.StartTryon();
 		string file = Path.Combine(Temp(), "shot.png");
-		TestHost.Run(Enter, "screen 480 800", "PlatformMessageHandler NotifyCaptureScreenShot " + file);
+		TestHost.Run("screen 480 800", "PlatformMessageHandler NotifyCaptureScreenShot " + file);
 		Texture2D image = Image(file, Png);
 		Assert.Equal((720, 1200), (image.width, image.height));
 		Assert.Equal("onScreenShotSucceed(" + file + ")", TestHost.Calls().Last());
@@ -110,8 +108,8 @@ public class ErasureCaptureTests {
 
 	[Fact]
 	public void CaptureFileComesFromHostOrFails() {
-		TestHost.Start();
-		TestHost.Run(Enter, "PlatformMessageHandler NotifyCaptureScreenShot ");
+		TestHost.StartTryon();
+		TestHost.Run("PlatformMessageHandler NotifyCaptureScreenShot ");
 		var calls = TestHost.Calls().Skip(4).ToList();
 		Assert.Equal("newScreenshotFile()", calls[0]);
 		string file = calls[1].Substring("onScreenShotSucceed(".Length).TrimEnd(')');
@@ -144,8 +142,8 @@ public class ErasureCaptureTests {
 		File.WriteAllText(blocked, "");
 		using (var server = new UploadServer(dir))
 		using (var unsaving = new UploadServer(Path.Combine(blocked, "uploads"))) {
-			TestHost.Start();
-			TestHost.Run(Enter, "PlatformMessageHandler NotifyCaptureScreenShot " + server.Url);
+			TestHost.StartTryon();
+			TestHost.Run("PlatformMessageHandler NotifyCaptureScreenShot " + server.Url);
 			string name = Path.GetFileName(Directory.GetFiles(dir, "*.jpg").Single());
 			Assert.Equal("onScreenShotSucceed(" + name + ")", TestHost.Calls().Last());
 

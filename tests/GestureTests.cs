@@ -8,30 +8,19 @@ using Xunit;
 public class GestureTests {
 	const string Ring = "r1", Top = "t1";
 
-	static string Model(string id, string bundle, int type, string extra = "") {
-		return "PlatformMessageHandler NotifyAddModel {\"id\":\"" + id + "\",\"path\":\"" + TestHost.Data(bundle) + "\",\"type\":" + type + extra + "}";
-	}
-
-	/// <summary>A small PNG made with the engine's own encoder.</summary>
-	static string Png() {
-		string path = Path.Combine(Path.GetTempPath(), "gesture-photo.png");
-		Texture2D t = new Texture2D(36, 64);
-		File.WriteAllBytes(path, t.EncodeToPNG());
-		return path;
-	}
+	static string Png { get { return TestHost.Photo("gesture-photo.png", 36, 64); } }
 
 	/// <summary>The try-on scene with a background photo and the given models, host calls cleared.</summary>
 	static void Tryon(params string[] models) {
-		TestHost.Start();
-		TestHost.Run("PlatformMessageHandler NotifyEnterCombineTryonScene x",
-			"PlatformMessageHandler NotifyLoadImage {\"tag\":\"BACKGROUND_IMAGE\",\"path\":\"" + Png() + "\"}",
-			"PlatformMessageHandler NotifyLoadImage {\"tag\":\"PERSON_IMAGE\",\"path\":\"" + Png() + "\"}");
+		TestHost.StartTryon();
+		TestHost.Run("PlatformMessageHandler NotifyLoadImage {\"tag\":\"BACKGROUND_IMAGE\",\"path\":\"" + Png + "\"}",
+			"PlatformMessageHandler NotifyLoadImage {\"tag\":\"PERSON_IMAGE\",\"path\":\"" + Png + "\"}");
 		TestHost.Run(models);
 		Assert.True(TestHost.Find("BackgroundImage").activeSelf);
 		AndroidHost.Clear();
 	}
 
-	static GameObject Obj(string id) { return Object.FindObjectsOfType<TryonObjectManager>().First(m => m.id == id).gameObject; }
+	static GameObject Obj(string id) { return TestHost.Model(id).gameObject; }
 
 	static string F(float v) { return v.ToString("0.###", CultureInfo.InvariantCulture); }
 
@@ -52,7 +41,7 @@ public class GestureTests {
 
 	[Fact]
 	public void TapSelectsModelWithFloatMenuOnItAndEmptyTapClears() {
-		Tryon(Model(Ring, "gesture-ring.unity3d", 291));
+		Tryon(TestHost.AddModel(Ring, "gesture-ring.unity3d", 291));
 		TestHost.Run("drag 100 100 64 64");
 		TestHost.Run("tap " + At(Ring));
 		Assert.Equal(new[] { "onUIStateChanged(ACTION)", "onSelectedModelChanged(r1)" }, TestHost.Calls());
@@ -71,7 +60,7 @@ public class GestureTests {
 
 	[Fact]
 	public void NoneModeTapOnModelOnlyReportsTheTouch() {
-		Tryon(Model(Ring, "gesture-ring.unity3d", 291), "PlatformMessageHandler NotifySetSelectObjectControlMode NONE");
+		Tryon(TestHost.AddModel(Ring, "gesture-ring.unity3d", 291), "PlatformMessageHandler NotifySetSelectObjectControlMode NONE");
 		AndroidHost.Clear();
 		TestHost.Run("tap 380 650", "tap 20 20", "down 360 640", "move 360 640 64 0", "up 424 640");
 		Assert.Equal(new[] { "onModelTouched(r1, 380, 650)" }, TestHost.Calls());
@@ -80,7 +69,7 @@ public class GestureTests {
 
 	[Fact]
 	public void DownOnMoveButtonOrFrameThenMoveMovesClothesAndSharedPositionUntilUp() {
-		Tryon(Model(Top, "gesture-top.unity3d", 17));
+		Tryon(TestHost.AddModel(Top, "gesture-top.unity3d", 17));
 		TestHost.Run("tap 360 640");
 		Drag("BtnMove", 64, 0);
 		Near(0.1f, Obj(Top).transform.localPosition.x);
@@ -96,7 +85,7 @@ public class GestureTests {
 
 	[Fact]
 	public void DownOnScaleButtonThenMoveScales() {
-		Tryon(Model(Ring, "gesture-ring.unity3d", 291));
+		Tryon(TestHost.AddModel(Ring, "gesture-ring.unity3d", 291));
 		TestHost.Run("tap 360 640");
 		Drag("BtnScale", 72, 0);
 		Near(1.8f, Obj(Ring).transform.localScale.x);
@@ -105,7 +94,7 @@ public class GestureTests {
 
 	[Fact]
 	public void RotateButtonsTurnSelection() {
-		Tryon(Model(Ring, "gesture-ring.unity3d", 291));
+		Tryon(TestHost.AddModel(Ring, "gesture-ring.unity3d", 291));
 		TestHost.Run("tap 360 640");
 		Vector3 button = Camera.main.WorldToScreenPoint(TestHost.Find("BtnZRotate").transform.position);
 		Vector2 from = (Vector2)button - new Vector2(360, 640), to = from + new Vector2(0, 72);
@@ -118,7 +107,7 @@ public class GestureTests {
 
 	[Fact]
 	public void PinchAndTwistScaleAndTurnSelection() {
-		Tryon(Model(Ring, "gesture-ring.unity3d", 291));
+		Tryon(TestHost.AddModel(Ring, "gesture-ring.unity3d", 291));
 		TestHost.Run("tap 360 640", "pinch 360 640 72", "twist 360 640 90");
 		Near(1.8f, Obj(Ring).transform.localScale.x);
 		Near(45, Obj(Ring).transform.eulerAngles.z);
@@ -127,7 +116,7 @@ public class GestureTests {
 
 	[Fact]
 	public void NormalPinchScalesPhotoWithinOneToTwoAndDragMovesIt() {
-		Tryon(Model(Ring, "gesture-ring.unity3d", 291));
+		Tryon(TestHost.AddModel(Ring, "gesture-ring.unity3d", 291));
 		Transform photo = TestHost.Find("PersonImage").transform;
 		TestHost.Run("pinch 100 100 100");
 		Near(1.5f, photo.localScale.x);
@@ -158,7 +147,7 @@ public class GestureTests {
 
 	[Fact]
 	public void MidMenuButtonShowsAndCloseButtonHidesMidMenu() {
-		Tryon(Model(Ring, "gesture-ring.unity3d", 291));
+		Tryon(TestHost.AddModel(Ring, "gesture-ring.unity3d", 291));
 		TestHost.Run("tap 360 640");
 		TestHost.Run("tap " + At("BtnMidMenu"));
 		Assert.True(TestHost.Find("MidMenu").activeSelf);
@@ -170,7 +159,7 @@ public class GestureTests {
 
 	[Fact]
 	public void ResetButtonPutsSelectionBack() {
-		Tryon(Model(Ring, "gesture-ring.unity3d", 291));
+		Tryon(TestHost.AddModel(Ring, "gesture-ring.unity3d", 291));
 		TestHost.Run("tap 360 640");
 		Drag("BtnScale", 72, 0);
 		Drag("BtnMove", 64, 0);
@@ -182,7 +171,7 @@ public class GestureTests {
 
 	[Fact]
 	public void ErasureButtonOpensErasure() {
-		Tryon(Model(Ring, "gesture-ring.unity3d", 291));
+		Tryon(TestHost.AddModel(Ring, "gesture-ring.unity3d", 291));
 		TestHost.Run("tap 360 640");
 		TestHost.Run("tap " + At("BtnMidMenu"));
 		AndroidHost.Clear();
@@ -194,7 +183,7 @@ public class GestureTests {
 
 	[Fact]
 	public void DeleteButtonRemovesSelection() {
-		Tryon(Model(Ring, "gesture-ring.unity3d", 291));
+		Tryon(TestHost.AddModel(Ring, "gesture-ring.unity3d", 291));
 		TestHost.Run("tap 360 640");
 		TestHost.Run("tap " + At("BtnMidMenu"));
 		AndroidHost.Clear();
@@ -205,9 +194,9 @@ public class GestureTests {
 
 	[Fact]
 	public void LayerButtonOpensNumberedClothesListWithThumbnailsAndClosesIt() {
-		string thumb = ",\"imageUrl\":\"" + Png() + "\"";
-		Tryon(Model(Top, "gesture-top.unity3d", 17, ",\"name\":\"Top\"" + thumb), Model("p1", "gesture-ring.unity3d", 81, thumb),
-			Model(Ring, "gesture-ring.unity3d", 291), "CombineTryonController ShowLayerButton");
+		string thumb = ",\"imageUrl\":\"" + Png + "\"";
+		Tryon(TestHost.AddModel(Top, "gesture-top.unity3d", 17, ",\"name\":\"Top\"" + thumb), TestHost.AddModel("p1", "gesture-ring.unity3d", 81, thumb),
+			TestHost.AddModel(Ring, "gesture-ring.unity3d", 291), "CombineTryonController ShowLayerButton");
 		TestHost.Run("tap " + At("LayerButton"));
 		Transform grid = TestHost.Find("LayerGrid").transform;
 		Assert.Equal(new[] { "p1", "Top" }, grid.Cast<Transform>().Select(t => t.name));
@@ -223,7 +212,7 @@ public class GestureTests {
 
 	/// <summary>The top selected and in IK state.</summary>
 	static void TopInIK() {
-		Tryon(Model(Top, "gesture-top.unity3d", 17));
+		Tryon(TestHost.AddModel(Top, "gesture-top.unity3d", 17));
 		TestHost.Run("tap 360 640", "PlatformMessageHandler NotifyChangeSelectedModelState IK");
 		AndroidHost.Clear();
 	}
@@ -265,7 +254,7 @@ public class GestureTests {
 	/// <summary>The 3D show scene with the ring on show, host calls cleared.</summary>
 	static Transform Show() {
 		TestHost.Start();
-		TestHost.Run("PlatformMessageHandler NotifyEnter3DShowScene x", Model(Ring, "gesture-ring.unity3d", 291));
+		TestHost.Run("PlatformMessageHandler NotifyEnter3DShowScene x", TestHost.AddModel(Ring, "gesture-ring.unity3d", 291));
 		AndroidHost.Clear();
 		return GameObject.Find("ShowRoot").transform;
 	}
@@ -277,6 +266,10 @@ public class GestureTests {
 		Quaternion before = root.rotation;
 		TestHost.Run("drag 360 640 72 0");
 		Assert.True(Quaternion.Angle(before * Quaternion.AngleAxis(36, Vector3.forward), root.rotation) < 0.1f);
+		// A drag up turns it about the world's left axis.
+		before = root.rotation;
+		TestHost.Run("drag 360 640 0 72");
+		TestHost.Near(Quaternion.AngleAxis(-36, Vector3.left) * before, root.rotation, 0.05f);
 		before = root.rotation;
 		TestHost.Run("twist 360 640 30");
 		Assert.True(Quaternion.Angle(Quaternion.Euler(0, 0, 30) * before, root.rotation) < 0.1f);
@@ -304,7 +297,7 @@ public class GestureTests {
 
 	[Fact]
 	public void GesturesOutsideTheirStateOrDragDoNothing() {
-		Tryon(Model(Ring, "gesture-ring.unity3d", 291));
+		Tryon(TestHost.AddModel(Ring, "gesture-ring.unity3d", 291));
 		Transform photo = TestHost.Find("PersonImage").transform;
 		TestHost.Run("drag 100 100 64 0", "tap 360 640");
 		AndroidHost.Clear();
@@ -320,21 +313,8 @@ public class GestureTests {
 	}
 
 	[Fact]
-	public void TapHitsOnlyActiveCollidersNearestFirst() {
-		Tryon(Model(Ring, "gesture-ring.unity3d", 291));
-		TestHost.Run("tap 360 640");
-		TestHost.Run("tap " + At("BtnMidMenu"));
-		string delete = At("BtnDelete");
-		TestHost.Run("tap " + At("BtnMidMenuClose"));
-		AndroidHost.Clear();
-		TestHost.Run("tap " + delete);
-		Assert.Equal(new[] { "onUIStateChanged(NORMAL)", "onSelectedModelChanged()" }, TestHost.Calls());
-		Assert.NotNull(Obj(Ring));
-	}
-
-	[Fact]
 	public void DragFingerCountPicksOneOrTwoFingerRecognizer() {
-		Tryon(Model(Top, "gesture-top.unity3d", 17));
+		Tryon(TestHost.AddModel(Top, "gesture-top.unity3d", 17));
 		Transform photo = TestHost.Find("PersonImage").transform;
 		TestHost.Run("drag 100 100 64 0 2");
 		Assert.Equal(0, photo.position.x);

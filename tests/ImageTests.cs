@@ -2,31 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading;
 using UnityEngine;
 using Xunit;
 
 /// <summary>Issue 3: the try-on scene's background and person photos: load from file and http, place, replace, queue, fail, remove.</summary>
 public class ImageTests : IDisposable {
-	static readonly string dir = Directory.CreateTempSubdirectory("img-").FullName;
 	LocalHttp server;
-
-	/// <summary>A photo made now: a colour ramp of the given size, PNG or JPEG by the name's extension.</summary>
-	static string Photo(string name, int width, int height) {
-		Texture2D t = new Texture2D(width, height);
-		for (int y = 0; y < height; y++) for (int x = 0; x < width; x++) t.SetPixel(x, y, new Color((float)x / width, (float)y / height, 0.5f, 1));
-		t.Apply();
-		string path = Path.Combine(dir, name);
-		File.WriteAllBytes(path, name.EndsWith(".png") ? t.EncodeToPNG() : t.EncodeToJPG());
-		return path;
-	}
 
 	/// <summary>Serves the photo folder on 127.0.0.1 (404 for what is not there); returns the base url.</summary>
 	string Serve() {
 		server = new LocalHttp((r, body) => {
-			string file = Path.Combine(dir, r.Url.AbsolutePath.TrimStart('/'));
+			string file = Path.Combine(TestHost.TempDir, r.Url.AbsolutePath.TrimStart('/'));
 			return File.Exists(file) ? File.ReadAllBytes(file) : null;
 		});
 		return server.Url;
@@ -39,20 +25,15 @@ public class ImageTests : IDisposable {
 		return "PlatformMessageHandler NotifyLoadImage {\"tag\":\"" + tag + "\",\"" + key + "\":\"" + source + "\"" + extra + "}";
 	}
 
-	static void StartTryon() {
-		TestHost.Start();
-		TestHost.Run("PlatformMessageHandler NotifyEnterCombineTryonScene x");
-	}
-
 	static UITexture Background() { return TestHost.Find("BackgroundImage").GetComponent<UITexture>(); }
 	static Texture PersonTexture() { return TestHost.Find("PersonImage").GetComponent<Renderer>().sharedMaterial.mainTexture; }
 	static Transform ImageWhole() { return TestHost.Find("ImageWhole").transform; }
 	static List<string> Loaded() { return TestHost.Calls().Where(c => c.StartsWith("onImageLoadFinished")).ToList(); }
 
 	[Fact]
-	public void BackgroundFromFileCoversWindow() {
-		string jpg = Photo("bg.jpg", 1000, 1000);
-		StartTryon();
+	public void BackgroundFromFileOrHttpCoversWindow() {
+		string jpg = TestHost.Photo("bg.jpg", 1000, 1000);
+		TestHost.StartTryon();
 		TestHost.Run(Load("BACKGROUND_IMAGE", jpg));
 		UITexture bg = Background();
 		Assert.True(bg.gameObject.activeSelf);
@@ -60,15 +41,12 @@ public class ImageTests : IDisposable {
 		Assert.Equal(new[] { 1280, 1280 }, new[] { bg.width, bg.height });
 		Assert.Equal(new[] { "onImageLoadFinished(BACKGROUND_IMAGE, file://" + jpg + ")" }, Loaded());
 		Assert.Empty(Engine.Errors);
-	}
 
-	[Fact]
-	public void BackgroundFromHttpCoversWindow() {
-		Photo("wide.jpg", 600, 400);
+		// The same from a local server.
+		TestHost.Photo("wide.jpg", 600, 400);
 		string url = Serve() + "wide.jpg";
-		StartTryon();
+		AndroidHost.Clear();
 		TestHost.Run(Load("BACKGROUND_IMAGE", url));
-		UITexture bg = Background();
 		Assert.Equal(new[] { 600, 400 }, new[] { bg.mainTexture.width, bg.mainTexture.height });
 		Assert.Equal(new[] { 1920, 1280 }, new[] { bg.width, bg.height });
 		Assert.Equal(new[] { "onImageLoadFinished(BACKGROUND_IMAGE, " + url + ")" }, Loaded());
@@ -76,8 +54,8 @@ public class ImageTests : IDisposable {
 
 	[Fact]
 	public void PersonImageStretchedToPhotoAndCoversScreen() {
-		string png = Photo("person.png", 400, 800);
-		StartTryon();
+		string png = TestHost.Photo("person.png", 400, 800);
+		TestHost.StartTryon();
 		TestHost.Run(Load("PERSON_IMAGE", png));
 		Assert.True(TestHost.Find("PersonImage").activeSelf);
 		Assert.Equal(new[] { 400, 800 }, new[] { PersonTexture().width, PersonTexture().height });
@@ -92,8 +70,8 @@ public class ImageTests : IDisposable {
 
 	[Fact]
 	public void PersonImageRestoresSavedRecord() {
-		string png = Photo("record.png", 200, 100);
-		StartTryon();
+		string png = TestHost.Photo("record.png", 200, 100);
+		TestHost.StartTryon();
 		TestHost.Run(Load("PERSON_IMAGE", png, ",\"needReadRecord\":1,\"xPosition\":0.25,\"yPosition\":-0.5,\"localScale\":1.5,\"childXScale\":2,\"childYScale\":0.75"));
 		Transform person = TestHost.Find("PersonImage").transform;
 		Assert.Equal(0.25f, person.localPosition.x, 4);
@@ -105,8 +83,8 @@ public class ImageTests : IDisposable {
 
 	[Fact]
 	public void SecondImageReplacesFirstAndReleasesItsTexture() {
-		string first = Photo("first.png", 100, 200), second = Photo("second.png", 300, 150);
-		StartTryon();
+		string first = TestHost.Photo("first.png", 100, 200), second = TestHost.Photo("second.png", 300, 150);
+		TestHost.StartTryon();
 		TestHost.Run(Load("PERSON_IMAGE", first));
 		Texture old = PersonTexture();
 		TestHost.Run(Load("PERSON_IMAGE", second));
@@ -119,7 +97,7 @@ public class ImageTests : IDisposable {
 
 	[Fact]
 	public void ImageSentBeforeSceneLoadsWhenSceneStarts() {
-		string jpg = Photo("early.jpg", 720, 1280);
+		string jpg = TestHost.Photo("early.jpg", 720, 1280);
 		TestHost.Start();
 		TestHost.Run(Load("BACKGROUND_IMAGE", jpg));
 		Assert.Empty(Loaded());
@@ -130,7 +108,7 @@ public class ImageTests : IDisposable {
 
 	[Fact]
 	public void MissingFileAnd404LoadNothingAndQueueGoesOn() {
-		string good = Photo("good.png", 100, 100), next = Photo("next.png", 50, 50), bg = Photo("keep.jpg", 100, 100);
+		string good = TestHost.Photo("good.png", 100, 100), next = TestHost.Photo("next.png", 50, 50), bg = TestHost.Photo("keep.jpg", 100, 100);
 		string root = Serve();
 		TestHost.Start();
 		// Both wait for the scene, then load one after the other: the 404 must not hold up the photo behind it.
@@ -143,7 +121,7 @@ public class ImageTests : IDisposable {
 		TestHost.Run(Load("BACKGROUND_IMAGE", bg));
 		Texture shown = Background().mainTexture;
 		AndroidHost.Clear();
-		TestHost.Run(Load("BACKGROUND_IMAGE", Path.Combine(dir, "absent.jpg")), Load("PERSON_IMAGE", next));
+		TestHost.Run(Load("BACKGROUND_IMAGE", Path.Combine(TestHost.TempDir, "absent.jpg")), Load("PERSON_IMAGE", next));
 		Assert.Equal(new[] { "onImageLoadFinished(PERSON_IMAGE, file://" + next + ")" }, TestHost.Calls());
 		Assert.Same(shown, Background().mainTexture);
 		Assert.True(shown != null && Background().gameObject.activeSelf);
@@ -153,8 +131,8 @@ public class ImageTests : IDisposable {
 
 	[Fact]
 	public void RemoveImageHidesItAndTellsHost() {
-		string png = Photo("remove.png", 100, 100), jpg = Photo("removebg.jpg", 100, 100);
-		StartTryon();
+		string png = TestHost.Photo("remove.png", 100, 100), jpg = TestHost.Photo("removebg.jpg", 100, 100);
+		TestHost.StartTryon();
 		TestHost.Run(Load("PERSON_IMAGE", png), Load("BACKGROUND_IMAGE", jpg));
 		AndroidHost.Clear();
 		TestHost.Run("PlatformMessageHandler NotifyRemoveImage PERSON_IMAGE", "PlatformMessageHandler NotifyRemoveImage NO_SUCH_IMAGE");
@@ -173,7 +151,7 @@ public class ImageTests : IDisposable {
 	[Fact]
 	public void SameUrlWhileLoadingIsFetchedOnceAndServesBoth() {
 		string root = Serve();
-		Photo("shared.png", 100, 100);
+		TestHost.Photo("shared.png", 100, 100);
 		TestHost.Start();
 		TestHost.Run(Load("BACKGROUND_IMAGE", root + "shared.png"), Load("PERSON_IMAGE", root + "shared.png"));
 		TestHost.Run("PlatformMessageHandler NotifyEnterCombineTryonScene x");

@@ -2,29 +2,19 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static TestHost;
 
 /// <summary>Issue 4: NotifyAddModel (file, http, typeName, textures), placement, add animation, load failure, layers, replacement, queueing, removal.</summary>
 public class ModelTests {
 	const string Handler = "PlatformMessageHandler ";
 
 	static void EnterTryon() {
-		TestHost.Start();
-		TestHost.Run(Handler + "NotifyEnterCombineTryonScene x");
+		TestHost.StartTryon();
 		AndroidHost.Clear();
 	}
-
-	static string Add(string id, string file, int type, string extra = "") {
-		return Handler + "NotifyAddModel {\"id\":\"" + id + "\",\"path\":\"" + TestHost.Data(file) + "\",\"type\":" + type + extra + "}";
-	}
-
-	static List<GameObject> Models() { return Engine.SceneObjects().Where(g => g.tag == "Model").ToList(); }
-
-	static TryonObjectManager Model(string id) { return Models().Select(g => g.GetComponent<TryonObjectManager>()).First(m => m.id == id); }
 
 	static string Temp(string name, string content) {
 		string path = Path.Combine(Directory.CreateTempSubdirectory().FullName, name);
@@ -32,7 +22,7 @@ public class ModelTests {
 		return path;
 	}
 
-	static byte[] Png(int w, int h) { return new Texture2D(w, h).EncodeToPNG(); }
+	static byte[] Png(string name, int w, int h) { return File.ReadAllBytes(TestHost.Photo(name, w, h)); }
 
 	/// <summary>A local server for the given paths (404 otherwise) that answers after a short delay.</summary>
 	static LocalHttp Server(Dictionary<string, byte[]> files) {
@@ -42,7 +32,7 @@ public class ModelTests {
 	[Fact]
 	public void AddRingFromFileBuildsBoundModel() {
 		EnterTryon();
-		TestHost.Run(Add("r1", "ring.unity3d", 291));
+		TestHost.Run(AddModel("r1", "ring.unity3d", 291));
 		var calls = TestHost.Calls().Where(c => !c.StartsWith("onModelMaterialChanged")).ToList();  // the default finish: ModelTests2
 		Assert.Equal("onModelLoadStarted(r1)", calls.First());
 		Assert.Equal("onModelLoadFinished(r1, 0, null, False)", calls.Last());
@@ -57,7 +47,7 @@ public class ModelTests {
 
 	[Fact]
 	public void AddFromHttpByTypeNameLoadsTexturesInOrderFirst() {
-		var files = new Dictionary<string, byte[]> { ["/ring.unity3d"] = File.ReadAllBytes(TestHost.Data("ring.unity3d")), ["/a.png"] = Png(4, 2), ["/b.png"] = Png(2, 6) };
+		var files = new Dictionary<string, byte[]> { ["/ring.unity3d"] = File.ReadAllBytes(TestHost.Data("ring.unity3d")), ["/a.png"] = Png("model-a.png", 4, 2), ["/b.png"] = Png("model-b.png", 2, 6) };
 		using (var server = Server(files)) {
 			EnterTryon();
 			TestHost.Run(Handler + "NotifyAddModel {\"id\":\"r1\",\"url\":\"" + server.Url + "ring.unity3d\",\"typeName\":\"戒指\",\"textureUrl\":[\"" + server.Url + "a.png\",\"" + server.Url + "b.png\"]}");
@@ -75,9 +65,8 @@ public class ModelTests {
 	[Fact]
 	public void EarringsAndCoupleRingsArePlacedApart() {
 		EnterTryon();
-		string tex = Temp("t.png", "");
-		File.WriteAllBytes(tex, Png(3, 5));
-		TestHost.Run(Add("e1", "earring.unity3d", 289, ",\"texturePath\":[\"" + tex + "\"]"), Add("m", "ring.unity3d", 292), Add("f", "ring.unity3d", 293));
+		string tex = Photo("model-t.png", 3, 5);
+		TestHost.Run(AddModel("e1", "earring.unity3d", 289, ",\"texturePath\":[\"" + tex + "\"]"), AddModel("m", "ring.unity3d", 292), AddModel("f", "ring.unity3d", 293));
 		Assert.Equal(new[] { "onModelLoadFinished(e1, 0, null, False)", "onModelLoadFinished(m, 1, null, False)", "onModelLoadFinished(f, 2, null, False)" },
 			TestHost.Calls().Where(c => c.StartsWith("onModelLoadFinished") || c.StartsWith("onModelRemoved")));
 		GameObject left = Models().Single(g => g.name == "earring-left"), right = Models().Single(g => g.name == "earring-right");
@@ -93,7 +82,7 @@ public class ModelTests {
 	[Fact]
 	public void UseAnimationPlaysAddAnimation() {
 		EnterTryon();
-		TestHost.Run(Add("r1", "ring.unity3d", 291, ",\"useAnimation\":true"));
+		TestHost.Run(AddModel("r1", "ring.unity3d", 291, ",\"useAnimation\":true"));
 		TryonObjectManager ring = Model("r1");
 		Transform wrapper = ring.transform.parent;
 		Assert.Equal("ring", wrapper.name);
@@ -111,7 +100,7 @@ public class ModelTests {
 	public void UnloadableUrlReportsFailure() {
 		using (var server = Server(new Dictionary<string, byte[]>())) {
 			EnterTryon();
-			TestHost.Run(Add("bad", "model-none.unity3d", 291), Handler + "NotifyAddModel {\"id\":\"gone\",\"url\":\"" + server.Url + "x.unity3d\",\"type\":291}");
+			TestHost.Run(AddModel("bad", "model-none.unity3d", 291), Handler + "NotifyAddModel {\"id\":\"gone\",\"url\":\"" + server.Url + "x.unity3d\",\"type\":291}");
 		}
 		var calls = TestHost.Calls();
 		Assert.Contains("onModelLoadFailed(bad, Couldn't open file " + TestHost.Data("model-none.unity3d") + ")", calls);
@@ -123,7 +112,7 @@ public class ModelTests {
 	[Fact]
 	public void ClothesLayersFollowPriorityAndDepth() {
 		EnterTryon();
-		TestHost.Run(Add("coat", "top.unity3d", 33), Add("top", "top.unity3d", 17), Add("pants", "top.unity3d", 81), Add("ring", "ring.unity3d", 291), Add("ear", "earring.unity3d", 289));
+		TestHost.Run(AddModel("coat", "top.unity3d", 33), AddModel("top", "top.unity3d", 17), AddModel("pants", "top.unity3d", 81), AddModel("ring", "ring.unity3d", 291), AddModel("ear", "earring.unity3d", 289));
 		Assert.Equal(new[] {
 			"onModelLoadFinished(coat, 0, null, True)",
 			"onModelLayerChanged(coat, 1)", "onModelLoadFinished(top, 0, null, True)",
@@ -141,12 +130,12 @@ public class ModelTests {
 	[Fact]
 	public void ReplacementTakesTheWornItemsPlace() {
 		EnterTryon();
-		TestHost.Run(Add("r1", "ring.unity3d", 291), Add("top", "top.unity3d", 17));
+		TestHost.Run(AddModel("r1", "ring.unity3d", 291), AddModel("top", "top.unity3d", 17));
 		Model("r1").transform.localPosition = new Vector3(0.2f, 0.3f, 0); // where the user had dragged it
-		TestHost.Run(Add("r2", "ring.unity3d", 291));
+		TestHost.Run(AddModel("r2", "ring.unity3d", 291));
 		TestHost.Frames(3);
 		Assert.Equal(new Vector2(0.2f, 0.3f), (Vector2)Model("r2").transform.localPosition);
-		TestHost.Run(Add("top2", "top.unity3d", 18), Add("top2", "top.unity3d", 18), Add("m", "ring.unity3d", 292));
+		TestHost.Run(AddModel("top2", "top.unity3d", 18), AddModel("top2", "top.unity3d", 18), AddModel("m", "ring.unity3d", 292));
 		var calls = TestHost.Calls().Where(c => c.StartsWith("onModelRemoved") || c.StartsWith("onModelLoadFinished")).Skip(2);
 		Assert.Equal(new[] {
 			"onModelRemoved(r1)", "onModelLoadFinished(r2, 0, null, False)",
@@ -160,7 +149,7 @@ public class ModelTests {
 	[Fact]
 	public void ModelsSentBeforeTheSceneAreQueued() {
 		TestHost.Start();
-		TestHost.Run(Add("q1", "ring.unity3d", 291), Add("q2", "top.unity3d", 17));
+		TestHost.Run(AddModel("q1", "ring.unity3d", 291), AddModel("q2", "top.unity3d", 17));
 		Assert.Equal(new[] { "onUnityStarted()" }, TestHost.Calls());
 		TestHost.Run(Handler + "NotifyEnterCombineTryonScene x");
 		var calls = TestHost.Calls();
@@ -173,7 +162,7 @@ public class ModelTests {
 	[Fact]
 	public void RemoveModelAndRemoveAllDestroyObjects() {
 		EnterTryon();
-		TestHost.Run(Add("r1", "ring.unity3d", 291), Add("e1", "earring.unity3d", 289), Add("t1", "top.unity3d", 17));
+		TestHost.Run(AddModel("r1", "ring.unity3d", 291), AddModel("e1", "earring.unity3d", 289), AddModel("t1", "top.unity3d", 17));
 		AndroidHost.Clear();
 		TestHost.Run(Handler + "NotifyRemoveModel e1", Handler + "NotifyRemoveModel nope");
 		Assert.Equal(new[] { "onModelRemoved(e1)" }, TestHost.Calls());
@@ -185,7 +174,7 @@ public class ModelTests {
 		Assert.Null(TestHost.Find("ring"));
 		Assert.Null(TestHost.Find("top"));
 		Assert.Empty(Engine.Errors);
-		TestHost.Run(Add("r1", "ring.unity3d", 291));
+		TestHost.Run(AddModel("r1", "ring.unity3d", 291));
 		Assert.Single(Models());
 	}
 
@@ -195,13 +184,12 @@ public class ModelTests {
 		string android = Temp("ring_Android.unity3d", File.ReadAllText(TestHost.Data("ring.unity3d")));
 		string stud = Temp("model-stud.v2.unity3d", "model-stud BoxCollider\nmodel-stud/pin MeshRenderer\n");
 		string wrong = Temp("model-wrong.unity3d", "other BoxCollider\n");
-		TestHost.Run(Handler + "NotifyAddModel {\"id\":\"a\",\"path\":\"" + android + "\",\"type\":291}",
-			Handler + "NotifyAddModel {\"id\":\"s\",\"path\":\"" + stud + "\",\"type\":289}");
+		TestHost.Run(AddModel("a", android, 291), AddModel("s", stud, 289));
 		Assert.Equal("ring", Model("a").name);
-		Assert.Equal(new[] { "model-stud-left", "model-stud-right" }, Models().Where(g => g.GetComponent<TryonObjectManager>().id == "s").Select(g => g.name));
+		Assert.Equal(new[] { "model-stud-left", "model-stud-right" }, Models("s").Select(g => g.name));
 		Assert.NotNull(TestHost.Find("model-stud-right").transform.Find("pin"));
 		Assert.Empty(Engine.Errors);
-		TestHost.Run(Handler + "NotifyAddModel {\"id\":\"w\",\"path\":\"" + wrong + "\",\"type\":291}");
+		TestHost.Run(AddModel("w", wrong, 291));
 		Assert.DoesNotContain("onModelLoadFinished(w", string.Join("\n", TestHost.Calls()));
 		Assert.NotEmpty(Engine.Errors);
 	}

@@ -10,19 +10,14 @@ public class ModelTests2 {
 
 	/// <summary>The try-on scene with the given models (id, bundle, type), host calls cleared.</summary>
 	static void Tryon(params (string id, string file, int type)[] models) {
-		TestHost.Start();
-		TestHost.Run(Handler + "NotifyEnterCombineTryonScene x");
-		foreach (var m in models)
-			TestHost.Run(Handler + "NotifyAddModel {\"id\":\"" + m.id + "\",\"path\":\"" + TestHost.Data(m.file) + "\",\"type\":" + m.type + "}");
+		TestHost.StartTryon();
+		foreach (var m in models) TestHost.Run(TestHost.AddModel(m.id, m.file, m.type));
 		AndroidHost.Clear();
 	}
 
 	static List<string> Take() { var calls = TestHost.Calls(); AndroidHost.Clear(); return calls; }
 
-	/// <summary>The objects of a model (shown or not), in the order it was built.</summary>
-	static List<GameObject> Objects(string id) { return Engine.SceneObjects().Where(g => g.tag == "Model" && g.GetComponent<TryonObjectManager>().id == id).ToList(); }
-
-	static GameObject Model(string id, int i = 0) { return Objects(id)[i]; }
+	static GameObject Model(string id, int i = 0) { return TestHost.Models(id)[i]; }
 
 	static Material Part(string id, string part, int i = 0) { return Model(id, i).transform.Find(part).GetComponent<Renderer>().sharedMaterial; }
 
@@ -77,13 +72,13 @@ public class ModelTests2 {
 		Tryon(("e1", "earring.unity3d", 289), ("r1", "ring.unity3d", 291));
 		TestHost.Run(Handler + "NotifySetModelVisible e1@false");
 		Assert.Equal(new[] { "onModelVisibleChanged(e1, False)" }, Take());
-		Assert.Equal(2, Objects("e1").Count);
-		Assert.All(Objects("e1"), g => Assert.False(g.activeSelf));
+		Assert.Equal(2, TestHost.Models("e1").Count);
+		Assert.All(TestHost.Models("e1"), g => Assert.False(g.activeSelf));
 		Assert.True(Model("r1").activeSelf);
 
 		TestHost.Run(Handler + "NotifySetModelVisible e1@true", Handler + "NotifySetModelVisible nope@false");
 		Assert.Equal(new[] { "onModelVisibleChanged(e1, True)" }, Take());
-		Assert.All(Objects("e1"), g => Assert.True(g.activeSelf));
+		Assert.All(TestHost.Models("e1"), g => Assert.True(g.activeSelf));
 	}
 
 	[Fact]
@@ -107,10 +102,9 @@ public class ModelTests2 {
 	[Fact]
 	public void ChangeAllModelMaterialTurnsEveryMetalPart() {
 		Tryon();
-		TestHost.Run(Handler + "NotifyAddModel {\"id\":\"r1\",\"path\":\"" + TestHost.Data("ring.unity3d") + "\",\"type\":291}");
+		TestHost.Run(TestHost.AddModel("r1", "ring.unity3d", 291));
 		Assert.Equal("onModelMaterialChanged(r1, K白)", TestHost.Calls().Last());  // white gold is the default finish
-		TestHost.Run(Handler + "NotifyAddModel {\"id\":\"e1\",\"path\":\"" + TestHost.Data("earring.unity3d") + "\",\"type\":289}",
-			Handler + "NotifyAddModel {\"id\":\"t1\",\"path\":\"" + TestHost.Data("top.unity3d") + "\",\"type\":17}");
+		TestHost.Run(TestHost.AddModel("e1", "earring.unity3d", 289), TestHost.AddModel("t1", "top.unity3d", 17));
 		CombineTryonController c = CombineTryonController.instance;
 		Assert.Equal(c.Material_White_KGold.color, Part("r1", "band").color);
 		AndroidHost.Clear();
@@ -137,7 +131,7 @@ public class ModelTests2 {
 		Tryon(("r1", "ring.unity3d", 291), ("e1", "earring.unity3d", 289));
 		TestHost.Run(Handler + "NotifySetSelectModel r1", Handler + "NotifyHideOrRemoveSelectedModle x");
 		Assert.Equal(new[] { "onModelVisibleChanged(r1, True)", "onUIStateChanged(ACTION)", "onSelectedModelChanged(r1)", "onUIStateChanged(NORMAL)", "onSelectedModelChanged()", "onModelRemoved(r1)" }, Take());
-		Assert.Empty(Objects("r1"));
+		Assert.Empty(TestHost.Models("r1"));
 
 		// One earring hidden: the selection goes, the layer stays.
 		TestHost.Run(Handler + "NotifySetSelectModel e1", Handler + "NotifyHideOrRemoveSelectedModle x");
@@ -150,7 +144,7 @@ public class ModelTests2 {
 		Vector3 p = Camera.main.WorldToScreenPoint(right.transform.position);
 		TestHost.Run("tap " + p.x.ToString(CultureInfo.InvariantCulture) + " " + p.y.ToString(CultureInfo.InvariantCulture), Handler + "NotifyHideOrRemoveSelectedModle x");
 		Assert.Equal(new[] { "onUIStateChanged(ACTION)", "onSelectedModelChanged(e1)", "onUIStateChanged(NORMAL)", "onSelectedModelChanged()", "onModelRemoved(e1)" }, Take());
-		Assert.Empty(Objects("e1"));
+		Assert.Empty(TestHost.Models("e1"));
 		Assert.Empty(Engine.Errors);
 	}
 }

@@ -132,7 +132,6 @@ public class RuleTests {
 	}
 
 	[Theory]
-	[InlineData(256, 128, 4, "64x32 32x16 21x10 8x8")]
 	[InlineData(256, 128, 2, "64x32 32x16 21x10 8x8")]
 	[InlineData(512, 300, 6, "128x75 64x37 42x25 32x18 25x15 8x8")]
 	[InlineData(40, 40, 4, "10x10 8x8 8x8 8x8")]

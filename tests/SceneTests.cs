@@ -51,15 +51,15 @@ public class SceneTests {
 		string bundle = Path.Combine(Path.GetTempPath(), "cache-test.unity3d");
 		File.WriteAllText(bundle, "ring BoxCollider\n");
 		WWW first = WWW.LoadFromCacheOrDownload("file://" + bundle, 1);
-		while (!first.isDone) System.Threading.Thread.Sleep(1);
+		Assert.True(TestHost.WaitFor(() => first.isDone));
 		File.WriteAllText(bundle, "other\n");
 		TestHost.Run("PlatformMessageHandler NotifyGC x");
 		WWW cached = WWW.LoadFromCacheOrDownload("file://" + bundle, 1);
-		while (!cached.isDone) System.Threading.Thread.Sleep(1);
+		Assert.True(TestHost.WaitFor(() => cached.isDone));
 		Assert.NotNull(cached.assetBundle.LoadAsset("ring", typeof(GameObject)));
 		TestHost.Run("PlatformMessageHandler NotifyCleanCache x");
 		WWW fresh = WWW.LoadFromCacheOrDownload("file://" + bundle, 1);
-		while (!fresh.isDone) System.Threading.Thread.Sleep(1);
+		Assert.True(TestHost.WaitFor(() => fresh.isDone));
 		Assert.Null(fresh.assetBundle.LoadAsset("ring", typeof(GameObject)));
 		Assert.Empty(Engine.Errors);
 	}

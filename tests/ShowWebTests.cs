@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static TestHost;
 
 /// <summary>Issue 8: the 3D show scene (ShowController) and the web try-on scene (WebCombineTryonController).</summary>
 public class ShowWebTests {
@@ -18,20 +19,11 @@ public class ShowWebTests {
 		return "PlatformMessageHandler NotifyAddModel {\"id\":\"" + id + "\",\"type\":" + type + ",\"url\":\"file://" + TestHost.Data(bundle) + "\"}";
 	}
 
-	static string Png(int width, int height) {
-		Texture2D t = new Texture2D(width, height);
-		string path = Path.Combine(Directory.CreateTempSubdirectory().FullName, "show.png");
-		File.WriteAllBytes(path, t.EncodeToPNG());
-		return path;
-	}
+	static string Png(int width, int height) { return TestHost.Photo("show-" + width + "x" + height + ".png", width, height); }
 
 	/// <summary>The model piece (the object holding TryonObjectManager, not the wrapper the try-on scene puts around it).</summary>
 	static Transform Model(string name) {
 		return Engine.SceneObjects().First(g => g.name == name && g.GetComponent<TryonObjectManager>() != null).transform;
-	}
-
-	static void Near(Vector3 expected, Vector3 actual) {
-		Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + " got " + actual);
 	}
 
 	/// <summary>x and y only: the try-on scene sets each model's depth by its layer.</summary>
