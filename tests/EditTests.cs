@@ -14,11 +14,7 @@ public class EditTests {
 		TestHost.Run(H("NotifyEnterCombineTryonScene x"), top ? TestHost.AddModel(id, "edit-top.unity3d", 17) : TestHost.AddModel(id, "edit-ring.unity3d", 291), H("NotifySetSelectModel " + id));
 		Assert.Contains("onSelectedModelChanged(" + id + ")", TestHost.Calls());
 		AndroidHost.Clear();
-		return Model(top ? "edit-top" : "edit-ring");
-	}
-
-	static Transform Model(string name) {
-		return Engine.SceneObjects().First(g => g.name == name && g.GetComponent<TryonObjectManager>() != null && g.transform.parent.name != "ShowRoot").transform;
+		return TestHost.ModelNamed(top ? "edit-top" : "edit-ring");
 	}
 
 	static Transform Bone(Transform model, string name) { return U3DUtils.FindChildRecursivelyEqualsName(model, name); }

@@ -227,7 +227,7 @@ public class LibraryTests {
 	static LoadLog Load(Func<LoadManager.IWWWLoadListener, System.Collections.IEnumerator> load) {
 		var log = new LoadLog();
 		PlatformMessageHandler.instance.StartCoroutine(load(log));
-		for (int i = 0; i < 3000 && log.Final == null; i++) { TestHost.Frames(1); Thread.Sleep(1); }
+		TestHost.WaitFor(() => log.Final != null);
 		TestHost.Frames(2);
 		return log;
 	}
@@ -237,7 +237,7 @@ public class LibraryTests {
 		TestHost.Start();
 		string file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "a.txt");
 		File.WriteAllText(file, "file text");
-		using (var server = new LocalHttp((r, body) => { Thread.Sleep(300); return Encoding.UTF8.GetBytes("http text"); })) {
+		using (var server = new LocalHttp((r, body) => { Thread.Sleep(100); return Encoding.UTF8.GetBytes("http text"); })) {
 			LoadLog http = Load(l => LoadManager.DoWWWLoad("t", server.Url + "x", null, l));
 			Assert.Equal("Start Started Progress* Finished http text", http.Sequence());
 			Assert.Empty(http.Final.bytes);
@@ -251,7 +251,7 @@ public class LibraryTests {
 		TestHost.Start();
 		string file = Path.Combine(Directory.CreateTempSubdirectory().FullName, "lib-ring.unity3d");
 		File.WriteAllText(file, "ring BoxCollider\n");
-		using (var server = new LocalHttp((r, body) => { Thread.Sleep(300); return Encoding.UTF8.GetBytes("shoe\n"); })) {
+		using (var server = new LocalHttp((r, body) => { Thread.Sleep(100); return Encoding.UTF8.GetBytes("shoe\n"); })) {
 			LoadLog http = Load(l => LoadManager.DoWWWLoadFromCacheOrDownload("t", server.Url + "shoe.unity3d", 1, l));
 			Assert.Equal("Start Started Progress* Finished shoe", http.Sequence());
 		}

@@ -90,10 +90,10 @@ public class ModelTests {
 		Assert.Same(ring.transform, ring.effect.GetComponent<BindToTarget>().bindPositionTarget);
 		Assert.StartsWith("ChangeOrnamentEffect", ring.effect.name);
 		Assert.True(ring.imageAlphaAmount > 0);
+		// The fade runs on the real clock: about one second.
 		var clock = System.Diagnostics.Stopwatch.StartNew();
-		while (ring.imageAlphaAmount > 0 && clock.Elapsed.TotalSeconds < 5) { TestHost.Frames(1); Thread.Sleep(10); }
+		Assert.True(WaitFor(() => ring.imageAlphaAmount <= 0));
 		Assert.True(clock.Elapsed.TotalSeconds > 0.9);
-		Assert.True(ring.imageAlphaAmount <= 0);
 	}
 
 	[Fact]

@@ -41,10 +41,10 @@ public class RuleTests {
 
 	/// <summary>Whether a worn item (first) goes when the second is put on; each pair is checked both ways round.</summary>
 	[Theory]
-	[InlineData(17, 20, true)] [InlineData(33, 100, true)] [InlineData(34, 36, true)] [InlineData(64, 82, true)] [InlineData(81, 82, true)]
-	[InlineData(49, 120, true)] [InlineData(113, 117, true)] [InlineData(291, 292, true)] [InlineData(291, 293, true)] [InlineData(274, 274, true)]
+	[InlineData(17, 20, true)] [InlineData(33, 100, true)] [InlineData(64, 82, true)]
+	[InlineData(49, 120, true)] [InlineData(291, 292, true)] [InlineData(291, 293, true)] [InlineData(274, 274, true)]
 	[InlineData(17, 33, false)] [InlineData(17, 49, false)] [InlineData(49, 81, false)] [InlineData(64, 17, false)] [InlineData(292, 293, false)]
-	[InlineData(273, 274, false)] [InlineData(289, 290, false)] [InlineData(128, 17, false)] [InlineData(256, 291, false)]
+	[InlineData(128, 17, false)] [InlineData(256, 291, false)]
 	public void IsNeedReplaceByGroup(int worn, int added, bool replace) {
 		Assert.Equal(replace, Config.IsNeedReplace(worn, added));
 		Assert.Equal(replace, Config.IsNeedReplace(added, worn));

@@ -21,11 +21,6 @@ public class ShowWebTests {
 
 	static string Png(int width, int height) { return TestHost.Photo("show-" + width + "x" + height + ".png", width, height); }
 
-	/// <summary>The model piece (the object holding TryonObjectManager, not the wrapper the try-on scene puts around it).</summary>
-	static Transform Model(string name) {
-		return Engine.SceneObjects().First(g => g.name == name && g.GetComponent<TryonObjectManager>() != null).transform;
-	}
-
 	/// <summary>x and y only: the try-on scene sets each model's depth by its layer.</summary>
 	static Vector3 XY(Vector3 v) { return new Vector3(v.x, v.y, 0); }
 
@@ -166,7 +161,7 @@ public class ShowWebTests {
 		TestHost.Start("WebCombineTryOn");
 		TestHost.Run("WebCombineTryonController UpdateActData " + Record, AddWeb("w1", "戒指", "show-ring.unity3d"));
 		TestHost.Frames(30);
-		Transform ring = Model("show-ring");
+		Transform ring = ModelNamed("show-ring");
 		Assert.Equal(Config.Type_Ring, ring.GetComponent<TryonObjectManager>().type);
 		Near(new Vector3(0.3f, -0.4f, 0), XY(ring.localPosition));
 		Assert.NotEqual(1f, ring.localScale.x, 2);
@@ -197,7 +192,7 @@ public class ShowWebTests {
 		TestHost.Start("WebCombineTryOn");
 		TestHost.Run("WebCombineTryonController LoadImage {\"tag\":\"PERSON_IMAGE\",\"path\":\"" + Png(40, 60) + "\"}", AddWeb("w1", "戒指", "show-ring.unity3d"));
 		TestHost.Frames(30);
-		Transform person = TestHost.Find("PersonImage").transform, ring = Model("show-ring");
+		Transform person = TestHost.Find("PersonImage").transform, ring = ModelNamed("show-ring");
 		Vector3 p = person.position, r = ring.position, s = person.localScale;
 		TestHost.Run("drag 360 640 100 100", "drag 360 640 100 100 2", "pinch 360 640 200", "twist 360 640 30", "longpress 360 640");
 		TestHost.Frames(5);
@@ -214,9 +209,9 @@ public class ShowWebTests {
 
 		TestHost.Run("WebCombineTryonController UpdateActData " + Record, AddWeb("w2", "耳环", "show-ear.unity3d"), AddWeb("w3", "不存在", "show-stud.unity3d"));
 		TestHost.Frames(30);
-		Near(new Vector3(0.1f, 0, 0), XY(Model("show-ear-left").localPosition));
-		Near(new Vector3(-0.1f, 0, 0), XY(Model("show-ear-right").localPosition));
-		TryonObjectManager stud = Model("show-stud").GetComponent<TryonObjectManager>();
+		Near(new Vector3(0.1f, 0, 0), XY(ModelNamed("show-ear-left").localPosition));
+		Near(new Vector3(-0.1f, 0, 0), XY(ModelNamed("show-ear-right").localPosition));
+		TryonObjectManager stud = ModelNamed("show-stud").GetComponent<TryonObjectManager>();
 		Assert.Equal(Config.Type_Unknown, stud.type);
 		Near(Vector3.zero, XY(stud.transform.localPosition));
 	}

@@ -113,6 +113,12 @@ public static class TestHost {
 	/// <summary>The TryonObjectManager of a model's object (the i-th, for a pair).</summary>
 	public static TryonObjectManager Model(string id, int i = 0) { return Models(id)[i].GetComponent<TryonObjectManager>(); }
 
+	/// <summary>A model's object by name (the one holding TryonObjectManager, not a copy on show under ShowRoot).</summary>
+	public static Transform ModelNamed(string name) {
+		return Engine.SceneObjects().First(g => g.name == name && g.GetComponent<TryonObjectManager>() != null
+			&& (g.transform.parent == null || g.transform.parent.name != "ShowRoot")).transform;
+	}
+
 	public static void Near(Vector3 want, Vector3 got) { Assert.True(Vector3.Distance(want, got) < 1e-3f, want.ToString("F4") + " != " + got.ToString("F4")); }
 
 	public static void Near(Quaternion want, Quaternion got, float degrees = 0.01f) { Assert.True(Quaternion.Angle(want, got) < degrees, want.eulerAngles.ToString("F3") + " != " + got.eulerAngles.ToString("F3")); }
