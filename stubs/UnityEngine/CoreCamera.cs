@@ -89,7 +89,7 @@ namespace UnityEngine {
 	}
 
 	public abstract class Collider : Component {
-		bool mEnabled = true;
+		[SerializeField] bool mEnabled = true;
 		public bool enabled { get { return mEnabled; } set { mEnabled = value; } }
 		internal abstract bool LocalHit(Vector3 origin, Vector3 dir, out float t);
 		internal abstract Bounds LocalBounds { get; }

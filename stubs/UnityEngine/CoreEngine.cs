@@ -122,14 +122,12 @@ namespace UnityEngine {
 		internal static void EnabledChanged(Behaviour b, bool value) {
 			if (b is MonoBehaviour mb && mb.awoken) Call(mb, value ? "OnEnable" : "OnDisable");
 		}
-		internal static void Reparented(GameObject go, bool wasActive) {
+		/// <summary>After a parent change: wasActive lists the moved subtree's objects that were active before (null if none were).</summary>
+		internal static void Reparented(GameObject go, List<GameObject> wasActive) {
 			if (go.isAsset) return;
 			bool now = go.activeInHierarchy;
-			if (now && !wasActive) foreach (GameObject g in go.transform.Subtree()) { if (g.activeInHierarchy) Activated(g); }
-			else if (!now && wasActive) {
-				foreach (GameObject g in go.transform.Subtree())
-					if (g.activeSelf) foreach (Component c in g.components) if (c is MonoBehaviour mb && mb.awoken) { mb.StopAllCoroutines(); if (mb.enabled) Call(mb, "OnDisable"); }
-			}
+			if (now && wasActive == null) foreach (GameObject g in go.transform.Subtree()) { if (g.activeInHierarchy) Activated(g); }
+			else if (!now && wasActive != null) foreach (GameObject g in wasActive) Deactivated(g);
 		}
 
 		internal static void ScheduleDestroy(Object obj, float delay) { lock (pendingDestroys) pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay)); }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine {
 
@@ -34,7 +35,7 @@ namespace UnityEngine {
 			if (ReferenceEquals(p, parentRef)) return;
 			Vector3 pos = position, scale = lossyScale;
 			Quaternion rot = rotation;
-			bool wasActive = gameObjectRef.activeInHierarchy;
+			List<GameObject> wasActive = gameObjectRef.activeInHierarchy ? Subtree().Where(g => g.activeInHierarchy).ToList() : null;
 			if (parentRef != null) parentRef.children.Remove(this);
 			parentRef = p;
 			if (p != null) p.children.Add(this);

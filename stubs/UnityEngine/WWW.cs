@@ -82,7 +82,7 @@ namespace UnityEngine {
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, version); }
 
-		public bool isDone { get { if (done) Seen(); return done; } }
+		public bool isDone { get { bool d = done; if (d) Seen(); return d; } }
 		public float progress { get { return done ? 1f : progressValue; } }
 		public string error { get { return done ? errorText : null; } }
 
@@ -166,7 +166,7 @@ namespace UnityEngine {
 		// Parsed once from the bytes; null before the load is done, after an error, or when the data is no bundle.
 		public AssetBundle assetBundle {
 			get {
-				if (bundle == null && done && errorText == null && !disposed) {
+				if (ReferenceEquals(bundle, null) && done && errorText == null && !disposed) {
 					bundle = AssetBundle.LoadFromMemory(result);
 					if (bundle != null) bundle.name = Path.GetFileNameWithoutExtension(url.Split('?')[0]);
 				}
