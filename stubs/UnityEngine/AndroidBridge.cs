@@ -55,7 +55,7 @@ namespace UnityEngine {
 		readonly string className;
 		bool disposed;
 
-		internal AndroidJavaObject(string className, bool unused) { this.className = className; }
+		internal AndroidJavaObject(string className) { this.className = className; }
 
 		internal bool IsActivity { get { return className == "com.unity3d.player.UnityPlayerActivity"; } }
 
@@ -78,7 +78,7 @@ namespace UnityEngine {
 		public FieldType GetStatic<FieldType>(string fieldName) {
 			CheckAlive();
 			if (className == "com.unity3d.player.UnityPlayer" && fieldName == "currentActivity" && typeof(FieldType) == typeof(AndroidJavaObject))
-				return (FieldType)(object)new AndroidJavaObject("com.unity3d.player.UnityPlayerActivity", false);
+				return (FieldType)(object)new AndroidJavaObject("com.unity3d.player.UnityPlayerActivity");
 			throw new AndroidJavaException("java.lang.NoSuchFieldError: no static field \"" + fieldName + "\" in class " + className);
 		}
 
@@ -86,6 +86,6 @@ namespace UnityEngine {
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject {
-		public AndroidJavaClass(string className) : base(className, false) { }
+		public AndroidJavaClass(string className) : base(className) { }
 	}
 }

@@ -70,7 +70,7 @@ namespace UnityEngine {
 		static void RunCoroutines(bool endOfFrame) {
 			foreach (MonoBehaviour mb in Behaviours().ToList())
 				foreach (Coroutine co in mb.coroutines.ToList())
-					if (!co.done && !mb.destroyed && mb.gameObjectRef.activeInHierarchy && co.Ready(endOfFrame)) co.Step(false);
+					if (!co.done && !mb.destroyed && mb.gameObjectRef.activeInHierarchy && co.Ready(endOfFrame)) co.Step();
 		}
 
 		/// <summary>Destroys every scene object, kept ones too, and forgets pending work: a fresh engine for the next test.</summary>

@@ -238,7 +238,7 @@ namespace UnityEngine {
 			Coroutine co = new Coroutine(this, routine);
 			if (!gameObjectRef.activeInHierarchy) { Debug.LogError("Coroutine couldn't be started because the game object '" + name + "' is inactive!"); co.done = true; return co; }
 			coroutines.Add(co);
-			co.Step(true);
+			co.Step();
 			return co;
 		}
 		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -301,7 +301,7 @@ namespace UnityEngine {
 			return Time.frameCount > resumeFrame;
 		}
 
-		internal void Step(bool first) {
+		internal void Step() {
 			while (!done) {
 				if (stack.Count == 0) { Finish(); return; }
 				IEnumerator top = stack.Peek();

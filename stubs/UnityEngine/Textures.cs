@@ -148,7 +148,6 @@ namespace UnityEngine {
 
 	public struct RenderBuffer {
 		internal RenderTexture owner;
-		internal bool isDepth;
 	}
 
 	// Holds an RGBA pixel buffer (rows bottom-up), transparent black until someone clears it.
@@ -166,8 +165,8 @@ namespace UnityEngine {
 
 		internal byte[] Pixels { get { return buffer ?? (buffer = new byte[width * height * 4]); } }
 
-		public RenderBuffer colorBuffer { get { return new RenderBuffer { owner = this, isDepth = false }; } }
-		public RenderBuffer depthBuffer { get { return new RenderBuffer { owner = this, isDepth = true }; } }
+		public RenderBuffer colorBuffer { get { return new RenderBuffer { owner = this }; } }
+		public RenderBuffer depthBuffer { get { return new RenderBuffer { owner = this }; } }
 
 		// For the engine (e.g. a camera clearing its target): fills the buffer with one colour.
 		internal void Clear(Color c) {

@@ -87,7 +87,7 @@ namespace UnityEngine {
 		public string error { get { return done ? errorText : null; } }
 
 		void Finish(byte[] data, string err) {
-			result = data; errorText = err; progressValue = 1f; done = true;
+			result = data; errorText = err; done = true;
 		}
 
 		void Start(byte[] postData, Dictionary<string, string> headers, Action<byte[]> onSuccess) {
