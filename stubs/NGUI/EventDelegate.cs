@@ -18,9 +18,7 @@ public class EventDelegate
 		[NonSerialized] object mValue;
 		[NonSerialized] bool mHasValue;
 
-		public Parameter () { }
 		public Parameter (UnityEngine.Object obj, string field) { this.obj = obj; this.field = field; }
-		public Parameter (object value) { mValue = value; mHasValue = true; }
 
 		// An explicit value wins; otherwise obj's field or property named `field`, or obj itself when there is none.
 		public object value
@@ -129,8 +127,6 @@ public class EventDelegate
 		list.Add(del);
 		return del;
 	}
-
-	public static EventDelegate Set (List<EventDelegate> list, Callback callback) { return Set(list, new EventDelegate(callback)); }
 
 	public static EventDelegate Set (List<EventDelegate> list, EventDelegate del)
 	{

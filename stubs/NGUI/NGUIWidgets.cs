@@ -177,10 +177,9 @@ public static class NGUITools
 	}
 }
 
-// Languages are plain in-memory dictionaries registered with Set; Get returns the key when it is unknown.
+// Languages are registered by name with Set; their text is not kept, since nothing looks it up.
 public static class Localization
 {
-	static readonly Dictionary<string, Dictionary<string, string>> mLanguages = new Dictionary<string, Dictionary<string, string>>();
 	static readonly List<string> mOrder = new List<string>();
 	static string mLanguage;
 
@@ -194,15 +193,6 @@ public static class Localization
 
 	public static void Set (string languageName, Dictionary<string, string> dictionary)
 	{
-		if (!mLanguages.ContainsKey(languageName)) mOrder.Add(languageName);
-		mLanguages[languageName] = dictionary ?? new Dictionary<string, string>();
-	}
-
-	public static string Get (string key)
-	{
-		Dictionary<string, string> dict;
-		string val;
-		if (key != null && mLanguages.TryGetValue(language, out dict) && dict.TryGetValue(key, out val)) return val;
-		return key;
+		if (!mOrder.Contains(languageName)) mOrder.Add(languageName);
 	}
 }

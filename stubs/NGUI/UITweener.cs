@@ -13,8 +13,6 @@ public abstract class UITweener : MonoBehaviour
 	float mFactor;
 	float mSign = 1f;
 
-	public AnimationOrTween.Direction direction { get { return mSign < 0f ? AnimationOrTween.Direction.Reverse : AnimationOrTween.Direction.Forward; } }
-
 	protected void Update ()
 	{
 		float step = duration > 0f ? Time.deltaTime / duration : 1f;

@@ -82,10 +82,8 @@ namespace UnityEngine {
 	}
 
 	public struct RaycastHit {
-		public Vector3 point, normal;
 		public float distance;
 		public Collider collider;
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
 	public abstract class Collider : Component {
@@ -114,7 +112,7 @@ namespace UnityEngine {
 			Vector3 point = transform.TransformPoint(o + d * t);
 			float dist = Vector3.Distance(ray.origin, point);
 			if (dist > maxDistance) return false;
-			hitInfo = new RaycastHit { point = point, distance = dist, collider = this, normal = -ray.direction };
+			hitInfo = new RaycastHit { distance = dist, collider = this };
 			return true;
 		}
 	}
@@ -154,8 +152,6 @@ namespace UnityEngine {
 
 	public static class Physics {
 		public const int DefaultRaycastLayers = ~4;
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
 		/// <summary>The nearest hit among the enabled colliders of active scene objects in the layer mask.</summary>
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) {
 			hitInfo = new RaycastHit();

@@ -189,7 +189,7 @@ namespace UnityEngine {
 
 		// ---- Instantiate ----
 
-		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent) {
+		internal static Object Clone(Object original) {
 			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
 			if (original is GameObject || original is Component) {
 				GameObject src = original is Component oc ? oc.gameObjectRef : (GameObject)original;
@@ -198,9 +198,6 @@ namespace UnityEngine {
 				copy.name = src.name + "(Clone)";
 				foreach (var pair in map.ToList())
 					if (pair.Key is Component sc && !(sc is Transform)) CopyFields(sc, pair.Value, map);
-				if (parent != null) copy.transform.SetParent(parent, false);
-				if (position.HasValue) copy.transform.position = position.Value;
-				if (rotation.HasValue) copy.transform.rotation = rotation.Value;
 				if (!copy.isAsset) foreach (GameObject g in copy.transform.Subtree().ToList()) if (g.activeInHierarchy) Activated(g);
 				return map[original];
 			}
@@ -278,10 +275,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public class AsyncOperation : YieldInstruction {
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
-	}
+	public class AsyncOperation : YieldInstruction { }
 
 	public static class Application {
 		public static string loadedLevelName { get; internal set; } = "";
@@ -293,7 +287,6 @@ namespace UnityEngine {
 		/// <summary>Registers what Resources.Load returns for a path (the player registers the prefabs).</summary>
 		public static void Register(string path, Object asset) { assets[path] = asset; }
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type type) {
 			if (!assets.TryGetValue(path, out Object asset) && path.StartsWith("Images/")) {
 				// Art is not shipped: an image resource comes back as a blank placeholder texture.
@@ -344,7 +337,6 @@ namespace UnityEngine {
 		}
 		internal static void EndFrame() { frameTouches = new Touch[0]; mouseDown = false; mouseDelta = Vector2.zero; }
 		public static int touchCount { get { return frameTouches.Length; } }
-		public static Touch[] touches { get { return (Touch[])frameTouches.Clone(); } }
 		public static Touch GetTouch(int index) { return frameTouches[index]; }
 		public static bool GetMouseButton(int button) { return button == 0 && mouseDown; }
 		/// <summary>"Mouse X"/"Mouse Y": the pointer's movement this frame, at the default sensitivity of 0.1.</summary>
@@ -357,20 +349,14 @@ namespace UnityEngine {
 
 	public static class Debug {
 		public static void Log(object message) { Console.Error.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Console.Error.WriteLine("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { lock (Engine.Errors) Engine.Errors.Add("" + message); Console.Error.WriteLine("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { lock (Engine.Errors) Engine.Errors.Add(exception.ToString()); Console.Error.WriteLine("Exception: " + exception); }
 	}
 
 	public struct LayerMask {
 		static readonly string[] layers = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Model", "3DShow", "Invisible", "Erasure" };
-		public int value;
 		public static int NameToLayer(string layerName) { return Array.IndexOf(layers, layerName); }
-		public static implicit operator int(LayerMask mask) { return mask.value; }
-		public static implicit operator LayerMask(int intVal) { return new LayerMask { value = intVal }; }
 	}
 
 	public static class SystemInfo {

@@ -28,8 +28,6 @@ namespace UnityEngine
 			Vector3 t = Vector3.Cross(u, v) * 2f;
 			return v + t * q.w + Vector3.Cross(u, t);
 		}
-		public static bool operator ==(Quaternion a, Quaternion b) { return Dot(a, b) > 1f - kEpsilon; }
-		public static bool operator !=(Quaternion a, Quaternion b) { return !(a == b); }
 
 		public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
 		public static Quaternion Inverse(Quaternion q)
@@ -44,7 +42,6 @@ namespace UnityEngine
 			return m < Mathf.Epsilon ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
 		}
 		public Quaternion normalized { get { return Normalize(this); } }
-		public void Normalize() { this = Normalize(this); }
 
 		public static Quaternion AngleAxis(float angle, Vector3 axis)
 		{
@@ -124,17 +121,11 @@ namespace UnityEngine
 			float d = MathF.Min(MathF.Abs(Dot(a, b)), 1f);
 			return d > 1f - kEpsilon ? 0f : MathF.Acos(d) * 2f * Mathf.Rad2Deg;
 		}
-		static N.Quaternion ToN(Quaternion q) { return new N.Quaternion(q.x, q.y, q.z, q.w); }
-		static Quaternion FromN(N.Quaternion q) { return new Quaternion(q.X, q.Y, q.Z, q.W); }
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t) { return Normalize(FromN(N.Quaternion.Slerp(ToN(a), ToN(b), t))); }
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t) { return Normalize(FromN(N.Quaternion.Lerp(ToN(a), ToN(b), Mathf.Clamp01(t)))); }
 
 		public bool Equals(Quaternion o) { return x.Equals(o.x) && y.Equals(o.y) && z.Equals(o.z) && w.Equals(o.w); }
 		public override bool Equals(object o) { return o is Quaternion q && Equals(q); }
 		public override int GetHashCode() { return HashCode.Combine(x, y, z, w); }
 		public override string ToString() { return VecFormat.F(null, x, y, z, w); }
-		public string ToString(string format) { return VecFormat.F(format, x, y, z, w); }
 	}
 
 	// Column-vector convention: mRC is row R, column C; translation sits in m03, m13, m23. Held as data only (a mesh's bind poses).

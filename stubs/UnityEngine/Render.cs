@@ -348,6 +348,5 @@ namespace UnityEngine
 	public class LensFlare : Behaviour
 	{
 		public float brightness = 1f;
-		public Color color = Color.white;
 	}
 }

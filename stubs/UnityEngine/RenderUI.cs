@@ -1,33 +1,16 @@
-// Stand-in for Unity's uGUI (UnityEngine.UI: Image, Text, InputField) and UnityEngine.Events (UnityAction, UnityEvent): state only, events call their listeners.
+// Stand-in for Unity's uGUI (UnityEngine.UI: Image, Text, InputField) and UnityEngine.Events (UnityAction<T0>, UnityEvent<T0>): state only, events call their listeners.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
-	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
-
-	public class UnityEvent
-	{
-		readonly List<UnityAction> mListeners = new List<UnityAction>();
-
-		public void AddListener(UnityAction call) { mListeners.Add(call); }
-		public void RemoveListener(UnityAction call) { mListeners.Remove(call); }
-		public void RemoveAllListeners() { mListeners.Clear(); }
-
-		public void Invoke()
-		{
-			foreach (UnityAction a in mListeners.ToArray()) a();
-		}
-	}
 
 	public class UnityEvent<T0>
 	{
 		readonly List<UnityAction<T0>> mListeners = new List<UnityAction<T0>>();
 
 		public void AddListener(UnityAction<T0> call) { mListeners.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { mListeners.Remove(call); }
-		public void RemoveAllListeners() { mListeners.Clear(); }
 
 		public void Invoke(T0 arg0)
 		{
@@ -43,7 +26,6 @@ namespace UnityEngine.UI
 	public class Image : MonoBehaviour
 	{
 		public Sprite sprite;
-		public Color color = Color.white;
 	}
 
 	public class Text : MonoBehaviour

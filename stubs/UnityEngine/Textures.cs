@@ -20,7 +20,6 @@ namespace UnityEngine {
 	// Pixels are RGBA bytes, rows bottom-up as in Unity (pixel 0,0 is the bottom-left corner).
 	public class Texture2D : Texture {
 		byte[] pixels;
-		bool readable = true;
 		public TextureFormat format { get; private set; }
 
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
@@ -37,14 +36,9 @@ namespace UnityEngine {
 
 		bool HasAlpha { get { return format != TextureFormat.RGB24; } }
 
-		void CheckReadable() {
-			if (!readable) throw new InvalidOperationException("Texture '" + name + "' is not readable");
-		}
-
 		// Decodes a PNG or JPEG; the texture takes the image's size (RGBA32 for PNG, RGB24 for JPEG).
 		// On bad data it becomes an 8x8 opaque red texture and false is returned.
-		public bool LoadImage(byte[] data) { return LoadImage(data, false); }
-		public bool LoadImage(byte[] data, bool markNonReadable) {
+		public bool LoadImage(byte[] data) {
 			ImageResult img = null;
 			try {
 				if (data != null && data.Length > 0) img = ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
@@ -57,7 +51,6 @@ namespace UnityEngine {
 			bool alpha = img.SourceComp == StbImageSharp.ColorComponents.RedGreenBlueAlpha || img.SourceComp == StbImageSharp.ColorComponents.GreyAlpha;
 			Reset(img.Width, img.Height, alpha ? TextureFormat.RGBA32 : TextureFormat.RGB24);
 			FlipRowsInto(img.Data, pixels, img.Width, img.Height);
-			readable = !markNonReadable;
 			return true;
 		}
 
@@ -67,7 +60,6 @@ namespace UnityEngine {
 		}
 
 		byte[] TopDown(out StbImageWriteSharp.ColorComponents comp, bool allowAlpha) {
-			CheckReadable();
 			byte[] flipped = new byte[pixels.Length];
 			FlipRowsInto(pixels, flipped, width, height);
 			if (allowAlpha && HasAlpha) { comp = StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha; return flipped; }
@@ -86,12 +78,11 @@ namespace UnityEngine {
 			}
 		}
 
-		public byte[] EncodeToJPG() { return EncodeToJPG(75); }
-		public byte[] EncodeToJPG(int quality) {
+		public byte[] EncodeToJPG() {
 			StbImageWriteSharp.ColorComponents comp;
 			byte[] data = TopDown(out comp, false);
 			using (MemoryStream ms = new MemoryStream()) {
-				new ImageWriter().WriteJpg(data, width, height, comp, ms, Math.Max(1, Math.Min(100, quality)));
+				new ImageWriter().WriteJpg(data, width, height, comp, ms, 75);
 				return ms.ToArray();
 			}
 		}
@@ -104,28 +95,16 @@ namespace UnityEngine {
 		}
 
 		public void SetPixel(int x, int y, Color color) {
-			CheckReadable();
 			if (x < 0 || y < 0 || x >= width || y >= height) return;
 			Write((y * width + x) * 4, color);
 		}
 
-		public void SetPixels(Color[] colors) {
-			CheckReadable();
-			if (colors == null || colors.Length != width * height) throw new ArgumentException("SetPixels: array size must be width*height (" + width * height + ")");
-			for (int i = 0; i < colors.Length; i++) Write(i * 4, colors[i]);
-		}
-
 		// There is no GPU copy to upload to; the pixels kept here are what every reader sees.
-		public void Apply() { Apply(true, false); }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) {
-			CheckReadable();
-			if (makeNoLongerReadable) readable = false;
-		}
+		public void Apply() { }
 
 		// Copies the rect (bottom-left origin) of RenderTexture.active, or of the blank screen when
 		// none is active, into this texture at destX, destY. Parts outside either side are skipped.
 		public void ReadPixels(Rect source, int destX, int destY) {
-			CheckReadable();
 			RenderTexture rt = RenderTexture.active;
 			int sw = rt != null ? rt.width : Screen.width, sh = rt != null ? rt.height : Screen.height;
 			byte[] src = rt != null ? rt.Pixels : null;
@@ -150,7 +129,7 @@ namespace UnityEngine {
 		internal RenderTexture owner;
 	}
 
-	// Holds an RGBA pixel buffer (rows bottom-up), transparent black until someone clears it.
+	// Holds an RGBA pixel buffer (rows bottom-up), transparent black: nothing draws into it.
 	public class RenderTexture : Texture {
 		public static RenderTexture active;
 		public int depth;
@@ -167,27 +146,14 @@ namespace UnityEngine {
 
 		public RenderBuffer colorBuffer { get { return new RenderBuffer { owner = this }; } }
 		public RenderBuffer depthBuffer { get { return new RenderBuffer { owner = this }; } }
-
-		// For the engine (e.g. a camera clearing its target): fills the buffer with one colour.
-		internal void Clear(Color c) {
-			byte[] p = Pixels;
-			byte r = (byte)Math.Round(Mathf.Clamp01(c.r) * 255), g = (byte)Math.Round(Mathf.Clamp01(c.g) * 255), b = (byte)Math.Round(Mathf.Clamp01(c.b) * 255), a = (byte)Math.Round(Mathf.Clamp01(c.a) * 255);
-			for (int i = 0; i < p.Length; i += 4) { p[i] = r; p[i + 1] = g; p[i + 2] = b; p[i + 3] = a; }
-		}
 	}
 
-	public class Cubemap : Texture {
-		public TextureFormat format { get; private set; }
-		public Cubemap(int width, TextureFormat format, bool mipmap) { this.width = width; height = width; this.format = format; }
-	}
+	public class Cubemap : Texture { }
 
 	public class Sprite : Object {
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
-		public float pixelsPerUnit { get; private set; }
-		public Vector2 pivot { get; private set; }
 
-		// pivot is given normalised (0..1 of the rect) and kept in pixels, as Unity reports it.
 		// A rect outside the texture logs an error and gives null.
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) {
 			if (texture == null || rect.x < 0 || rect.y < 0 || rect.width <= 0 || rect.height <= 0 || rect.x + rect.width > texture.width || rect.y + rect.height > texture.height) {
@@ -195,8 +161,7 @@ namespace UnityEngine {
 				return null;
 			}
 			Sprite s = new Sprite();
-			s.texture = texture; s.rect = rect; s.pixelsPerUnit = pixelsPerUnit;
-			s.pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
+			s.texture = texture; s.rect = rect;
 			return s;
 		}
 	}
@@ -204,7 +169,6 @@ namespace UnityEngine {
 	public static class Graphics {
 		// The renderer is not rebuilt: a blit draws nothing and leaves dest as it was.
 		public static void Blit(Texture source, RenderTexture dest) { }
-		public static void Blit(Texture source, RenderTexture dest, Material mat) { Blit(source, dest, mat, -1); }
-		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
+		public static void Blit(Texture source, RenderTexture dest, Material mat) { }
 	}
 }
