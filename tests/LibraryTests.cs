@@ -40,6 +40,14 @@ public class LibraryTests {
 		return client;
 	}
 
+	/// <summary>Runs the body against a fresh engine and a TCP server on 127.0.0.1, stopped afterwards.</summary>
+	static void WithServer(Action<TcpListener> body) {
+		TestHost.Start();
+		var server = new TcpListener(IPAddress.Loopback, 0);
+		server.Start();
+		try { body(server); } finally { server.Stop(); }
+	}
+
 	/// <summary>Sends the bytes a few at a time, so the client must gather each frame from several reads.</summary>
 	static void SendInPieces(Socket s, byte[] bytes) {
 		for (int i = 0, n; i < bytes.Length; i += n) { n = Math.Min(i < 6 ? 1 : 3000, bytes.Length - i); s.Send(bytes, i, n, SocketFlags.None); Thread.Sleep(10); }
@@ -47,10 +55,7 @@ public class LibraryTests {
 
 	[Fact]
 	public void SocketFramesReachReceiverWholeInEachLengthTypeAndOrder() {
-		TestHost.Start();
-		var server = new TcpListener(IPAddress.Loopback, 0);
-		server.Start();
-		try {
+		WithServer(server => {
 			foreach (int type in new[] { SocketClient.TYPE_INT16, SocketClient.TYPE_INT32 })
 			foreach (bool reverse in new[] { true, false }) {
 				var peer = new SocketPeer();
@@ -67,15 +72,12 @@ public class LibraryTests {
 				Assert.Equal("disconnected", peer.Next());
 				s.Close();
 			}
-		} finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void SocketSendDeliversBytesToServer() {
-		TestHost.Start();
-		var server = new TcpListener(IPAddress.Loopback, 0);
-		server.Start();
-		try {
+		WithServer(server => {
 			var peer = new SocketPeer();
 			Socket s;
 			SocketClient client = Connect(server, peer, out s);
@@ -85,15 +87,12 @@ public class LibraryTests {
 			Assert.Equal(new byte[] { 0, 5, 1, 2, 3, 4, 5 }, got);
 			client.Close();
 			s.Close();
-		} finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
 	public void SocketCloseEndsReceiveThreadAndStartConnectsAgain() {
-		TestHost.Start();
-		var server = new TcpListener(IPAddress.Loopback, 0);
-		server.Start();
-		try {
+		WithServer(server => {
 			var peer = new SocketPeer();
 			Socket s;
 			SocketClient client = Connect(server, peer, out s);
@@ -115,7 +114,7 @@ public class LibraryTests {
 			Assert.Equal("disconnected", peer.Next());
 			Assert.False(peer.Events.TryTake(out _, 300));
 			Assert.Empty(Engine.Errors);
-		} finally { server.Stop(); }
+		});
 	}
 
 	[Fact]
