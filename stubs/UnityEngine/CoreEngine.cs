@@ -35,8 +35,8 @@ namespace UnityEngine {
 		}
 		static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.enabled && mb.gameObjectRef.activeInHierarchy; }
 
-		/// <summary>True while some coroutine waits on a load or on another coroutine, a WWW loads, or a scene load is pending.</summary>
-		public static bool Busy { get { return pendingLevel != null || WWW.Loading || Behaviours().Any(mb => mb.coroutines.Any(c => c.WaitsOnWork)); } }
+		/// <summary>True while a WWW loads (or has just ended unseen) or a scene load is pending.</summary>
+		public static bool Busy { get { return pendingLevel != null || WWW.Loading; } }
 
 		/// <summary>Runs one frame: Start, FixedUpdate, Update, LateUpdate, coroutines, end-of-frame coroutines, destroys, a pending scene load.</summary>
 		public static void RunFrame() {

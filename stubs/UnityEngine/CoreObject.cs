@@ -245,8 +245,6 @@ namespace UnityEngine {
 			this.owner = owner; stack.Push(routine);
 		}
 
-		/// <summary>True while the coroutine waits on a load or another coroutine rather than on time or frames.</summary>
-		internal bool WaitsOnWork { get { return waitingFor is CustomYieldInstruction cy ? cy.keepWaiting : waitingFor is Coroutine co && !co.done && co.WaitsOnWork; } }
 
 		internal bool Ready(bool endOfFrame) {
 			if (waitingFor is WaitForEndOfFrame) return endOfFrame;
