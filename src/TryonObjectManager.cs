@@ -816,15 +816,33 @@ public class TryonObjectManager : MonoBehaviour {
 
 			// Body sliders turn, move or widen their bones from each bone's first pose. A length or
 			// width slider moves the bone its IK mark follows, along that bone, as the drags measure
-			// it; left side, spine and neck turn against the slider, the right side with it.
-			if (bodySliderChanged("弯腰3", ref body3RotateSliderValue, ref mBody3RotateSliderValue)) rotateBone(body3, -mBody3RotateSliderValue * body3RotateFactor);
-			if (bodySliderChanged("弯腰2", ref body2RotateSliderValue, ref mBody2RotateSliderValue)) rotateBone(body2, -mBody2RotateSliderValue * body2RotateFactor);
-			if (bodySliderChanged("弯腰", ref bodyRotateSliderValue, ref mBodyRotateSliderValue)) rotateBone(body, -mBodyRotateSliderValue * bodyRotateFactor);
-			if (bodySliderChanged("腰长2", ref body2LengthSliderValue, ref mBody2LengthSliderValue)) moveBone(body2, Vector3.up, mBody2LengthSliderValue * body2LengthFactor);
-			if (bodySliderChanged("腰长", ref bodyLengthSliderValue, ref mBodyLengthSliderValue)) moveBone(body, Vector3.up, mBodyLengthSliderValue * bodyLengthFactor);
-			if (bodySliderChanged("颈宽", ref neckWidthSliderValue, ref mNeckWidthSliderValue)) scaleBone(collar, 1, neckWidthOriginScale * convertSliderToScale(mNeckWidthSliderValue, neckWidthScaleLimit));
-			if (bodySliderChanged("颈高", ref neckHeightSliderValue, ref mNeckHeightSliderValue)) scaleBone(collar, 0, neckHeightOriginScale * convertSliderToScale(mNeckHeightSliderValue, neckHeightScaleLimit));
-			if (bodySliderChanged("颈部旋转", ref neckRotateSliderValue, ref mNeckRotateSliderValue)) rotateBone(collar, -mNeckRotateSliderValue * neckRotateFactor);
+			// it. The spine and the right side turn clockwise for a positive slider, as the item's Z
+			// slider does; the left side and the neck, whose drags count the other way round in
+			// changeIKRotateSlider, turn anticlockwise, so each handle follows the finger.
+			if (bodySliderChanged("弯腰3", ref body3RotateSliderValue, ref mBody3RotateSliderValue)) {
+				rotateBone(body3, -mBody3RotateSliderValue * body3RotateFactor);
+			}
+			if (bodySliderChanged("弯腰2", ref body2RotateSliderValue, ref mBody2RotateSliderValue)) {
+				rotateBone(body2, -mBody2RotateSliderValue * body2RotateFactor);
+			}
+			if (bodySliderChanged("弯腰", ref bodyRotateSliderValue, ref mBodyRotateSliderValue)) {
+				rotateBone(body, -mBodyRotateSliderValue * bodyRotateFactor);
+			}
+			if (bodySliderChanged("腰长2", ref body2LengthSliderValue, ref mBody2LengthSliderValue)) {
+				moveBone(body2, Vector3.up, mBody2LengthSliderValue * body2LengthFactor);
+			}
+			if (bodySliderChanged("腰长", ref bodyLengthSliderValue, ref mBodyLengthSliderValue)) {
+				moveBone(body, Vector3.up, mBodyLengthSliderValue * bodyLengthFactor);
+			}
+			if (bodySliderChanged("颈宽", ref neckWidthSliderValue, ref mNeckWidthSliderValue)) {
+				scaleBone(collar, 1, neckWidthOriginScale * convertSliderToScale(mNeckWidthSliderValue, neckWidthScaleLimit));
+			}
+			if (bodySliderChanged("颈高", ref neckHeightSliderValue, ref mNeckHeightSliderValue)) {
+				scaleBone(collar, 0, neckHeightOriginScale * convertSliderToScale(mNeckHeightSliderValue, neckHeightScaleLimit));
+			}
+			if (bodySliderChanged("颈部旋转", ref neckRotateSliderValue, ref mNeckRotateSliderValue)) {
+				rotateBone(collar, mNeckRotateSliderValue * neckRotateFactor);
+			}
 			if (bodySliderChanged("胸围", ref chestWidthSliderValue, ref mChestWidthSliderValue)) {
 				moveBone(chestL, Vector3.right, mChestWidthSliderValue * chestWidthFactor);
 				moveBone(chestR, Vector3.left, mChestWidthSliderValue * chestWidthFactor);
@@ -837,42 +855,114 @@ public class TryonObjectManager : MonoBehaviour {
 				moveBone(neckupL, Vector3.right, mNecklaceWidthSliderValue * necklaceWidthFactor);
 				moveBone(neckupR, Vector3.left, mNecklaceWidthSliderValue * necklaceWidthFactor);
 			}
-			if (bodySliderChanged("左臀围", ref natesLWidthSliderValue, ref mNatesLWidthSliderValue)) moveBone(thighL, Vector3.zero, mNatesLWidthSliderValue * natesWidthFactor);
-			if (bodySliderChanged("右臀围", ref natesRWidthSliderValue, ref mNatesRWidthSliderValue)) moveBone(thighR, Vector3.zero, mNatesRWidthSliderValue * natesWidthFactor);
-			if (bodySliderChanged("左肩宽", ref shoulderLWidthSliderValue, ref mShoulderLWidthSliderValue)) moveBone(upperarmL, Vector3.zero, mShoulderLWidthSliderValue * shoulderWidthFactor);
-			if (bodySliderChanged("右肩宽", ref shoulderRWidthSliderValue, ref mShoulderRWidthSliderValue)) moveBone(upperarmR, Vector3.zero, mShoulderRWidthSliderValue * shoulderWidthFactor);
-			if (bodySliderChanged("左肩高", ref shoulderLHeightSliderValue, ref mShoulderLHeightSliderValue)) moveBone(shoulderL, Vector3.up, mShoulderLHeightSliderValue * shoulderHeightFactor);
-			if (bodySliderChanged("右肩高", ref shoulderRHeightSliderValue, ref mShoulderRHeightSliderValue)) moveBone(shoulderR, Vector3.up, mShoulderRHeightSliderValue * shoulderHeightFactor);
-			if (bodySliderChanged("左肩旋转", ref shoulderLRotateSliderValue, ref mShoulderLRotateSliderValue)) rotateBone(shoulderL, -mShoulderLRotateSliderValue * shoulderRotateFactor);
-			if (bodySliderChanged("右肩旋转", ref shoulderRRotateSliderValue, ref mShoulderRRotateSliderValue)) rotateBone(shoulderR, mShoulderRRotateSliderValue * shoulderRotateFactor);
-			if (bodySliderChanged("左臂旋转", ref upperarmLRotateSliderValue, ref mUpperarmLRotateSliderValue)) rotateBone(upperarmL, -mUpperarmLRotateSliderValue * upperarmRotateFactor);
-			if (bodySliderChanged("右臂旋转", ref upperarmRRotateSliderValue, ref mUpperarmRRotateSliderValue)) rotateBone(upperarmR, mUpperarmRRotateSliderValue * upperarmRotateFactor);
-			if (bodySliderChanged("左上臂长", ref upperarmLLengthSliderValue, ref mUpperarmLLengthSliderValue)) moveBone(forearmL, Vector3.zero, mUpperarmLLengthSliderValue * upperarmLengthFactor);
-			if (bodySliderChanged("右上臂长", ref upperarmRLengthSliderValue, ref mUpperarmRLengthSliderValue)) moveBone(forearmR, Vector3.zero, mUpperarmRLengthSliderValue * upperarmLengthFactor);
-			if (bodySliderChanged("左前臂长", ref forearmLLengthSliderValue, ref mForearmLLengthSliderValue)) moveBone(handL, Vector3.zero, mForearmLLengthSliderValue * forearmLengthFactor);
-			if (bodySliderChanged("右前臂长", ref forearmRLengthSliderValue, ref mForearmRLengthSliderValue)) moveBone(handR, Vector3.zero, mForearmRLengthSliderValue * forearmLengthFactor);
-			if (bodySliderChanged("左前臂旋转", ref forearmLRotateSliderValue, ref mForearmLRotateSliderValue)) rotateBone(forearmL, -mForearmLRotateSliderValue * forearmRotateFactor);
-			if (bodySliderChanged("右前臂旋转", ref forearmRRotateSliderValue, ref mForearmRRotateSliderValue)) rotateBone(forearmR, mForearmRRotateSliderValue * forearmRotateFactor);
-			if (bodySliderChanged("左臂宽", ref armLWidthSliderValue, ref mArmLWidthSliderValue)) scaleBone(upperarmL, 1, armLWidthOriginScale * convertSliderToScale(mArmLWidthSliderValue, armWidthScaleLimit));
-			if (bodySliderChanged("右臂宽", ref armRWidthSliderValue, ref mArmRWidthSliderValue)) scaleBone(upperarmR, 1, armRWidthOriginScale * convertSliderToScale(mArmRWidthSliderValue, armWidthScaleLimit));
-			if (bodySliderChanged("左前臂宽", ref forearmLWidthSliderValue, ref mForearmLWidthSliderValue)) scaleBone(forearmL, 1, forearmLWidthOriginScale * convertSliderToScale(mForearmLWidthSliderValue, forearmWidthScaleLimit));
-			if (bodySliderChanged("右前臂宽", ref forearmRWidthSliderValue, ref mForearmRWidthSliderValue)) scaleBone(forearmR, 1, forearmRWidthOriginScale * convertSliderToScale(mForearmRWidthSliderValue, forearmWidthScaleLimit));
-			if (bodySliderChanged("左袖口宽", ref wristLWidthSliderValue, ref mWristLWidthSliderValue)) scaleBone(handL, 1, wristLWidthOriginScale * convertSliderToScale(mWristLWidthSliderValue, wristWidthScaleLimit));
-			if (bodySliderChanged("右袖口宽", ref wristRWidthSliderValue, ref mWristRWidthSliderValue)) scaleBone(handR, 1, wristRWidthOriginScale * convertSliderToScale(mWristRWidthSliderValue, wristWidthScaleLimit));
-			if (bodySliderChanged("左腿宽", ref thighLWidthSliderValue, ref mThighLWidthSliderValue)) scaleBone(thighL, 1, thighLWidthOriginScale * convertSliderToScale(mThighLWidthSliderValue, thighWidthScaleLimit));
-			if (bodySliderChanged("右腿宽", ref thighRWidthSliderValue, ref mThighRWidthSliderValue)) scaleBone(thighR, 1, thighRWidthOriginScale * convertSliderToScale(mThighRWidthSliderValue, thighWidthScaleLimit));
-			if (bodySliderChanged("左小腿宽", ref crusLWidthSliderValue, ref mCrusLWidthSliderValue)) scaleBone(crusL, 1, crusLWidthOriginScale * convertSliderToScale(mCrusLWidthSliderValue, crusWidthScaleLimit));
-			if (bodySliderChanged("右小腿宽", ref crusRWidthSliderValue, ref mCrusRWidthSliderValue)) scaleBone(crusR, 1, crusRWidthOriginScale * convertSliderToScale(mCrusRWidthSliderValue, crusWidthScaleLimit));
-			if (bodySliderChanged("左裤脚宽", ref footLWidthSliderValue, ref mFootLWidthSliderValue)) scaleBone(footL, 1, footLWidthOriginScale * convertSliderToScale(mFootLWidthSliderValue, footWidthScaleLimit));
-			if (bodySliderChanged("右裤脚宽", ref footRWidthSliderValue, ref mFootRWidthSliderValue)) scaleBone(footR, 1, footRWidthOriginScale * convertSliderToScale(mFootRWidthSliderValue, footWidthScaleLimit));
-			if (bodySliderChanged("左腿旋转", ref thighLRotateSliderValue, ref mThighLRotateSliderValue)) rotateBone(thighL, -mThighLRotateSliderValue * thighRotateFactor);
-			if (bodySliderChanged("右腿旋转", ref thighRRotateSliderValue, ref mThighRRotateSliderValue)) rotateBone(thighR, mThighRRotateSliderValue * thighRotateFactor);
-			if (bodySliderChanged("左大腿长度", ref thighLLengthSliderValue, ref mThighLLengthSliderValue)) moveBone(crusL, Vector3.zero, mThighLLengthSliderValue * thighLengthFactor);
-			if (bodySliderChanged("右大腿长度", ref thighRLengthSliderValue, ref mThighRLengthSliderValue)) moveBone(crusR, Vector3.zero, mThighRLengthSliderValue * thighLengthFactor);
-			if (bodySliderChanged("左小腿旋转", ref crusLRotateSliderValue, ref mCrusLRotateSliderValue)) rotateBone(crusL, -mCrusLRotateSliderValue * crusRotateFactor);
-			if (bodySliderChanged("右小腿旋转", ref crusRRotateSliderValue, ref mCrusRRotateSliderValue)) rotateBone(crusR, mCrusRRotateSliderValue * crusRotateFactor);
-			if (bodySliderChanged("左小腿长度", ref crusLLengthSliderValue, ref mCrusLLengthSliderValue)) moveBone(footL, Vector3.zero, mCrusLLengthSliderValue * crusLengthFactor);
-			if (bodySliderChanged("右小腿长度", ref crusRLengthSliderValue, ref mCrusRLengthSliderValue)) moveBone(footR, Vector3.zero, mCrusRLengthSliderValue * crusLengthFactor);
+			if (bodySliderChanged("左臀围", ref natesLWidthSliderValue, ref mNatesLWidthSliderValue)) {
+				moveBone(thighL, Vector3.zero, mNatesLWidthSliderValue * natesWidthFactor);
+			}
+			if (bodySliderChanged("右臀围", ref natesRWidthSliderValue, ref mNatesRWidthSliderValue)) {
+				moveBone(thighR, Vector3.zero, mNatesRWidthSliderValue * natesWidthFactor);
+			}
+			if (bodySliderChanged("左肩宽", ref shoulderLWidthSliderValue, ref mShoulderLWidthSliderValue)) {
+				moveBone(upperarmL, Vector3.zero, mShoulderLWidthSliderValue * shoulderWidthFactor);
+			}
+			if (bodySliderChanged("右肩宽", ref shoulderRWidthSliderValue, ref mShoulderRWidthSliderValue)) {
+				moveBone(upperarmR, Vector3.zero, mShoulderRWidthSliderValue * shoulderWidthFactor);
+			}
+			if (bodySliderChanged("左肩高", ref shoulderLHeightSliderValue, ref mShoulderLHeightSliderValue)) {
+				moveBone(shoulderL, Vector3.up, mShoulderLHeightSliderValue * shoulderHeightFactor);
+			}
+			if (bodySliderChanged("右肩高", ref shoulderRHeightSliderValue, ref mShoulderRHeightSliderValue)) {
+				moveBone(shoulderR, Vector3.up, mShoulderRHeightSliderValue * shoulderHeightFactor);
+			}
+			if (bodySliderChanged("左肩旋转", ref shoulderLRotateSliderValue, ref mShoulderLRotateSliderValue)) {
+				rotateBone(shoulderL, mShoulderLRotateSliderValue * shoulderRotateFactor);
+			}
+			if (bodySliderChanged("右肩旋转", ref shoulderRRotateSliderValue, ref mShoulderRRotateSliderValue)) {
+				rotateBone(shoulderR, -mShoulderRRotateSliderValue * shoulderRotateFactor);
+			}
+			if (bodySliderChanged("左臂旋转", ref upperarmLRotateSliderValue, ref mUpperarmLRotateSliderValue)) {
+				rotateBone(upperarmL, mUpperarmLRotateSliderValue * upperarmRotateFactor);
+			}
+			if (bodySliderChanged("右臂旋转", ref upperarmRRotateSliderValue, ref mUpperarmRRotateSliderValue)) {
+				rotateBone(upperarmR, -mUpperarmRRotateSliderValue * upperarmRotateFactor);
+			}
+			if (bodySliderChanged("左上臂长", ref upperarmLLengthSliderValue, ref mUpperarmLLengthSliderValue)) {
+				moveBone(forearmL, Vector3.zero, mUpperarmLLengthSliderValue * upperarmLengthFactor);
+			}
+			if (bodySliderChanged("右上臂长", ref upperarmRLengthSliderValue, ref mUpperarmRLengthSliderValue)) {
+				moveBone(forearmR, Vector3.zero, mUpperarmRLengthSliderValue * upperarmLengthFactor);
+			}
+			if (bodySliderChanged("左前臂长", ref forearmLLengthSliderValue, ref mForearmLLengthSliderValue)) {
+				moveBone(handL, Vector3.zero, mForearmLLengthSliderValue * forearmLengthFactor);
+			}
+			if (bodySliderChanged("右前臂长", ref forearmRLengthSliderValue, ref mForearmRLengthSliderValue)) {
+				moveBone(handR, Vector3.zero, mForearmRLengthSliderValue * forearmLengthFactor);
+			}
+			if (bodySliderChanged("左前臂旋转", ref forearmLRotateSliderValue, ref mForearmLRotateSliderValue)) {
+				rotateBone(forearmL, mForearmLRotateSliderValue * forearmRotateFactor);
+			}
+			if (bodySliderChanged("右前臂旋转", ref forearmRRotateSliderValue, ref mForearmRRotateSliderValue)) {
+				rotateBone(forearmR, -mForearmRRotateSliderValue * forearmRotateFactor);
+			}
+			if (bodySliderChanged("左臂宽", ref armLWidthSliderValue, ref mArmLWidthSliderValue)) {
+				scaleBone(upperarmL, 1, armLWidthOriginScale * convertSliderToScale(mArmLWidthSliderValue, armWidthScaleLimit));
+			}
+			if (bodySliderChanged("右臂宽", ref armRWidthSliderValue, ref mArmRWidthSliderValue)) {
+				scaleBone(upperarmR, 1, armRWidthOriginScale * convertSliderToScale(mArmRWidthSliderValue, armWidthScaleLimit));
+			}
+			if (bodySliderChanged("左前臂宽", ref forearmLWidthSliderValue, ref mForearmLWidthSliderValue)) {
+				scaleBone(forearmL, 1, forearmLWidthOriginScale * convertSliderToScale(mForearmLWidthSliderValue, forearmWidthScaleLimit));
+			}
+			if (bodySliderChanged("右前臂宽", ref forearmRWidthSliderValue, ref mForearmRWidthSliderValue)) {
+				scaleBone(forearmR, 1, forearmRWidthOriginScale * convertSliderToScale(mForearmRWidthSliderValue, forearmWidthScaleLimit));
+			}
+			if (bodySliderChanged("左袖口宽", ref wristLWidthSliderValue, ref mWristLWidthSliderValue)) {
+				scaleBone(handL, 1, wristLWidthOriginScale * convertSliderToScale(mWristLWidthSliderValue, wristWidthScaleLimit));
+			}
+			if (bodySliderChanged("右袖口宽", ref wristRWidthSliderValue, ref mWristRWidthSliderValue)) {
+				scaleBone(handR, 1, wristRWidthOriginScale * convertSliderToScale(mWristRWidthSliderValue, wristWidthScaleLimit));
+			}
+			if (bodySliderChanged("左腿宽", ref thighLWidthSliderValue, ref mThighLWidthSliderValue)) {
+				scaleBone(thighL, 1, thighLWidthOriginScale * convertSliderToScale(mThighLWidthSliderValue, thighWidthScaleLimit));
+			}
+			if (bodySliderChanged("右腿宽", ref thighRWidthSliderValue, ref mThighRWidthSliderValue)) {
+				scaleBone(thighR, 1, thighRWidthOriginScale * convertSliderToScale(mThighRWidthSliderValue, thighWidthScaleLimit));
+			}
+			if (bodySliderChanged("左小腿宽", ref crusLWidthSliderValue, ref mCrusLWidthSliderValue)) {
+				scaleBone(crusL, 1, crusLWidthOriginScale * convertSliderToScale(mCrusLWidthSliderValue, crusWidthScaleLimit));
+			}
+			if (bodySliderChanged("右小腿宽", ref crusRWidthSliderValue, ref mCrusRWidthSliderValue)) {
+				scaleBone(crusR, 1, crusRWidthOriginScale * convertSliderToScale(mCrusRWidthSliderValue, crusWidthScaleLimit));
+			}
+			if (bodySliderChanged("左裤脚宽", ref footLWidthSliderValue, ref mFootLWidthSliderValue)) {
+				scaleBone(footL, 1, footLWidthOriginScale * convertSliderToScale(mFootLWidthSliderValue, footWidthScaleLimit));
+			}
+			if (bodySliderChanged("右裤脚宽", ref footRWidthSliderValue, ref mFootRWidthSliderValue)) {
+				scaleBone(footR, 1, footRWidthOriginScale * convertSliderToScale(mFootRWidthSliderValue, footWidthScaleLimit));
+			}
+			if (bodySliderChanged("左腿旋转", ref thighLRotateSliderValue, ref mThighLRotateSliderValue)) {
+				rotateBone(thighL, mThighLRotateSliderValue * thighRotateFactor);
+			}
+			if (bodySliderChanged("右腿旋转", ref thighRRotateSliderValue, ref mThighRRotateSliderValue)) {
+				rotateBone(thighR, -mThighRRotateSliderValue * thighRotateFactor);
+			}
+			if (bodySliderChanged("左大腿长度", ref thighLLengthSliderValue, ref mThighLLengthSliderValue)) {
+				moveBone(crusL, Vector3.zero, mThighLLengthSliderValue * thighLengthFactor);
+			}
+			if (bodySliderChanged("右大腿长度", ref thighRLengthSliderValue, ref mThighRLengthSliderValue)) {
+				moveBone(crusR, Vector3.zero, mThighRLengthSliderValue * thighLengthFactor);
+			}
+			if (bodySliderChanged("左小腿旋转", ref crusLRotateSliderValue, ref mCrusLRotateSliderValue)) {
+				rotateBone(crusL, mCrusLRotateSliderValue * crusRotateFactor);
+			}
+			if (bodySliderChanged("右小腿旋转", ref crusRRotateSliderValue, ref mCrusRRotateSliderValue)) {
+				rotateBone(crusR, -mCrusRRotateSliderValue * crusRotateFactor);
+			}
+			if (bodySliderChanged("左小腿长度", ref crusLLengthSliderValue, ref mCrusLLengthSliderValue)) {
+				moveBone(footL, Vector3.zero, mCrusLLengthSliderValue * crusLengthFactor);
+			}
+			if (bodySliderChanged("右小腿长度", ref crusRLengthSliderValue, ref mCrusRLengthSliderValue)) {
+				moveBone(footR, Vector3.zero, mCrusRLengthSliderValue * crusLengthFactor);
+			}
 		}
 		
 		// Runs every frame, even outside IK mode, so limb Z follows the item when it moves in

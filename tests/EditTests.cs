@@ -139,7 +139,7 @@ public class EditTests {
 	public void BoneAttributesTurnMoveAndWidenTheTopsBones() {
 		Transform top = Selected(true);
 		TestHost.Run(H("NotifySetSelectedTryonObjectAttribute 左臂旋转@75"), H("NotifySetSelectedTryonObjectAttribute 颈宽@100"), H("NotifySetSelectedTryonObjectAttribute 腰围@100"));
-		Near(315f, Bone(top, "arm_upper-L").localEulerAngles.z);
+		Near(45f, Bone(top, "arm_upper-L").localEulerAngles.z);
 		Near(2f, Bone(top, "collar").localScale.y);
 		Near(0.19f, Bone(top, "waist-L").localPosition.x);
 		Near(-0.19f, Bone(top, "waist-R").localPosition.x);

@@ -219,7 +219,11 @@ public class GestureTests {
 	[Fact]
 	public void IKHandleDragBendsAndStretchesItsBone() {
 		TopInIK();
+		Transform elbow = TestHost.Find("arm_front-L").transform, hand = TestHost.Find("hand-L").transform;
+		Vector3 before = hand.position - elbow.position;
 		Drag("gesture-top_handLMark", 0, -60);
+		// The finger went clockwise round the elbow, and the hand follows it.
+		Assert.True(Vector3.Cross(before, hand.position - elbow.position).z < 0);
 		TestHost.Run("PlatformMessageHandler NotifyCallBackSelectedTryonObjectAttribute 左前臂旋转",
 			"PlatformMessageHandler NotifyCallBackSelectedTryonObjectAttribute 左前臂长",
 			"PlatformMessageHandler NotifyCallBackSelectedTryonObjectAttribute 左上臂长");
