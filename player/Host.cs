@@ -20,7 +20,7 @@ public static class Host {
 		Settle();
 	}
 
-	/// <summary>Runs frames until no load or coroutine has been pending on work for a few frames (at most about a minute).</summary>
+	/// <summary>Runs frames until, for a few frames, no load has been pending and every object built has started, so what waits on them has run (at most about a minute).</summary>
 	public static void Settle() {
 		var clock = System.Diagnostics.Stopwatch.StartNew();
 		for (int quiet = 0; quiet < 3 && clock.Elapsed.TotalSeconds < 60; ) {

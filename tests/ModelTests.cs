@@ -110,6 +110,17 @@ public class ModelTests {
 	}
 
 	[Fact]
+	public void BrokenBundleFailsEachTimeAndAGoodOneStillLoads() {
+		EnterTryon();
+		string broken = Temp("brk.unity3d", "brk Nonexistent\n");
+		TestHost.Run(AddModel("brk", broken, 291), AddModel("brk", broken, 291), AddModel("ok", "ring.unity3d", 291));
+		string failed = "onModelLoadFailed(brk, AssetBundle: data is not a valid bundle: line 1: unknown component type 'Nonexistent')";
+		Assert.Equal(2, TestHost.Calls().Count(c => c == failed));
+		Assert.Contains("onModelLoadFinished(ok, 0, null, False)", TestHost.Calls());
+		Assert.Single(Models());
+	}
+
+	[Fact]
 	public void ClothesLayersFollowPriorityAndDepth() {
 		EnterTryon();
 		TestHost.Run(AddModel("coat", "top.unity3d", 33), AddModel("top", "top.unity3d", 17), AddModel("pants", "top.unity3d", 81), AddModel("ring", "ring.unity3d", 291), AddModel("ear", "earring.unity3d", 289));
@@ -157,6 +168,11 @@ public class ModelTests {
 		Assert.Contains("onModelLoadFinished(q1, 0, null, False)", calls);
 		Assert.Contains("onModelLoadFinished(q2, 0, null, True)", calls);
 		Assert.Empty(CombineTryonController.preAddModelList);
+		// The command settles only once the models have started and what waited on them has run.
+		Assert.Contains("onModelMaterialChanged(q1, K白)", calls);
+		Assert.NotNull(Model("q1").GetComponent<SetRenderQueue>());
+		TestHost.Run(AddModel("rec", "top.unity3d", 18, ",\"needReadRecord\":1,\"scaleSliderValue\":[0.5]"));
+		Assert.Equal(1.5f, Model("rec").transform.localScale.x, 3);
 	}
 
 	[Fact]

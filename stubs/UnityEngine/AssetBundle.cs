@@ -29,14 +29,30 @@ namespace UnityEngine {
 
 		// Parses the text format; on a format error logs it and gives null, as Unity does for data that is no bundle.
 		public static AssetBundle LoadFromMemory(byte[] binary) {
+			List<Entry> list;
+			string error = Read(binary, out list);
+			if (error != null) {
+				Debug.LogError(error);
+				return null;
+			}
+			return new AssetBundle(list);
+		}
+
+		// Why the data is no bundle, or null when it is one.
+		internal static string Check(byte[] binary) {
+			List<Entry> list;
+			return Read(binary, out list);
+		}
+
+		static string Read(byte[] binary, out List<Entry> list) {
+			list = null;
 			try {
 				if (binary == null || binary.Length == 0) throw new FormatException("empty data");
-				List<Entry> list = Parse(new UTF8Encoding(false, true).GetString(binary).TrimStart('\uFEFF'));
+				list = Parse(new UTF8Encoding(false, true).GetString(binary).TrimStart('\uFEFF'));
 				if (list.Count == 0) throw new FormatException("no GameObject lines");
-				return new AssetBundle(list);
-			} catch (Exception e) when (e is FormatException || e is ArgumentException) {
-				Debug.LogError("AssetBundle: data is not a valid bundle: " + e.Message);
 				return null;
+			} catch (Exception e) when (e is FormatException || e is ArgumentException) {
+				return "AssetBundle: data is not a valid bundle: " + e.Message;
 			}
 		}
 

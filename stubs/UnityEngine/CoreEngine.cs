@@ -35,8 +35,8 @@ namespace UnityEngine {
 		}
 		static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.enabled && mb.gameObjectRef.activeInHierarchy; }
 
-		/// <summary>True while a WWW loads (or has just ended unseen) or a scene load is pending.</summary>
-		public static bool Busy { get { return pendingLevel != null || WWW.Loading; } }
+		/// <summary>True while a WWW loads (or has just ended unseen), a scene load is pending, or a live behaviour built this frame has yet to start.</summary>
+		public static bool Busy { get { return pendingLevel != null || WWW.Loading || Behaviours().Any(mb => mb.awoken && !mb.started && Live(mb)); } }
 
 		/// <summary>Runs one frame: Start, FixedUpdate, Update, LateUpdate, coroutines, end-of-frame coroutines, destroys, a pending scene load.</summary>
 		public static void RunFrame() {

@@ -77,7 +77,12 @@ namespace UnityEngine {
 			this.url = url; fromCache = true;
 			byte[] cached = Caching.Get(url, version);
 			if (cached != null) Finish(cached, null);
-			else Start(null, null, data => Caching.Put(url, version, data));
+			// Data that is no bundle ends the load with an error and stays out of the cache.
+			else Start(null, null, data => {
+				string err = AssetBundle.Check(data);
+				if (err == null) Caching.Put(url, version, data);
+				return err;
+			});
 		}
 
 		public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, version); }
@@ -90,7 +95,7 @@ namespace UnityEngine {
 			result = data; errorText = err; done = true;
 		}
 
-		void Start(byte[] postData, Dictionary<string, string> headers, Action<byte[]> onSuccess) {
+		void Start(byte[] postData, Dictionary<string, string> headers, Func<byte[], string> onSuccess) {
 			string u = url ?? "";
 			lock (loading) loading.Add(this);
 			CancellationToken token = cancel.Token;
@@ -130,7 +135,7 @@ namespace UnityEngine {
 					err = e.InnerException != null ? e.InnerException.Message : e.Message;
 				}
 				if (token.IsCancellationRequested) return;
-				if (err == null && onSuccess != null) onSuccess(data);
+				if (err == null && onSuccess != null) err = onSuccess(data);
 				Finish(data, err);
 			});
 		}
