@@ -101,6 +101,14 @@ public static class Host {
 		Console.WriteLine(new string(' ', depth * 2) + t.name + (t.gameObject.activeSelf ? "" : " [inactive]")
 			+ " pos" + t.position + " rot" + t.eulerAngles + " scale" + t.localScale
 			+ (comps.Any() ? " {" + string.Join(", ", comps) + "}" : ""));
+		string pad = new string(' ', depth * 2 + 4);
+		Renderer renderer = t.GetComponent<Renderer>();
+		if (renderer != null)
+			foreach (Material m in renderer.sharedMaterials.Where(m => m != null))
+				Console.WriteLine(pad + "material " + m.name + " queue " + m.renderQueue + (m.mainTexture != null ? " texture " + m.mainTexture.name : "")
+					+ string.Concat(m.GetPropertyNames(MaterialPropertyType.Float).Select(p => " " + p + "=" + m.GetFloat(p).ToString(CultureInfo.InvariantCulture))));
+		UIPopupList popup = t.GetComponent<UIPopupList>();
+		if (popup != null) Console.WriteLine(pad + "items " + string.Join(", ", popup.items) + "; value " + popup.value);
 		foreach (Transform c in t) Dump(c, depth + 1);
 	}
 }

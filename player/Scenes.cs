@@ -37,13 +37,18 @@ public static class Scenes {
 			GameObject erasure = new GameObject("ErasureObject");
 			GameObject brushArea = Go("Erasure", erasure, typeof(MeshRenderer), typeof(BoxCollider), typeof(ErasureController));
 			brushArea.GetComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Mark"));
+			// A plane as in Unity, flat in its local Y and turned to face the main camera, so that
+			// ErasureController.Start stretches its local X and Z over the screen.
+			brushArea.GetComponent<BoxCollider>().size = new Vector3(1, 0, 1);
+			brushArea.transform.localEulerAngles = new Vector3(-90, 0, 0);
 			brushArea.GetComponent<ErasureController>().brushEditorImage = Go("BrushEditorImage", erasure, typeof(MeshRenderer));
 			brushArea.GetComponent<ErasureController>().brushRemoveImage = Go("BrushRemoveImage", erasure, typeof(MeshRenderer));
 			Resources.Register("Prefabs/ErasureObject", erasure);
 			Resources.Register("Prefabs/ModelAnimation", new GameObject("ModelAnimation"));
 			Resources.Register("Prefabs/ChangeClothesEffect", Go("ChangeClothesEffect", null, typeof(ParticleSystem)));
 			Resources.Register("Prefabs/ChangeOrnamentEffect", Go("ChangeOrnamentEffect", null, typeof(ParticleSystem)));
-			GameObject item = Go("LayerItem", null, typeof(UIWidget), typeof(BoxCollider), typeof(UITexture));
+			GameObject item = Go("LayerItem", null, typeof(UIWidget), typeof(BoxCollider));
+			Go("Texture", item, typeof(UITexture));
 			Go("Index", item, typeof(UILabel));
 			Go("Name", item, typeof(UILabel));
 			Resources.Register("Prefabs/UIs/Items/LayerItem", item);
@@ -59,6 +64,8 @@ public static class Scenes {
 			GameObject mark = Go("BonesMark", null, typeof(MeshRenderer), typeof(SphereCollider));
 			mark.transform.localScale = Vector3.one * 0.1f;
 			Resources.Register("Prefabs/BonesMark", mark);
+			// NGUI's language table: the languages its header names.
+			Resources.Register("Localization", new TextAsset(System.IO.File.ReadAllText(System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", "Localization.txt"))));
 		}
 	}
 

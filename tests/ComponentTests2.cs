@@ -173,14 +173,13 @@ public class ComponentTests2 {
 
 	[Fact]
 	public void LanguageSelectionListsKnownLanguagesAndAChoiceSetsTheLanguage() {
-		Localization.Set("English", null);
-		Localization.Set("Deutsch", null);
 		StartWithModel("CombineTryon", "comp2-ui.unity3d");
 		UIPopupList list = C<UIPopupList>("lang");
-		Assert.Equal(new[] { "English", "Deutsch" }, list.items);
+		// The languages the player's Localization resource names.
+		Assert.Equal(new[] { "English", "Chinese" }, list.items);
 		Assert.Equal("English", list.value);
-		list.value = "Deutsch";
-		Assert.Equal("Deutsch", Localization.language);
+		list.value = "Chinese";
+		Assert.Equal("Chinese", Localization.language);
 		Assert.Empty(Engine.Errors);
 	}
 

@@ -83,6 +83,12 @@ public class ErasureCaptureTests {
 		Assert.Equal(at, TestHost.Find("BrushEditorImage").transform.position);
 		TestHost.Run("move 350 600 10 40");
 		Assert.Equal(new Vector3(0, 0.2f, -2000f), TestHost.Find("Sphere").transform.position);
+		// The erasure area covers the screen, top to bottom, in front of the photo.
+		ScreenRaycaster raycaster = Engine.SceneObjects().Select(g => g.GetComponent<ScreenRaycaster>()).First(r => r != null);
+		Assert.All(new[] { 1270f, 640f, 10f }, y => {
+			Assert.True(raycaster.Raycast(new Vector2(360, y), out RaycastHit hit));
+			Assert.Equal("Erasure", hit.collider.name);
+		});
 	}
 
 	[Fact]

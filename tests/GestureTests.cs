@@ -193,15 +193,19 @@ public class GestureTests {
 
 	[Fact]
 	public void LayerButtonOpensNumberedClothesListWithThumbnailsAndClosesIt() {
-		string thumb = ",\"imageUrl\":\"" + Png + "\"";
-		Tryon(TestHost.AddModel(Top, "gesture-top.unity3d", 17, ",\"name\":\"Top\"" + thumb), TestHost.AddModel("p1", "gesture-ring.unity3d", 81, thumb),
-			TestHost.AddModel(Ring, "gesture-ring.unity3d", 291), "CombineTryonController ShowLayerButton");
-		TestHost.Run("tap " + At("LayerButton"));
+		// Thumbnails come from a server, so they arrive after the grid has laid its items out.
+		using (var server = new LocalHttp((r, body) => { System.Threading.Thread.Sleep(50); return System.IO.File.ReadAllBytes(Png); })) {
+			string thumb = ",\"imageUrl\":\"" + server.Url + "thumb.png\"";
+			Tryon(TestHost.AddModel(Top, "gesture-top.unity3d", 17, ",\"name\":\"Top\"" + thumb), TestHost.AddModel("p1", "gesture-ring.unity3d", 81, thumb),
+				TestHost.AddModel(Ring, "gesture-ring.unity3d", 291), "CombineTryonController ShowLayerButton");
+			TestHost.Run("tap " + At("LayerButton"));
+		}
 		Transform grid = TestHost.Find("LayerGrid").transform;
 		Assert.Equal(new[] { "p1", "Top" }, grid.Cast<Transform>().Select(t => t.name));
 		Assert.Equal(new[] { "1", "2" }, grid.Cast<Transform>().Select(t => t.Find("Index").GetComponent<UILabel>().text));
 		Assert.Equal(new[] { "商品ID:p1", "Top" }, grid.Cast<Transform>().Select(t => t.Find("Name").GetComponent<UILabel>().text));
-		Assert.All(grid.Cast<Transform>(), t => Assert.Equal(36, t.GetComponent<UITexture>().mainTexture.width));
+		Assert.All(grid.Cast<Transform>(), t => Assert.Equal(36, t.GetComponentInChildren<UITexture>().mainTexture.width));
+		Assert.NotEqual(grid.GetChild(0).localPosition, grid.GetChild(1).localPosition);
 
 		TestHost.Run("tap " + At("LayerButton"));
 		Assert.False(TestHost.Find("LayerContainer").activeSelf);

@@ -123,6 +123,7 @@ public class ModelTests2 {
 		TestHost.Run(Handler + "NotifyChangeAllModelMaterial K绿");
 		Assert.Empty(Take());
 		Assert.StartsWith("yellow_kgold", Part("r1", "band").name);
+		Assert.Matches(@"\n  band .*\n      material yellow_kgold", TestHost.Capture(() => TestHost.Run("dump ring")));
 		Assert.Empty(Engine.Errors);
 	}
 

@@ -24,14 +24,6 @@ public class ShowWebTests {
 	/// <summary>x and y only: the try-on scene sets each model's depth by its layer.</summary>
 	static Vector3 XY(Vector3 v) { return new Vector3(v.x, v.y, 0); }
 
-	static string Capture(Action run, bool stderr = false) {
-		TextWriter old = stderr ? Console.Error : Console.Out;
-		var w = new StringWriter();
-		if (stderr) Console.SetError(w); else Console.SetOut(w);
-		try { run(); } finally { if (stderr) Console.SetError(old); else Console.SetOut(old); }
-		return w.ToString();
-	}
-
 	[Fact]
 	public void ShowRingIsPlacedOnShowRootAndTurns() {
 		EnterShow();
@@ -120,7 +112,7 @@ public class ShowWebTests {
 		Assert.Equal(10, df.changeTextureIntervalAngleInTransform);
 		TestHost.Run("type IntervalAngleInput 0", "type IntervalAngleInput 720");
 		Assert.Equal(10, df.changeTextureIntervalAngleInCamera);
-		string log = Capture(() => TestHost.Run("type IntervalAngleInput abc"), true);
+		string log = TestHost.Capture(() => TestHost.Run("type IntervalAngleInput abc"), true);
 		Assert.Contains("Convert input text ToInt32 failed", log);
 		Assert.Equal(10, df.changeTextureIntervalAngleInCamera);
 	}
@@ -177,12 +169,12 @@ public class ShowWebTests {
 		TestHost.Start("WebCombineTryOn");
 		TestHost.Run(AddWeb("w1", "戒指", "show-ring.unity3d"), AddWeb("w2", "耳环", "show-ear.unity3d"));
 		TestHost.Run("WebCombineTryonController RemoveModel w1");
-		string dump = Capture(() => TestHost.Run("dump"));
+		string dump = TestHost.Capture(() => TestHost.Run("dump"));
 		Assert.DoesNotContain("show-ring", dump);
 		Assert.Contains("show-ear-left", dump);
 		Assert.Contains("show-ear-right", dump);
 		TestHost.Run("WebCombineTryonController RemoveAllModels x");
-		dump = Capture(() => TestHost.Run("dump"));
+		dump = TestHost.Capture(() => TestHost.Run("dump"));
 		Assert.DoesNotContain("show-ear", dump);
 		Assert.Empty(Engine.Errors);
 	}

@@ -48,6 +48,15 @@ public static class TestHost {
 
 	public static void Run(params string[] commands) { foreach (string c in commands) Host.Execute(c); }
 
+	/// <summary>What the run writes to standard output (or standard error).</summary>
+	public static string Capture(Action run, bool stderr = false) {
+		TextWriter old = stderr ? Console.Error : Console.Out;
+		var w = new StringWriter();
+		if (stderr) Console.SetError(w); else Console.SetOut(w);
+		try { run(); } finally { if (stderr) Console.SetError(old); else Console.SetOut(old); }
+		return w.ToString();
+	}
+
 	/// <summary>The lines the activity stand-in received, as `method(args)`.</summary>
 	public static List<string> Calls() { lock (AndroidHost.Calls) return AndroidHost.Calls.Select(c => c.ToString().Substring("host <- ".Length)).ToList(); }
 

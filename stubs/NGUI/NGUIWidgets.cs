@@ -1,6 +1,7 @@
 // Stand-in for NGUI's UI components (UIRoot, UIWidget, UITexture, UILabel, UISprite, UIButton, UIGrid, UIPopupList, UIProgressBar, UISlider), NGUITools and Localization. Nothing is drawn.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 // Fixed-size root: the UI is manualHeight virtual pixels tall, which maps onto 2 world units (an orthographic UI camera of size 1).
@@ -177,22 +178,27 @@ public static class NGUITools
 	}
 }
 
-// Languages are registered by name with Set; their text is not kept, since nothing looks it up.
+// The languages are those the header of the "Localization" text resource names (KEY, then one column
+// a language), read on first use; their text is not kept, since nothing looks it up.
 public static class Localization
 {
-	static readonly List<string> mOrder = new List<string>();
+	static List<string> mOrder = new List<string>();
 	static string mLanguage;
 
-	public static string[] knownLanguages { get { return mOrder.Count == 0 ? null : mOrder.ToArray(); } }
+	public static string[] knownLanguages
+	{
+		get
+		{
+			TextAsset asset = mOrder.Count == 0 ? Resources.Load("Localization", typeof(TextAsset)) as TextAsset : null;
+			if (asset != null)
+				foreach (string name in asset.text.Split('\n')[0].Trim().Split(',').Skip(1)) mOrder.Add(name.Trim());
+			return mOrder.Count == 0 ? null : mOrder.ToArray();
+		}
+	}
 
 	public static string language
 	{
-		get { return mLanguage ?? (mOrder.Count > 0 ? mOrder[0] : "English"); }
+		get { return mLanguage ?? (knownLanguages != null ? mOrder[0] : "English"); }
 		set { mLanguage = value; }
-	}
-
-	public static void Set (string languageName, Dictionary<string, string> dictionary)
-	{
-		if (!mOrder.Contains(languageName)) mOrder.Add(languageName);
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's player loop and its static services: the frame loop, scenes (Application), Resources, Time, Screen, Input, Debug, LayerMask, SystemInfo.
+// Stand-in for Unity's player loop and its static services: the frame loop, scenes (Application), Resources (and TextAsset), Time, Screen, Input, Debug, LayerMask, SystemInfo.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -280,6 +280,11 @@ namespace UnityEngine {
 	public static class Application {
 		public static string loadedLevelName { get; internal set; } = "";
 		public static void LoadLevel(string name) { Engine.RequestLevel(name); }
+	}
+
+	public class TextAsset : Object {
+		public TextAsset(string text) { this.text = text; }
+		public string text { get; }
 	}
 
 	public static class Resources {

@@ -29,6 +29,8 @@ namespace UnityEngine
 		public int renderQueue { get { return 2000; } }
 	}
 
+	public enum MaterialPropertyType { Float }
+
 	public class Material : Object
 	{
 		Shader mShader;
@@ -81,6 +83,9 @@ namespace UnityEngine
 		}
 
 		public void SetFloat(string propertyName, float value) { mFloats[propertyName] = value; }
+
+		// The names of the floats set on this material (Unity also lists the shader's own).
+		public string[] GetPropertyNames(MaterialPropertyType type) { return new List<string>(mFloats.Keys).ToArray(); }
 
 		public float GetFloat(string propertyName)
 		{
