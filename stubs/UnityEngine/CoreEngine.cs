@@ -34,16 +34,17 @@ namespace UnityEngine {
 					if (c is MonoBehaviour mb) yield return mb;
 		}
 		static bool Live(MonoBehaviour mb) { return !mb.destroyed && mb.enabled && mb.gameObjectRef.activeInHierarchy; }
+		static bool AwaitsStart(MonoBehaviour mb) { return mb.awoken && !mb.started && Live(mb); }
 
 		/// <summary>True while a WWW loads (or has just ended unseen), a scene load is pending, or a live behaviour built this frame has yet to start.</summary>
-		public static bool Busy { get { return pendingLevel != null || WWW.Loading || Behaviours().Any(mb => mb.awoken && !mb.started && Live(mb)); } }
+		public static bool Busy { get { return pendingLevel != null || WWW.Loading || Behaviours().Any(AwaitsStart); } }
 
 		/// <summary>Runs one frame: Start, FixedUpdate, Update, LateUpdate, coroutines, end-of-frame coroutines, destroys, a pending scene load.</summary>
 		public static void RunFrame() {
 			Time.frameCount++;
 			Time.time += Time.deltaTime;
 			for (int pass = 0; pass < 10; pass++) {
-				var toStart = Behaviours().Where(mb => mb.awoken && !mb.started && Live(mb)).ToList();
+				var toStart = Behaviours().Where(AwaitsStart).ToList();
 				if (toStart.Count == 0) break;
 				foreach (MonoBehaviour mb in toStart) {
 					if (mb.started || !Live(mb)) continue;
