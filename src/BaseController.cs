@@ -111,10 +111,9 @@ public abstract class BaseController : MonoBehaviour
 	{
 		foreach (string key in mLoadTaskTable.Keys)
 		{
-			// Matching is by substring, not equality: a request for a url that is part of a longer
-			// stored key returns that longer key's task, and the order in which a Hashtable
-			// enumerates its keys decides which match wins.
-			if (key.Contains(url))
+			// A stored key matches the url itself or the url with a scheme put in front of it
+			// (file://, http://), as the loaders store it.
+			if (key == url || key.EndsWith("://" + url))
 			{
 				return mLoadTaskTable[key] as LoadTask;
 			}
@@ -201,8 +200,8 @@ public abstract class BaseController : MonoBehaviour
 			
 			destroyLoadedAssetBundle(task);
 			
-			// The task's own url is removed, not the argument, because lookup is by substring and
-			// the stored key can differ from the url passed in.
+			// The task's own url is removed, not the argument, because the stored key can carry a
+			// scheme that the url passed in lacks.
 			mLoadTaskTable.Remove(task.url);
 		}
 	}
@@ -485,6 +484,12 @@ public abstract class BaseController : MonoBehaviour
 		}
 		else
 		{
+			// A task that finished without a texture is dropped first, so the new request loads
+			// instead of waiting on it again.
+			if (task != null)
+			{
+				DestroyLoadedResource(task.url);
+			}
 			LoadTexture2D(newTask.tag, newTask.url, newTask.data);
 		}
 	}
@@ -697,6 +702,12 @@ public abstract class BaseController : MonoBehaviour
 		}
 		else
 		{
+			// A task that finished without a bundle is dropped first, so the new request loads
+			// instead of waiting on it again.
+			if (task != null)
+			{
+				DestroyLoadedResource(task.url);
+			}
 			LoadAssetBundleFromCacheOrDownload(newTask.tag, newTask.url, newTask.version, newTask.data);
 		}
 	}

@@ -5,6 +5,12 @@ using System;
 
 public class BaseData
 {
+	/// <summary>
+	/// True while this object's fields are being written, so a field that refers back to it is
+	/// named and not entered again.
+	/// </summary>
+	private bool mLogging;
+
 	public BaseData()
 	{
 	}
@@ -40,12 +46,25 @@ public class BaseData
 		{
 			sb.Append(preSpace).Append(name).Append(':').Append(this.GetType().Name).Append(":{").Append('\n');
 		}
-		foreach (FieldInfo field in fields)
+		if (mLogging)
 		{
-			// Static fields belong to the type, not the instance, so they are left out.
-			if (field.IsStatic) continue;
-			object value = field.GetValue(this);
-			logObjectString(sb, field.Name, value, newSpace);
+			sb.Append(preSpace).Append('}').Append('\n');
+			return;
+		}
+		mLogging = true;
+		try
+		{
+			foreach (FieldInfo field in fields)
+			{
+				// Static fields belong to the type, not the instance, so they are left out.
+				if (field.IsStatic) continue;
+				object value = field.GetValue(this);
+				logObjectString(sb, field.Name, value, newSpace);
+			}
+		}
+		finally
+		{
+			mLogging = false;
 		}
 		// The hash code is appended so that separate instances with equal fields can still be told
 		// apart in logs.
@@ -78,9 +97,9 @@ public class BaseData
 	{
 		string newSpace = preSpace+"  ";
 		sb.Append(preSpace).Append(arrayName).Append(":[").Append('\n');
-		for (int i = 0; i < array.Length; i++)
+		// foreach visits every element of an array of any rank, row by row.
+		foreach (object obj in array)
 		{
-			object obj = array.GetValue(i);
 			// Array elements of a BaseData type nest with deeper indent; other elements print one
 			// per line, each followed by a comma.
 			if (obj != null && obj is BaseData)

@@ -66,7 +66,7 @@ public class BindAroundToTarget : MonoBehaviour {
 			break;
 		case Plane2D.YZ:
 			this.transform.position = new Vector3 (this.transform.position.x, bindTarget.position.y + positionOffset.x, bindTarget.position.z + positionOffset.y);
-			this.transform.RotateAround (bindTarget.position, Vector3.left, targetRotation.x);
+			this.transform.RotateAround (bindTarget.position, Vector3.right, targetRotation.x);
 			break;
 		}
 

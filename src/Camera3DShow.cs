@@ -67,7 +67,7 @@ public class Camera3DShow : MonoBehaviour {
 	private float xRotated = 0;
 	private float yRotated = 0;
 
-	void FixedUpdate () {
+	void Update () {
 		if (target == null || !showStarted)
 			return;
 
@@ -136,8 +136,8 @@ public class Camera3DShow : MonoBehaviour {
 		}
 
 		if (targetAutoRotate) {
-			// Runs in FixedUpdate, so autoRotateSpeed is degrees per second of fixed time.
-			target.Rotate (Vector3.up, autoRotateSpeed * Time.fixedDeltaTime);
+			// Runs once a frame, with the touch it read, so autoRotateSpeed is degrees per second.
+			target.Rotate (Vector3.up, autoRotateSpeed * Time.deltaTime);
 		}
     }
 

@@ -34,9 +34,10 @@ public class ChangeBSC : MonoBehaviour
 		{
 			curShader = Shader.Find("Custom/BSC_Effect");
 		}
-		if (curShader!=null && !curShader.isSupported)
+		if (curShader == null || !curShader.isSupported)
 		{
 			enabled = false;
+			return;
 		}
 			
 		Renderer render = GetComponent<Renderer>();
@@ -102,11 +103,15 @@ public class ChangeBSC : MonoBehaviour
 		}
 	}
 	
-	private void OnDisable()
+	private void OnDestroy()
 	{
 		if (bscMat != null)
 		{
 			DestroyImmediate(bscMat);
+		}
+		if (aimTexture != null)
+		{
+			DestroyImmediate(aimTexture);
 		}
 	}
 }

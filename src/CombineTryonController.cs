@@ -515,10 +515,10 @@ public class CombineTryonController : BaseController {
 
             // The active render texture is swapped only for the read and restored afterwards, so
             // later rendering is not left pointing at the screenshot target.
+            yield return new WaitForEndOfFrame();
+
             RenderTexture currentActiveRT = RenderTexture.active;
             RenderTexture.active = screenshotRT;
-
-            yield return new WaitForEndOfFrame();
 
             data = U3DUtils.CaptureScreenshot(new Rect(0, 0, width, height), TextureFormat.RGB24, U3DUtils.ImageFormat.PNG);
 
@@ -527,6 +527,10 @@ public class CombineTryonController : BaseController {
             // When a capture plane exists, the render texture is kept alive as that plane's
             // texture. Otherwise it is destroyed here, because nothing else references it.
             if( captureScreenPlane != null ) {
+                // The earlier screenshot's render texture is released as this one takes its place.
+                if( captureScreenPlane.GetComponent<Renderer>().material.mainTexture is RenderTexture ) {
+                    GameObject.Destroy(captureScreenPlane.GetComponent<Renderer>().material.mainTexture);
+                }
                 captureScreenPlane.GetComponent<Renderer>().material.mainTexture = screenshotRT;
                 captureScreenPlane.SetActive(true);
             } else {
@@ -1073,8 +1077,9 @@ public class CombineTryonController : BaseController {
         if( layer == null ) {
             return;
         }
-        // Texture resources are released only when textures were actually loaded into the model.
-        if( layer.model != null && layer.model.texture2DArray != null ) {
+        // Each texture url of the model is released; one that was never loaded has no task and is
+        // passed over.
+        if( layer.model != null && layer.model.textureUrl != null ) {
             foreach( string url in layer.model.textureUrl ) {
                 DestroyLoadedResource(url);
             }
@@ -1154,6 +1159,9 @@ public class CombineTryonController : BaseController {
     }
 
     public void HideOrRemoveSelectedModle() {
+        if( mSelectTryonObject == null ) {
+            return;
+        }
         hideOrRemoveModle(mSelectTryonObject);
     }
 
@@ -1427,9 +1435,11 @@ public class CombineTryonController : BaseController {
                 break;
 
             case "ACTION":
+                // Like the other modes, ACTION needs a selection.
+                if( mSelectTryonObject == null ) {
+                    break;
+                }
                 SetState(State.ACTION);
-                // ACTION assumes a selection exists; the component helper is given
-                // mSelectTryonObject as is.
                 TryonObjectManager controller = Tools.EnsureTryonObjectManagerComponent(mSelectTryonObject);
                 controller.SetImageAlphaAmount(0.3f);
                 ShowFloatMenu(mSelectTryonObject);
@@ -1599,8 +1609,11 @@ public class CombineTryonController : BaseController {
     }
 
     public void OpenSelectedTryonObjectErasure() {
-        // Erasure does not check for a selection. The shared erasure object is switched to edit
-        // with a brush at 50%, which is 0.055.
+        if( mSelectTryonObject == null ) {
+            return;
+        }
+
+        // The shared erasure object is switched to edit with a brush at 50%, which is 0.055.
         SetState(State.ERASURE);
         TryonObjectManager controller = Tools.EnsureTryonObjectManagerComponent(mSelectTryonObject);
         controller.SetImageAlphaAmount(0.3f);

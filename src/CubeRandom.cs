@@ -45,8 +45,8 @@ public class CubeRandom : MonoBehaviour
             for (int j = 0; j < g1.Length; j++)
             {
                 // The upper bound of Random.Range for int is exclusive, so the index is from 3 to
-                // Length−2.
-                random = Random.Range(3,g1.Length - 1);
+                // Length−2; with four cubes or fewer it is the last one, Length−1.
+                random = Random.Range(Mathf.Min(3, g1.Length - 1),g1.Length - 1);
                 for (int i = 0; i < g1.Length; i++)
                 {
                     g1[i].gameObject.SetActive(false);

@@ -405,8 +405,8 @@ public class DiamondFlashingV2 : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Picks one random piece into the display slot and then hides every piece; the same pattern
-	/// repeats in the group methods below.
+	/// Picks one random piece into the display slot, then shows it and hides every other piece;
+	/// the same pattern repeats in the group methods below.
 	/// </summary>
 	void RandomDiamondCore3(){
 		int index = 0;
@@ -418,7 +418,7 @@ public class DiamondFlashingV2 : MonoBehaviour
 		}
 		for (index = 0; index < diamondCore_3.Length; index++) {
 			if (diamondCore_3 [index] != null) {
-				diamondCore_3[index].gameObject.SetActive (false);
+				diamondCore_3[index].gameObject.SetActive (System.Array.IndexOf (diamondCore_3_Display, diamondCore_3 [index]) >= 0);
 			}
 		}
 	}
@@ -432,7 +432,7 @@ public class DiamondFlashingV2 : MonoBehaviour
 		}
 		for (index = 0; index < diamondDebris.Length; index++) {
 			if (diamondDebris [index] != null) {
-				diamondDebris[index].gameObject.SetActive (false);
+				diamondDebris[index].gameObject.SetActive (System.Array.IndexOf (diamondDebris_Display, diamondDebris [index]) >= 0);
 			}
 		}
 	}
@@ -446,7 +446,7 @@ public class DiamondFlashingV2 : MonoBehaviour
 		}
 		for (index = 0; index < diamondGroup_1.Length; index++) {
 			if (diamondGroup_1 [index] != null) {
-				diamondGroup_1[index].gameObject.SetActive (false);
+				diamondGroup_1[index].gameObject.SetActive (System.Array.IndexOf (diamondGroup_1_Display, diamondGroup_1 [index]) >= 0);
 			}
 		}
 	}
@@ -460,7 +460,7 @@ public class DiamondFlashingV2 : MonoBehaviour
 		}
 		for (index = 0; index < diamondGroup_2.Length; index++) {
 			if (diamondGroup_2 [index] != null) {
-				diamondGroup_2[index].gameObject.SetActive (false);
+				diamondGroup_2[index].gameObject.SetActive (System.Array.IndexOf (diamondGroup_2_Display, diamondGroup_2 [index]) >= 0);
 			}
 		}
 	}
@@ -474,7 +474,7 @@ public class DiamondFlashingV2 : MonoBehaviour
 		}
 		for (index = 0; index < diamondGroup_3.Length; index++) {
 			if (diamondGroup_3 [index] != null) {
-				diamondGroup_3[index].gameObject.SetActive (false);
+				diamondGroup_3[index].gameObject.SetActive (System.Array.IndexOf (diamondGroup_3_Display, diamondGroup_3 [index]) >= 0);
 			}
 		}
 	}
@@ -488,7 +488,7 @@ public class DiamondFlashingV2 : MonoBehaviour
 		}
 		for (index = 0; index < diamondGroup_4.Length; index++) {
 			if (diamondGroup_4 [index] != null) {
-				diamondGroup_4[index].gameObject.SetActive (false);
+				diamondGroup_4[index].gameObject.SetActive (System.Array.IndexOf (diamondGroup_4_Display, diamondGroup_4 [index]) >= 0);
 			}
 		}
 	}

@@ -463,6 +463,8 @@ public class FingerGestureCreater : MonoBehaviour
         // This recognizer is enabled only when gestureDragEvent is set, so a disabled
         // single-finger drag can still exist next to an enabled two-finger drag.
         mDragRecognizer.enabled = gestureDragEvent;
+        // A recognizer found on the target may have been set to two fingers; this slot is one.
+        mDragRecognizer.RequiredFingerCount = 1;
         // Both drag recognizers are marked exclusive.
         mDragRecognizer.IsExclusive = true;
         mDragRecognizer.EventMessageTarget = eventMessageTarget;

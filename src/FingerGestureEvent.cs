@@ -386,9 +386,9 @@ public class FingerGestureEvent : MonoBehaviour
 		}
 		
 		// When simultaneous mode is off, whichever gesture produced a real change first blocks the
-		// other until it ends.
+		// other until it ends; the other's end still passes, so its state is cleared.
 		if(!supportPinchAndTwistSimultaneous &&
-		   mTwistStarted)
+		   mTwistStarted && gesture.Phase != ContinuousGesturePhase.Ended)
 		{
 			return;
 		}
@@ -444,7 +444,7 @@ public class FingerGestureEvent : MonoBehaviour
 		}
 		
 		if( !supportPinchAndTwistSimultaneous &&
-		  mPinchStarted )
+		  mPinchStarted && gesture.Phase != ContinuousGesturePhase.Ended )
 		{
 			return;
 		}

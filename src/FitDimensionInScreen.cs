@@ -40,7 +40,7 @@ public class FitDimensionInScreen : MonoBehaviour {
 			return;
 		}
 		
-		Vector2 worldSize = U3DUtils.ScreenToWorldSize (Camera.main, new Vector2 (Screen.width, Screen.height), 0);
+		Vector2 worldSize = U3DUtils.ScreenToWorldSize (mainCamera, new Vector2 (Screen.width, Screen.height), 0);
 		Vector3 fitSize = fitTarget.GetComponent<Collider> ().bounds.size;
 
 		// Screen size in world units divided by current bounds. World width 10 and bounds 5 gives

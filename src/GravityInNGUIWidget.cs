@@ -83,26 +83,27 @@ public class GravityInNGUIWidget : MonoBehaviour
 
         // The offset is in the widget's local units, measured from its centre. For example, a
         // 200x100 widget with TopRight and zero margins gives (100, 50). Integer division
-        // truncates odd sizes, so a width of 201 also gives 100.
+        // truncates odd sizes, so a width of 201 also gives 100. Each margin moves the target in
+        // from its own side.
         Vector2 offset;
         switch (gravity)
         {
             case Gravity.TopLeft:
-                offset = new Vector2(-uiWidget.width / 2 + marginLeft, uiWidget.height / 2 + marginTop); break;
+                offset = new Vector2(-uiWidget.width / 2 + marginLeft, uiWidget.height / 2 - marginTop); break;
             case Gravity.TopCenter:
-                offset = new Vector2(0, uiWidget.height / 2); break;
+                offset = new Vector2(0, uiWidget.height / 2 - marginTop); break;
             case Gravity.TopRight:
-                offset = new Vector2(uiWidget.width / 2 + marginRight, uiWidget.height / 2 + marginTop); break;
+                offset = new Vector2(uiWidget.width / 2 - marginRight, uiWidget.height / 2 - marginTop); break;
             case Gravity.LeftCenter:
                 offset = new Vector2(-uiWidget.width / 2 + marginLeft, 0); break;
             case Gravity.RightCenter:
-                offset = new Vector2(uiWidget.width / 2 + marginRight, 0); break;
+                offset = new Vector2(uiWidget.width / 2 - marginRight, 0); break;
             case Gravity.BottomLeft:
                 offset = new Vector2(-uiWidget.width / 2 + marginLeft, -uiWidget.height / 2 + marginBottom); break;
             case Gravity.BottomCenter:
                 offset = new Vector2(0, -uiWidget.height / 2 + marginBottom); break;
             case Gravity.BottomRight:
-                offset = new Vector2(uiWidget.width / 2 + marginRight, -uiWidget.height / 2 + marginBottom); break;
+                offset = new Vector2(uiWidget.width / 2 - marginRight, -uiWidget.height / 2 + marginBottom); break;
             default:
                 offset = Vector2.zero; break;
         }

@@ -96,8 +96,8 @@ public class Necklace2DIK : MonoBehaviour {
 			}
 			
 			// The direction is always measured right-to-left, so toTargetAngle means the same
-			// thing in both branches.
-			toTargetW = leftTargetPosition - rightTargetPosition;
+			// thing in both branches; it is taken from the right end where it now stands.
+			toTargetW = leftTargetPosition - RightTransform.position;
 			
 			toTargetAngle =  Mathf.Atan2 (toTargetW.y, toTargetW.x) * Mathf.Rad2Deg;
 			

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Relays calls between the native Android activity and the try-on scenes; each Call method
@@ -409,9 +410,9 @@ public class PlatformMessageHandler : MonoBehaviour {
 			CombineTryonController.instance.LoadImage(imageInfo);
 		}
 		else {
-			// Images queued here are keyed by tag, and Dictionary.Add throws when the same tag
-			// arrives twice before the controller exists.
-			CombineTryonController.preLoadImageDict.Add(imageInfo.tag, imageInfo);
+			// Images queued here are keyed by tag; the same tag sent again before the controller
+			// exists replaces the earlier info.
+			CombineTryonController.preLoadImageDict[imageInfo.tag] = imageInfo;
 		}
 	}
 	
@@ -599,10 +600,9 @@ public class PlatformMessageHandler : MonoBehaviour {
 		LogUtil.Log(TAG, "NotifySetErasureBrushSize: " + percent);
 		
 		if (CombineTryonController.instance != null) {
-			// Convert.ToSingle uses the current culture, so a decimal comma or point is read
-			// according to the device locale, and text that is not a number throws
-			// FormatException.
-			CombineTryonController.instance.SetErasureBrushSizeByPercent(Convert.ToSingle(percent));
+			// Read with the invariant culture, so a decimal point means the same on every device
+			// locale, and text that is not a number throws FormatException.
+			CombineTryonController.instance.SetErasureBrushSizeByPercent(Convert.ToSingle(percent, CultureInfo.InvariantCulture));
 		}
 	}
 	
@@ -610,7 +610,7 @@ public class PlatformMessageHandler : MonoBehaviour {
 		LogUtil.Log(TAG, "NotifySetOtherErasureBrushSize: " + percent);
 		
 		if (CombineTryonController.instance != null) {
-			CombineTryonController.instance.SetOtherErasureBrushSizeByPercent(Convert.ToSingle(percent));
+			CombineTryonController.instance.SetOtherErasureBrushSizeByPercent(Convert.ToSingle(percent, CultureInfo.InvariantCulture));
 		}
 	}
 
@@ -637,7 +637,7 @@ public class PlatformMessageHandler : MonoBehaviour {
 		
 		if (CombineTryonController.instance != null) {
 			string attr = items[0];
-			float percent = Convert.ToSingle(items[1]);
+			float percent = Convert.ToSingle(items[1], CultureInfo.InvariantCulture);
 			CombineTryonController.instance.SetSelectedTryonObjectAttribute(attr, percent);
 		}
 	}

@@ -89,7 +89,7 @@ public class RingRenderScript : MonoBehaviour{
 		Destroy (finger);
 		finger = null;
 		
-		Destroy (mGhostCamera);
+		Destroy (mGhostCamera.gameObject);
 		mGhostCamera = null;
 		
 		Destroy (shadowPlane);

@@ -77,6 +77,9 @@ public class ShowController : CombineTryonController {
 
         AutoRotate autoRotate = Tools.EnsureAutoRotate(showRoot);
         autoRotate.enabled = true;
+        // The spin and drag axes start from their defaults too; type 256 sets its own below.
+        autoRotate.axis = Vector3.forward;
+        Tools.ensureDragRotate(showRoot).dragXAxis = Vector3.forward;
 
         // This loop dereferences tryonObjects before the null check further down, so a null array
         // throws here; callers must pass an array.

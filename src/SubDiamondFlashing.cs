@@ -96,7 +96,7 @@ public class SubDiamondFlashing : MonoBehaviour{
 	}
 
 	public void RandomFlashing () {
-		if (flashingObjects == null) {
+		if (flashingObjects == null || flashingObjects.Length == 0) {
 			return;
 		}
 		
@@ -106,7 +106,7 @@ public class SubDiamondFlashing : MonoBehaviour{
 		}
 		
 		// Indexes are drawn with repetition, so fewer than randomFlashingCount distinct facets may
-		// light up. If the array is empty, Range(0,0) returns 0 and indexing it throws.
+		// light up.
 		int[] randomIndex = new int[randomFlashingCount];
 		
 		for (int i = 0; i < randomFlashingCount; i++) {

@@ -2921,6 +2921,9 @@ public class TryonObjectManager : MonoBehaviour {
         case "右小腿长度":
 			SetCrusRLengthPercentValue(percent);
 			break;
+		case "项链开口宽":
+			necklaceWidthSliderValue = convertPercentToSlider(clampPercentValue(percent));
+			break;
 		}
 	}
 

@@ -20,7 +20,8 @@ public sealed class U3DUtils
         foreach (Transform transform in transforms)
         {
             SkinnedMeshRenderer skinnedMeshRenderer = transform.GetComponent<SkinnedMeshRenderer>();
-            if (skinnedMeshRenderer != null)
+            // The clone root itself stays; its renderer is reused for the merged mesh below.
+            if (skinnedMeshRenderer != null && transform != cloneObject.transform)
             {
                 // The renderer object is unparented before Destroy because Destroy is deferred to
                 // the end of the frame, so the later GetComponentsInChildren on the clone no
@@ -100,16 +101,16 @@ public sealed class U3DUtils
 
     /// <summary>
     /// Sets the layer on this object and its descendants. Children are visited in order, and a
-    /// sibling that matches the Camera type check stops the remaining siblings.
+    /// child that holds a Camera is skipped with its own children.
     /// </summary>
     public static void SetLayerRecursively(Transform transform, int layer)
     {
         transform.gameObject.layer = layer;
         foreach (Transform childTransform in transform)
         {
-            if (childTransform.GetType() == typeof(Camera))
+            if (childTransform.GetComponent<Camera>() != null)
             {
-                break;
+                continue;
             }
             SetLayerRecursively(childTransform, layer);
         }
@@ -744,6 +745,7 @@ public sealed class U3DUtils
         {
             Graphics.Blit(codedRenderTextures[i - 1], codedRenderTextures[i], blurMaterial);
         }
+        UnityEngine.Object.Destroy(blurMaterial);
 
         return codedRenderTextures;
     }

@@ -74,6 +74,9 @@ public class ComponentTests {
 		TestHost.Frames(1);
 		Assert.Single(tagged, On);
 		Assert.False(On("c0"));
+		// Two cubes assigned: the pick stays inside them.
+		Assert.Single(new[] { "p0", "p1" }, On);
+		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]
@@ -116,7 +119,9 @@ public class ComponentTests {
 		Assert.Equal(textures.Take(shown.Count).Select(t => t.name), shown);
 		Assert.Equal(shown.Last(), Tex("Diamond_crown_inside"));
 		Assert.Equal(50 / 255f, TestHost.Find("Diamond_crown").GetComponent<Renderer>().sharedMaterial.GetColor("_ReflectColor").a, 4);
-		Assert.False(On("Diamond_core3_Arr01") || On("Diamond_Group3_05") || On("lens-flare_2"));
+		// The reshuffle shows one pick of each group (core3 holds all three of its pieces); lens flares stay off.
+		Assert.Single(new[] { "Diamond_core3_Arr01", "Diamond_core3_Arr02", "Diamond_core3_Arr03" }, On);
+		Assert.False(On("lens-flare_2"));
 		Assert.True(On("facet"));
 		Assert.NotNull(TestHost.Find("Diamond_U5_Def_8-13").GetComponent<SubDiamondFlashing>());
 		ParticleSystem sparks = TestHost.Find("sparks").GetComponent<ParticleSystem>();
@@ -177,6 +182,8 @@ public class ComponentTests {
 	public void FitDimensionInScreenScalesColliderToScreenWorldSize() {
 		StartWithModel("CombineTryon", TestHost.Data("comp-screen.unity3d"));
 		Near(new Vector3(1.125f, 2, 1), T("fit").GetComponent<Collider>().bounds.size);
+		// Its own camera, of orthographic size 2, sees twice as much.
+		Near(new Vector3(2.25f, 4, 1), T("fit3").GetComponent<Collider>().bounds.size);
 	}
 
 	// ---------- Rules and branches those jobs rest on.

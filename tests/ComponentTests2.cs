@@ -121,6 +121,11 @@ public class ComponentTests2 {
 		};
 		Assert.InRange(framesUntilPassed(1.5f), 1, 19);
 		Assert.InRange(framesUntilPassed(0.7f), 17, 19);
+		// Turned off and on again, it keeps its effect material and passes the next change.
+		bsc.enabled = false;
+		bsc.enabled = true;
+		Assert.InRange(framesUntilPassed(1.2f), 1, 19);
+		Assert.True(bscMat);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -217,6 +222,15 @@ public class ComponentTests2 {
 		at("BtnZRotate", frame.width / 2, frame.height / 2);
 		at("BtnXYRotate", -frame.width / 2, -frame.height / 2);
 		at("BtnMidMenu", 0, -frame.height / 2);
+		// Each margin moves its button in from its own side.
+		foreach (string button in new[] { "BtnMove", "BtnZRotate" }) {
+			GravityInNGUIWidget g = C<GravityInNGUIWidget>(button);
+			g.marginLeft = g.marginRight = 10;
+			g.marginTop = 20;
+		}
+		TestHost.Frames(1);
+		at("BtnMove", -frame.width / 2 + 10, frame.height / 2 - 20);
+		at("BtnZRotate", frame.width / 2 - 10, frame.height / 2 - 20);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -230,7 +244,7 @@ public class ComponentTests2 {
 		// Position from its own target, x only; scale made uniform from z, then y from the (fallback) target.
 		Near(new Vector3(other.position.x, y, follow2.position.z), follow2.position);
 		Near(new Vector3(3, lead.lossyScale.y, 3), follow2.lossyScale);
-		lead.rotation = Quaternion.Euler(0, 30, 40);
+		lead.rotation = Quaternion.Euler(20, 30, 40);
 		TestHost.Frames(1);
 		Near(Quaternion.identity, follow2.rotation, Turn);
 		// reverse turns the other way, followRotate keeps the turn; XZ orbits about up by the y turn, keeping its own y.
@@ -238,6 +252,9 @@ public class ComponentTests2 {
 		Near(Z(-40), T("orbit2").rotation, Turn);
 		Vector3 o3 = lead.position + Quaternion.Euler(0, 30, 0) * new Vector3(0, 0, 0.5f);
 		Near(new Vector3(o3.x, T("orbit3").position.y, o3.z), T("orbit3").position);
+		// YZ orbits about x by the x turn, the same way as the target, keeping its own x.
+		Vector3 o4 = lead.position + Quaternion.Euler(20, 0, 0) * new Vector3(0, 0.5f, 0);
+		Near(new Vector3(T("orbit4").position.x, o4.y, o4.z), T("orbit4").position);
 		Assert.Empty(Engine.Errors);
 	}
 
@@ -266,6 +283,12 @@ public class ComponentTests2 {
 		l.position += new Vector3(5, 0, 0);
 		TestHost.Frames(1);
 		Near(r.position + new Vector3(2 * Mathf.Sqrt(2), 0, 0), l.position);
+		// The right end pulled too far comes back too (the frame after the left end settled), and the pendant hangs straight between the ends.
+		TestHost.Frames(1);
+		r.position += new Vector3(-5, -3, 0);
+		TestHost.Frames(1);
+		Assert.Equal(2 * Mathf.Sqrt(2), Vector3.Distance(l.position, r.position), 3);
+		Near((l.position + r.position) / 2, b.position);
 		Assert.Empty(Engine.Errors);
 	}
 }

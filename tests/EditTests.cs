@@ -205,6 +205,7 @@ public class EditTests {
 		AndroidHost.Clear();
 		Quaternion before = ring.rotation;
 		TestHost.Run(H("NotifyMirrorSelectedModel x"), H("NotifyResetSelectedModel x"), H("NotifyChangeSelectedModelState TONING"),
+			H("NotifyChangeSelectedModelState ERASURE"), H("NotifyChangeSelectedModelState ACTION"),
 			H("NotifySetSelectedTryonObjectAttribute 缩放@80"), H("NotifyCallBackSelectedTryonObjectAttribute 缩放"));
 		Assert.Empty(TestHost.Calls());
 		Assert.Equal(before, ring.rotation);
@@ -222,6 +223,11 @@ public class EditTests {
 		Near(5f, ring.localScale.x);
 		Near(0f, Bone(ring, "diamond").GetComponent<Renderer>().material.GetFloat("_AlphaAmount"));
 		Assert.Equal(new[] { "onTryonObjectAttributeChanged(缩放, 100)" }, TestHost.Calls());
+		// A decimal point reads the same where the locale writes a decimal comma.
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try { TestHost.Run(H("NotifySetSelectedTryonObjectAttribute 缩放@62.5")); } finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+		Near(2f, ring.localScale.x);
 	}
 
 	[Fact]

@@ -55,6 +55,11 @@ public class ErasureCaptureTests {
 		TestHost.Run("PlatformMessageHandler NotifyCloseSelectedTryonObjectErasure x");
 		Assert.Equal(ErasureController.State.NORMAL, Erasure().state);
 		Assert.Equal(new[] { "onErasureBrushSizeChanged(50)", "onErasureBrushSizeChanged(100)", "onErasureStateChanged(NORMAL)" }, TestHost.Calls().Skip(5));
+		// A decimal point reads the same where the locale writes a decimal comma.
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try { TestHost.Run("PlatformMessageHandler NotifySetOtherErasureBrushSize 12.5"); } finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+		Assert.Equal(0.02125f, Erasure().brushSize, 5);
 	}
 
 	[Fact]

@@ -332,6 +332,12 @@ public class LibraryTests {
 		Assert.Equal("}", lines[lines.Length - 2]);
 		LogUtil.isPrintLog = false;
 		try { Assert.Equal("", data.ToLogString()); } finally { LogUtil.isPrintLog = true; }
+		// A field referring back to its object is named, not entered again; a two-dimensional array lists every element.
+		var task = new BaseController.LoadTask();
+		task.data = task;
+		Assert.Contains("  data:LoadTask:{\n  }\n", task.ToLogString());
+		task.data = new[,] { { 1, 2 }, { 3, 4 } };
+		Assert.Contains("  data:[\n    1,\n    2,\n    3,\n    4,\n  ]\n", task.ToLogString());
 
 		var layers = new[] { 3, 1, 2, 1 }.Select(l => new LayerInfo { model = new ModelInfo { layer = l, id = "" + l } }).ToList();
 		layers.Sort();

@@ -221,5 +221,12 @@ public class ModelTests {
 		Assert.Contains("onModelLoadFinished(m, 0, null, False)", calls);
 		Assert.Contains("onModelLoadFinished(f, 1, null, False)", calls);
 		Assert.Equal(2, Models().Count);
+
+		// A path that is the start of an already loaded one still loads its own bundle.
+		string older = Temp("model-gem.unity3d.old", "model-gem BoxCollider\nmodel-gem/old\n");
+		string gem = Path.Combine(Path.GetDirectoryName(older), "model-gem.unity3d");
+		File.WriteAllText(gem, "model-gem BoxCollider\nmodel-gem/new\n");
+		TestHost.Run(AddModel("o", older, 291), AddModel("g", gem, 291));
+		Assert.NotNull(Model("g").transform.Find("new"));
 	}
 }

@@ -174,5 +174,11 @@ public class RuleTests {
 		Assert.Null(clone.transform.Find("Hat"));
 		Assert.Same(hips, body.bones[0]);
 		Assert.NotNull(avatar.Find("Body"));
+
+		// A source whose root holds the renderer gives a live clone with that mesh.
+		GameObject solo = U3DUtils.CombineSkinnedMeshes(body.gameObject);
+		TestHost.Frames(1);
+		Assert.True(solo);
+		Assert.Equal(2, solo.GetComponent<SkinnedMeshRenderer>().sharedMesh.subMeshCount);
 	}
 }

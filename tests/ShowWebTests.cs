@@ -56,6 +56,10 @@ public class ShowWebTests {
 		TestHost.Frames(60);
 		Assert.True(Quaternion.Angle(before, ShowRoot.rotation) > 5f);
 		Near(Quaternion.Euler(-20f, 0, 0) * Vector3.up, ShowRoot.up);
+		// A ring loaded next spins and drags about the default axes again.
+		TestHost.Run(AddShow("r1", 291, "show-ring.unity3d"));
+		Assert.Equal(Vector3.forward, ShowRoot.GetComponent<AutoRotate>().axis);
+		Assert.Equal(Vector3.forward, ShowRoot.GetComponent<DragRotate>().dragXAxis);
 
 		EnterShow();
 		TestHost.Run(AddShow("e1", 289, "show-ear.unity3d"));
