@@ -62,9 +62,14 @@ public class HttpUtils
 		StringBuilder sb = new StringBuilder();
 
 		sb.Append(baseUrl);
-		if (!baseUrl.EndsWith("?"))
+		// A url that already has a query gets the pairs after an "&".
+		if (!baseUrl.Contains("?"))
 		{
 			sb.Append("?");
+		}
+		else if (!baseUrl.EndsWith("?") && !baseUrl.EndsWith("&"))
+		{
+			sb.Append("&");
 		}
 
 		sb.Append(MakeKeyValuePairsToText(requestParams));
