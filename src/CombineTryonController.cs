@@ -513,10 +513,10 @@ public class CombineTryonController : BaseController {
                 mainCamera.targetTexture = null;
             }
 
-            // The active render texture is swapped only for the read and restored afterwards, so
-            // later rendering is not left pointing at the screenshot target.
             yield return new WaitForEndOfFrame();
 
+            // The active render texture is swapped only for the read and restored afterwards, so
+            // later rendering is not left pointing at the screenshot target.
             RenderTexture currentActiveRT = RenderTexture.active;
             RenderTexture.active = screenshotRT;
 
@@ -528,8 +528,8 @@ public class CombineTryonController : BaseController {
             // texture. Otherwise it is destroyed here, because nothing else references it.
             if( captureScreenPlane != null ) {
                 // The earlier screenshot's render texture is released as this one takes its place.
-                if( captureScreenPlane.GetComponent<Renderer>().material.mainTexture is RenderTexture ) {
-                    GameObject.Destroy(captureScreenPlane.GetComponent<Renderer>().material.mainTexture);
+                if( captureScreenPlane.GetComponent<Renderer>().material.mainTexture is RenderTexture earlierRT ) {
+                    GameObject.Destroy(earlierRT);
                 }
                 captureScreenPlane.GetComponent<Renderer>().material.mainTexture = screenshotRT;
                 captureScreenPlane.SetActive(true);
