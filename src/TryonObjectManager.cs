@@ -744,7 +744,7 @@ public class TryonObjectManager : MonoBehaviour {
 					CombineTryonController.CommonClothesModel.scaleSliderValue[0] = scaleSliderValue;
 				}
 
-				notifyTryonObjectAttributeChanged("缩放", mScaleSliderValue);
+				notifyTryonObjectAttributeChanged(Consts.attr_scale, mScaleSliderValue);
 			}
 			// Recomputed every frame from the world scale. It reflects parent scaling as well as
 			// the slider.
@@ -766,7 +766,7 @@ public class TryonObjectManager : MonoBehaviour {
 					CombineTryonController.CommonClothesModel.rotateZSliderValue[0] = rotateZSliderValue;
 				}
 
-				notifyTryonObjectAttributeChanged("水平旋转", mRotateZSliderValue);
+				notifyTryonObjectAttributeChanged(Consts.attr_z_rotate, mRotateZSliderValue);
 			}
 			rotateYSliderValue = clampSliderValue(rotateYSliderValue);
 			if (mRotateYSliderValue != rotateYSliderValue) {
@@ -780,7 +780,7 @@ public class TryonObjectManager : MonoBehaviour {
 					CombineTryonController.CommonClothesModel.rotateYSliderValue[0] = rotateYSliderValue;
 				}
 
-				notifyTryonObjectAttributeChanged("纵向旋转", mRotateYSliderValue);
+				notifyTryonObjectAttributeChanged(Consts.attr_y_rotate, mRotateYSliderValue);
 			}
 			rotateXSliderValue = clampSliderValue(rotateXSliderValue);
 			if (mRotateXSliderValue != rotateXSliderValue) {
@@ -796,7 +796,7 @@ public class TryonObjectManager : MonoBehaviour {
 					CombineTryonController.CommonClothesModel.rotateXSliderValue[0] = rotateXSliderValue;
 				}
 
-				notifyTryonObjectAttributeChanged("横向旋转", mRotateXSliderValue);
+				notifyTryonObjectAttributeChanged(Consts.attr_x_rotate, mRotateXSliderValue);
 			}
 
 			// The image amounts go to every child material as shader values once one of them changes.
@@ -819,148 +819,148 @@ public class TryonObjectManager : MonoBehaviour {
 			// it. The spine and the right side turn clockwise for a positive slider, as the item's Z
 			// slider does; the left side and the neck, whose drags count the other way round in
 			// changeIKRotateSlider, turn anticlockwise, so each handle follows the finger.
-			if (bodySliderChanged("弯腰3", ref body3RotateSliderValue, ref mBody3RotateSliderValue)) {
+			if (bodySliderChanged(Consts.attr_body3_rotate, ref body3RotateSliderValue, ref mBody3RotateSliderValue)) {
 				rotateBone(body3, -mBody3RotateSliderValue * body3RotateFactor);
 			}
-			if (bodySliderChanged("弯腰2", ref body2RotateSliderValue, ref mBody2RotateSliderValue)) {
+			if (bodySliderChanged(Consts.attr_body2_rotate, ref body2RotateSliderValue, ref mBody2RotateSliderValue)) {
 				rotateBone(body2, -mBody2RotateSliderValue * body2RotateFactor);
 			}
-			if (bodySliderChanged("弯腰", ref bodyRotateSliderValue, ref mBodyRotateSliderValue)) {
+			if (bodySliderChanged(Consts.attr_body_rotate, ref bodyRotateSliderValue, ref mBodyRotateSliderValue)) {
 				rotateBone(body, -mBodyRotateSliderValue * bodyRotateFactor);
 			}
-			if (bodySliderChanged("腰长2", ref body2LengthSliderValue, ref mBody2LengthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_body2_length, ref body2LengthSliderValue, ref mBody2LengthSliderValue)) {
 				moveBone(body2, Vector3.up, mBody2LengthSliderValue * body2LengthFactor);
 			}
-			if (bodySliderChanged("腰长", ref bodyLengthSliderValue, ref mBodyLengthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_body_length, ref bodyLengthSliderValue, ref mBodyLengthSliderValue)) {
 				moveBone(body, Vector3.up, mBodyLengthSliderValue * bodyLengthFactor);
 			}
-			if (bodySliderChanged("颈宽", ref neckWidthSliderValue, ref mNeckWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_neck_width, ref neckWidthSliderValue, ref mNeckWidthSliderValue)) {
 				scaleBone(collar, 1, neckWidthOriginScale * convertSliderToScale(mNeckWidthSliderValue, neckWidthScaleLimit));
 			}
-			if (bodySliderChanged("颈高", ref neckHeightSliderValue, ref mNeckHeightSliderValue)) {
+			if (bodySliderChanged(Consts.attr_neck_height, ref neckHeightSliderValue, ref mNeckHeightSliderValue)) {
 				scaleBone(collar, 0, neckHeightOriginScale * convertSliderToScale(mNeckHeightSliderValue, neckHeightScaleLimit));
 			}
-			if (bodySliderChanged("颈部旋转", ref neckRotateSliderValue, ref mNeckRotateSliderValue)) {
+			if (bodySliderChanged(Consts.attr_neck_rotate, ref neckRotateSliderValue, ref mNeckRotateSliderValue)) {
 				rotateBone(collar, mNeckRotateSliderValue * neckRotateFactor);
 			}
-			if (bodySliderChanged("胸围", ref chestWidthSliderValue, ref mChestWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_chest_width, ref chestWidthSliderValue, ref mChestWidthSliderValue)) {
 				moveBone(chestL, Vector3.right, mChestWidthSliderValue * chestWidthFactor);
 				moveBone(chestR, Vector3.left, mChestWidthSliderValue * chestWidthFactor);
 			}
-			if (bodySliderChanged("腰围", ref waistWidthSliderValue, ref mWaistWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_waist_width, ref waistWidthSliderValue, ref mWaistWidthSliderValue)) {
 				moveBone(waistL, Vector3.right, mWaistWidthSliderValue * waistWidthFactor);
 				moveBone(waistR, Vector3.left, mWaistWidthSliderValue * waistWidthFactor);
 			}
-			if (bodySliderChanged("项链开口宽", ref necklaceWidthSliderValue, ref mNecklaceWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_necklace_width, ref necklaceWidthSliderValue, ref mNecklaceWidthSliderValue)) {
 				moveBone(neckupL, Vector3.right, mNecklaceWidthSliderValue * necklaceWidthFactor);
 				moveBone(neckupR, Vector3.left, mNecklaceWidthSliderValue * necklaceWidthFactor);
 			}
-			if (bodySliderChanged("左臀围", ref natesLWidthSliderValue, ref mNatesLWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_nates_l_width, ref natesLWidthSliderValue, ref mNatesLWidthSliderValue)) {
 				moveBone(thighL, Vector3.zero, mNatesLWidthSliderValue * natesWidthFactor);
 			}
-			if (bodySliderChanged("右臀围", ref natesRWidthSliderValue, ref mNatesRWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_nates_r_width, ref natesRWidthSliderValue, ref mNatesRWidthSliderValue)) {
 				moveBone(thighR, Vector3.zero, mNatesRWidthSliderValue * natesWidthFactor);
 			}
-			if (bodySliderChanged("左肩宽", ref shoulderLWidthSliderValue, ref mShoulderLWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_shoulder_l_width, ref shoulderLWidthSliderValue, ref mShoulderLWidthSliderValue)) {
 				moveBone(upperarmL, Vector3.zero, mShoulderLWidthSliderValue * shoulderWidthFactor);
 			}
-			if (bodySliderChanged("右肩宽", ref shoulderRWidthSliderValue, ref mShoulderRWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_shoulder_r_width, ref shoulderRWidthSliderValue, ref mShoulderRWidthSliderValue)) {
 				moveBone(upperarmR, Vector3.zero, mShoulderRWidthSliderValue * shoulderWidthFactor);
 			}
-			if (bodySliderChanged("左肩高", ref shoulderLHeightSliderValue, ref mShoulderLHeightSliderValue)) {
+			if (bodySliderChanged(Consts.attr_shoulder_l_height, ref shoulderLHeightSliderValue, ref mShoulderLHeightSliderValue)) {
 				moveBone(shoulderL, Vector3.up, mShoulderLHeightSliderValue * shoulderHeightFactor);
 			}
-			if (bodySliderChanged("右肩高", ref shoulderRHeightSliderValue, ref mShoulderRHeightSliderValue)) {
+			if (bodySliderChanged(Consts.attr_shoulder_r_height, ref shoulderRHeightSliderValue, ref mShoulderRHeightSliderValue)) {
 				moveBone(shoulderR, Vector3.up, mShoulderRHeightSliderValue * shoulderHeightFactor);
 			}
-			if (bodySliderChanged("左肩旋转", ref shoulderLRotateSliderValue, ref mShoulderLRotateSliderValue)) {
+			if (bodySliderChanged(Consts.attr_shoulder_l_rotate, ref shoulderLRotateSliderValue, ref mShoulderLRotateSliderValue)) {
 				rotateBone(shoulderL, mShoulderLRotateSliderValue * shoulderRotateFactor);
 			}
-			if (bodySliderChanged("右肩旋转", ref shoulderRRotateSliderValue, ref mShoulderRRotateSliderValue)) {
+			if (bodySliderChanged(Consts.attr_shoulder_r_rotate, ref shoulderRRotateSliderValue, ref mShoulderRRotateSliderValue)) {
 				rotateBone(shoulderR, -mShoulderRRotateSliderValue * shoulderRotateFactor);
 			}
-			if (bodySliderChanged("左臂旋转", ref upperarmLRotateSliderValue, ref mUpperarmLRotateSliderValue)) {
+			if (bodySliderChanged(Consts.attr_upperarm_l_rotate, ref upperarmLRotateSliderValue, ref mUpperarmLRotateSliderValue)) {
 				rotateBone(upperarmL, mUpperarmLRotateSliderValue * upperarmRotateFactor);
 			}
-			if (bodySliderChanged("右臂旋转", ref upperarmRRotateSliderValue, ref mUpperarmRRotateSliderValue)) {
+			if (bodySliderChanged(Consts.attr_upperarm_r_rotate, ref upperarmRRotateSliderValue, ref mUpperarmRRotateSliderValue)) {
 				rotateBone(upperarmR, -mUpperarmRRotateSliderValue * upperarmRotateFactor);
 			}
-			if (bodySliderChanged("左上臂长", ref upperarmLLengthSliderValue, ref mUpperarmLLengthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_upperarm_l_length, ref upperarmLLengthSliderValue, ref mUpperarmLLengthSliderValue)) {
 				moveBone(forearmL, Vector3.zero, mUpperarmLLengthSliderValue * upperarmLengthFactor);
 			}
-			if (bodySliderChanged("右上臂长", ref upperarmRLengthSliderValue, ref mUpperarmRLengthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_upperarm_r_length, ref upperarmRLengthSliderValue, ref mUpperarmRLengthSliderValue)) {
 				moveBone(forearmR, Vector3.zero, mUpperarmRLengthSliderValue * upperarmLengthFactor);
 			}
-			if (bodySliderChanged("左前臂长", ref forearmLLengthSliderValue, ref mForearmLLengthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_forearm_l_length, ref forearmLLengthSliderValue, ref mForearmLLengthSliderValue)) {
 				moveBone(handL, Vector3.zero, mForearmLLengthSliderValue * forearmLengthFactor);
 			}
-			if (bodySliderChanged("右前臂长", ref forearmRLengthSliderValue, ref mForearmRLengthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_forearm_r_length, ref forearmRLengthSliderValue, ref mForearmRLengthSliderValue)) {
 				moveBone(handR, Vector3.zero, mForearmRLengthSliderValue * forearmLengthFactor);
 			}
-			if (bodySliderChanged("左前臂旋转", ref forearmLRotateSliderValue, ref mForearmLRotateSliderValue)) {
+			if (bodySliderChanged(Consts.attr_forearm_l_rotate, ref forearmLRotateSliderValue, ref mForearmLRotateSliderValue)) {
 				rotateBone(forearmL, mForearmLRotateSliderValue * forearmRotateFactor);
 			}
-			if (bodySliderChanged("右前臂旋转", ref forearmRRotateSliderValue, ref mForearmRRotateSliderValue)) {
+			if (bodySliderChanged(Consts.attr_forearm_r_rotate, ref forearmRRotateSliderValue, ref mForearmRRotateSliderValue)) {
 				rotateBone(forearmR, -mForearmRRotateSliderValue * forearmRotateFactor);
 			}
-			if (bodySliderChanged("左臂宽", ref armLWidthSliderValue, ref mArmLWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_arm_l_width, ref armLWidthSliderValue, ref mArmLWidthSliderValue)) {
 				scaleBone(upperarmL, 1, armLWidthOriginScale * convertSliderToScale(mArmLWidthSliderValue, armWidthScaleLimit));
 			}
-			if (bodySliderChanged("右臂宽", ref armRWidthSliderValue, ref mArmRWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_arm_r_width, ref armRWidthSliderValue, ref mArmRWidthSliderValue)) {
 				scaleBone(upperarmR, 1, armRWidthOriginScale * convertSliderToScale(mArmRWidthSliderValue, armWidthScaleLimit));
 			}
-			if (bodySliderChanged("左前臂宽", ref forearmLWidthSliderValue, ref mForearmLWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_forearm_l_width, ref forearmLWidthSliderValue, ref mForearmLWidthSliderValue)) {
 				scaleBone(forearmL, 1, forearmLWidthOriginScale * convertSliderToScale(mForearmLWidthSliderValue, forearmWidthScaleLimit));
 			}
-			if (bodySliderChanged("右前臂宽", ref forearmRWidthSliderValue, ref mForearmRWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_forearm_r_width, ref forearmRWidthSliderValue, ref mForearmRWidthSliderValue)) {
 				scaleBone(forearmR, 1, forearmRWidthOriginScale * convertSliderToScale(mForearmRWidthSliderValue, forearmWidthScaleLimit));
 			}
-			if (bodySliderChanged("左袖口宽", ref wristLWidthSliderValue, ref mWristLWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_wrist_l_width, ref wristLWidthSliderValue, ref mWristLWidthSliderValue)) {
 				scaleBone(handL, 1, wristLWidthOriginScale * convertSliderToScale(mWristLWidthSliderValue, wristWidthScaleLimit));
 			}
-			if (bodySliderChanged("右袖口宽", ref wristRWidthSliderValue, ref mWristRWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_wrist_r_width, ref wristRWidthSliderValue, ref mWristRWidthSliderValue)) {
 				scaleBone(handR, 1, wristRWidthOriginScale * convertSliderToScale(mWristRWidthSliderValue, wristWidthScaleLimit));
 			}
-			if (bodySliderChanged("左腿宽", ref thighLWidthSliderValue, ref mThighLWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_thigh_l_width, ref thighLWidthSliderValue, ref mThighLWidthSliderValue)) {
 				scaleBone(thighL, 1, thighLWidthOriginScale * convertSliderToScale(mThighLWidthSliderValue, thighWidthScaleLimit));
 			}
-			if (bodySliderChanged("右腿宽", ref thighRWidthSliderValue, ref mThighRWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_thigh_r_width, ref thighRWidthSliderValue, ref mThighRWidthSliderValue)) {
 				scaleBone(thighR, 1, thighRWidthOriginScale * convertSliderToScale(mThighRWidthSliderValue, thighWidthScaleLimit));
 			}
-			if (bodySliderChanged("左小腿宽", ref crusLWidthSliderValue, ref mCrusLWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_crus_l_width, ref crusLWidthSliderValue, ref mCrusLWidthSliderValue)) {
 				scaleBone(crusL, 1, crusLWidthOriginScale * convertSliderToScale(mCrusLWidthSliderValue, crusWidthScaleLimit));
 			}
-			if (bodySliderChanged("右小腿宽", ref crusRWidthSliderValue, ref mCrusRWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_crus_r_width, ref crusRWidthSliderValue, ref mCrusRWidthSliderValue)) {
 				scaleBone(crusR, 1, crusRWidthOriginScale * convertSliderToScale(mCrusRWidthSliderValue, crusWidthScaleLimit));
 			}
-			if (bodySliderChanged("左裤脚宽", ref footLWidthSliderValue, ref mFootLWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_foot_l_width, ref footLWidthSliderValue, ref mFootLWidthSliderValue)) {
 				scaleBone(footL, 1, footLWidthOriginScale * convertSliderToScale(mFootLWidthSliderValue, footWidthScaleLimit));
 			}
-			if (bodySliderChanged("右裤脚宽", ref footRWidthSliderValue, ref mFootRWidthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_foot_r_width, ref footRWidthSliderValue, ref mFootRWidthSliderValue)) {
 				scaleBone(footR, 1, footRWidthOriginScale * convertSliderToScale(mFootRWidthSliderValue, footWidthScaleLimit));
 			}
-			if (bodySliderChanged("左腿旋转", ref thighLRotateSliderValue, ref mThighLRotateSliderValue)) {
+			if (bodySliderChanged(Consts.attr_thigh_l_rotate, ref thighLRotateSliderValue, ref mThighLRotateSliderValue)) {
 				rotateBone(thighL, mThighLRotateSliderValue * thighRotateFactor);
 			}
-			if (bodySliderChanged("右腿旋转", ref thighRRotateSliderValue, ref mThighRRotateSliderValue)) {
+			if (bodySliderChanged(Consts.attr_thigh_r_rotate, ref thighRRotateSliderValue, ref mThighRRotateSliderValue)) {
 				rotateBone(thighR, -mThighRRotateSliderValue * thighRotateFactor);
 			}
-			if (bodySliderChanged("左大腿长度", ref thighLLengthSliderValue, ref mThighLLengthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_thigh_l_length, ref thighLLengthSliderValue, ref mThighLLengthSliderValue)) {
 				moveBone(crusL, Vector3.zero, mThighLLengthSliderValue * thighLengthFactor);
 			}
-			if (bodySliderChanged("右大腿长度", ref thighRLengthSliderValue, ref mThighRLengthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_thigh_r_length, ref thighRLengthSliderValue, ref mThighRLengthSliderValue)) {
 				moveBone(crusR, Vector3.zero, mThighRLengthSliderValue * thighLengthFactor);
 			}
-			if (bodySliderChanged("左小腿旋转", ref crusLRotateSliderValue, ref mCrusLRotateSliderValue)) {
+			if (bodySliderChanged(Consts.attr_crus_l_rotate, ref crusLRotateSliderValue, ref mCrusLRotateSliderValue)) {
 				rotateBone(crusL, mCrusLRotateSliderValue * crusRotateFactor);
 			}
-			if (bodySliderChanged("右小腿旋转", ref crusRRotateSliderValue, ref mCrusRRotateSliderValue)) {
+			if (bodySliderChanged(Consts.attr_crus_r_rotate, ref crusRRotateSliderValue, ref mCrusRRotateSliderValue)) {
 				rotateBone(crusR, -mCrusRRotateSliderValue * crusRotateFactor);
 			}
-			if (bodySliderChanged("左小腿长度", ref crusLLengthSliderValue, ref mCrusLLengthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_crus_l_length, ref crusLLengthSliderValue, ref mCrusLLengthSliderValue)) {
 				moveBone(footL, Vector3.zero, mCrusLLengthSliderValue * crusLengthFactor);
 			}
-			if (bodySliderChanged("右小腿长度", ref crusRLengthSliderValue, ref mCrusRLengthSliderValue)) {
+			if (bodySliderChanged(Consts.attr_crus_r_length, ref crusRLengthSliderValue, ref mCrusRLengthSliderValue)) {
 				moveBone(footR, Vector3.zero, mCrusRLengthSliderValue * crusLengthFactor);
 			}
 		}
@@ -1039,18 +1039,18 @@ public class TryonObjectManager : MonoBehaviour {
 		if (PlatformMessageHandler.instance != null) {
 			float percent = 0;
 			switch (attr) {
-			case "透明度":
+			case Consts.attr_alpha:
 				percent = convertAmountToPercent(imageAlphaAmount, 0, 1);
 				break;
-			case "亮度":
+			case Consts.attr_brightness:
 				// Brightness, saturation and contrast cover 0 to 2, so the neutral 1.0 reports as
 				// 50 and 1.5 as 75.
 				percent = convertAmountToPercent(imageBrightnessAmount, 0, 2);
 				break;
-			case "饱和度":
+			case Consts.attr_saturation:
 				percent = convertAmountToPercent(imageSaturationAmount, 0, 2);
 				break;
-			case "对比度":
+			case Consts.attr_contrast:
 				percent = convertAmountToPercent(imageContrastAmount, 0, 2);
 				break;
 			default:
@@ -1067,179 +1067,179 @@ public class TryonObjectManager : MonoBehaviour {
 	/// </summary>
 	public void NotifyTryonObjectAttribute(String attr) {
 		switch (attr) {
-		case "透明度":
+		case Consts.attr_alpha:
 			notifyTryonObjectAttributeChanged(attr, imageAlphaAmount);
 			break;
-		case "亮度":
+		case Consts.attr_brightness:
 			notifyTryonObjectAttributeChanged(attr, imageBrightnessAmount);
 			break;
-		case "饱和度":
+		case Consts.attr_saturation:
 			notifyTryonObjectAttributeChanged(attr, imageSaturationAmount);
 			break;
-		case "对比度":
+		case Consts.attr_contrast:
 			notifyTryonObjectAttributeChanged(attr, imageContrastAmount);
 			break;
 
-		case "缩放":
+		case Consts.attr_scale:
 			notifyTryonObjectAttributeChanged(attr, scaleSliderValue);
 			break;
 
-		case "水平旋转":
+		case Consts.attr_z_rotate:
 			notifyTryonObjectAttributeChanged(attr, rotateZSliderValue);
 			break;
-		case "纵向旋转":
+		case Consts.attr_y_rotate:
 			notifyTryonObjectAttributeChanged(attr, rotateYSliderValue);
 			break;
-		case "横向旋转":
+		case Consts.attr_x_rotate:
 			notifyTryonObjectAttributeChanged(attr, rotateXSliderValue);
 			break;
 
-		case "弯腰3":
+		case Consts.attr_body3_rotate:
 			notifyTryonObjectAttributeChanged(attr, body3RotateSliderValue);
 			break;
-		case "弯腰2":
+		case Consts.attr_body2_rotate:
 			notifyTryonObjectAttributeChanged(attr, body2RotateSliderValue);
 			break;
-		case "弯腰":
+		case Consts.attr_body_rotate:
 			notifyTryonObjectAttributeChanged(attr, bodyRotateSliderValue);
 			break;
-         case "腰长2":
+         case Consts.attr_body2_length:
 			notifyTryonObjectAttributeChanged(attr, body2LengthSliderValue);
 			break;
-		case "腰长":
+		case Consts.attr_body_length:
 			notifyTryonObjectAttributeChanged(attr, bodyLengthSliderValue);
 			break;
 
-		case "颈宽":
+		case Consts.attr_neck_width:
 			notifyTryonObjectAttributeChanged(attr, neckWidthSliderValue);
 			break;
-		case "颈高":
+		case Consts.attr_neck_height:
 			notifyTryonObjectAttributeChanged(attr, neckHeightSliderValue);
 			break;
-		case "颈部旋转":
+		case Consts.attr_neck_rotate:
 			notifyTryonObjectAttributeChanged(attr, neckRotateSliderValue);
 			break;
 
-		case "左肩宽":
+		case Consts.attr_shoulder_l_width:
 			notifyTryonObjectAttributeChanged(attr, shoulderLWidthSliderValue);
 			break;
-		case "右肩宽":
+		case Consts.attr_shoulder_r_width:
 			notifyTryonObjectAttributeChanged(attr, shoulderRWidthSliderValue);
 			break;
-		case "左肩高":
+		case Consts.attr_shoulder_l_height:
 			notifyTryonObjectAttributeChanged(attr, shoulderLHeightSliderValue);
 			break;
-	    case "右肩高":
+	    case Consts.attr_shoulder_r_height:
 			notifyTryonObjectAttributeChanged(attr, shoulderRHeightSliderValue);
 			break;
-		case "左肩旋转":
+		case Consts.attr_shoulder_l_rotate:
 			notifyTryonObjectAttributeChanged(attr, shoulderLRotateSliderValue);
 			break;
-		case "右肩旋转":
+		case Consts.attr_shoulder_r_rotate:
 			notifyTryonObjectAttributeChanged(attr, shoulderRRotateSliderValue);
 			break;
 
-        case "胸围":
+        case Consts.attr_chest_width:
 			notifyTryonObjectAttributeChanged(attr, chestWidthSliderValue);
 			break;
-        case "腰围":
+        case Consts.attr_waist_width:
 			notifyTryonObjectAttributeChanged(attr, waistWidthSliderValue);
 			break;
-        case "左臀围":
+        case Consts.attr_nates_l_width:
 			notifyTryonObjectAttributeChanged(attr, natesLWidthSliderValue);
 			break;
-        case "右臀围":
+        case Consts.attr_nates_r_width:
 			notifyTryonObjectAttributeChanged(attr, natesRWidthSliderValue);
 			break;
 
-        case "左臂宽":
+        case Consts.attr_arm_l_width:
 			notifyTryonObjectAttributeChanged(attr, armLWidthSliderValue);
 			break;
-        case "右臂宽":
+        case Consts.attr_arm_r_width:
 			notifyTryonObjectAttributeChanged(attr, armRWidthSliderValue);
 			break;
-        case "左前臂宽":
+        case Consts.attr_forearm_l_width:
 			notifyTryonObjectAttributeChanged(attr, forearmLWidthSliderValue);
 			break;
-        case "右前臂宽":
+        case Consts.attr_forearm_r_width:
 			notifyTryonObjectAttributeChanged(attr, forearmRWidthSliderValue);
 			break;
-        case "左袖口宽":
+        case Consts.attr_wrist_l_width:
 			notifyTryonObjectAttributeChanged(attr, wristLWidthSliderValue);
 			break;
-        case "右袖口宽":
+        case Consts.attr_wrist_r_width:
 			notifyTryonObjectAttributeChanged(attr, wristRWidthSliderValue);
 			break;
 
-        case "左上臂长":
+        case Consts.attr_upperarm_l_length:
 			notifyTryonObjectAttributeChanged(attr, upperarmLLengthSliderValue);
 			break;
-        case "右上臂长":
+        case Consts.attr_upperarm_r_length:
 			notifyTryonObjectAttributeChanged(attr, upperarmRLengthSliderValue);
 			break;
-        case "左臂旋转":
+        case Consts.attr_upperarm_l_rotate:
 			notifyTryonObjectAttributeChanged(attr, upperarmLRotateSliderValue);
 			break;
-        case "右臂旋转":
+        case Consts.attr_upperarm_r_rotate:
 			notifyTryonObjectAttributeChanged(attr, upperarmRRotateSliderValue);
 			break;
-        case "左前臂长":
+        case Consts.attr_forearm_l_length:
 			notifyTryonObjectAttributeChanged(attr, forearmLLengthSliderValue);
 			break;
-        case "右前臂长":
+        case Consts.attr_forearm_r_length:
 			notifyTryonObjectAttributeChanged(attr, forearmRLengthSliderValue);
 			break;
-        case "左前臂旋转":
+        case Consts.attr_forearm_l_rotate:
 			notifyTryonObjectAttributeChanged(attr, forearmLRotateSliderValue);
 			break;
-        case "右前臂旋转":
+        case Consts.attr_forearm_r_rotate:
 			notifyTryonObjectAttributeChanged(attr, forearmRRotateSliderValue);
 			break;
 
-        case "左腿宽":
+        case Consts.attr_thigh_l_width:
 			notifyTryonObjectAttributeChanged(attr, thighLWidthSliderValue);
 			break;
-        case "右腿宽":
+        case Consts.attr_thigh_r_width:
 			notifyTryonObjectAttributeChanged(attr, thighRWidthSliderValue);
 			break;
-        case "左小腿宽":
+        case Consts.attr_crus_l_width:
 			notifyTryonObjectAttributeChanged(attr, crusLWidthSliderValue);
 			break;
-        case "右小腿宽":
+        case Consts.attr_crus_r_width:
 			notifyTryonObjectAttributeChanged(attr, crusRWidthSliderValue);
 			break;
-        case "左裤脚宽":
+        case Consts.attr_foot_l_width:
 			notifyTryonObjectAttributeChanged(attr, footLWidthSliderValue);
 			break;
-        case "右裤脚宽":
+        case Consts.attr_foot_r_width:
 			notifyTryonObjectAttributeChanged(attr, footRWidthSliderValue);
 			break;
 
-        case "左腿旋转":
+        case Consts.attr_thigh_l_rotate:
 			notifyTryonObjectAttributeChanged(attr, thighLRotateSliderValue);
 			break;
-        case "右腿旋转":
+        case Consts.attr_thigh_r_rotate:
 			notifyTryonObjectAttributeChanged(attr, thighRRotateSliderValue);
 			break;
-        case "左大腿长度":
+        case Consts.attr_thigh_l_length:
 			notifyTryonObjectAttributeChanged(attr, thighLLengthSliderValue);
 			break;
-        case "右大腿长度":
+        case Consts.attr_thigh_r_length:
 			notifyTryonObjectAttributeChanged(attr, thighRLengthSliderValue);
 			break;
-        case "左小腿旋转":
+        case Consts.attr_crus_l_rotate:
 			notifyTryonObjectAttributeChanged(attr, crusLRotateSliderValue);
 			break;
-        case "右小腿旋转":
+        case Consts.attr_crus_r_rotate:
 			notifyTryonObjectAttributeChanged(attr, crusRRotateSliderValue);
 			break;
-        case "左小腿长度":
+        case Consts.attr_crus_l_length:
 			notifyTryonObjectAttributeChanged(attr, crusLLengthSliderValue);
 			break;
-		case "右小腿长度":
+		case Consts.attr_crus_r_length:
 			notifyTryonObjectAttributeChanged(attr, crusRLengthSliderValue);
 			break;
-		case "项链开口宽":
+		case Consts.attr_necklace_width:
 			notifyTryonObjectAttributeChanged(attr, necklaceWidthSliderValue);
 			break;
 		}
@@ -2753,175 +2753,175 @@ public class TryonObjectManager : MonoBehaviour {
 	/// </summary>
 	public void SetAttributePercentValue(String attr, float percent) {
 		switch (attr) {
-		case "透明度":
+		case Consts.attr_alpha:
 			SetImageAlphaByPercent(percent);
 			break;
-		case "亮度":
+		case Consts.attr_brightness:
 			SetImageBrightnessByPercent(percent);
 			break;
-		case "饱和度":
+		case Consts.attr_saturation:
 			SetImageSaturationByPercent(percent);
 			break;
-		case "对比度":
+		case Consts.attr_contrast:
 			SetImageContrastByPercent(percent);
 			break;
-		case "缩放":
+		case Consts.attr_scale:
 			SetScalePercentValue(percent);
 			break;
-		case "水平旋转":
+		case Consts.attr_z_rotate:
 			SetRotateZPercentValue(percent);
 			break;
-		case "纵向旋转":
+		case Consts.attr_y_rotate:
 			SetRotateYPercentValue(percent);
 			break;
-		case "横向旋转":
+		case Consts.attr_x_rotate:
 			SetRotateXPercentValue(percent);
 			break;
-		case "弯腰3":
+		case Consts.attr_body3_rotate:
 			SetBody3RotatePercentValue(percent);
 			break;
-		case "弯腰2":
+		case Consts.attr_body2_rotate:
 			SetBody2RotatePercentValue(percent);
 			break;
-		case "弯腰":
+		case Consts.attr_body_rotate:
 			SetBodyRotatePercentValue(percent);
 			break;
-         case "腰长2":
+         case Consts.attr_body2_length:
 			SetBody2LengthPercentValue(percent);
 			break;
-		case "腰长":
+		case Consts.attr_body_length:
 			SetBodyLengthPercentValue(percent);
 			break;
-		case "颈宽":
+		case Consts.attr_neck_width:
 			SetNeckWidthPercentValue(percent);
 			break;
-		case "颈高":
+		case Consts.attr_neck_height:
 			SetNeckHeightPercentValue(percent);
 			break;
-		case "颈部旋转":
+		case Consts.attr_neck_rotate:
 			SetNeckRotatePercentValue(percent);
 			break;
 
-		case "左肩宽":
+		case Consts.attr_shoulder_l_width:
 			SetShoulderLWidthPercentValue(percent);
 			break;
-		case "右肩宽":
+		case Consts.attr_shoulder_r_width:
 			SetShoulderRWidthPercentValue(percent);
 			break;
-		case "左肩高":
+		case Consts.attr_shoulder_l_height:
 			SetShoulderLHeightPercentValue(percent);
 			break;
-		case "右肩高":
+		case Consts.attr_shoulder_r_height:
 			SetShoulderRHeightPercentValue(percent);
 			break;
-		case "左肩旋转":
+		case Consts.attr_shoulder_l_rotate:
 			SetShoudlerLRotatePercentValue(percent);
 			break;
-		case "右肩旋转":
+		case Consts.attr_shoulder_r_rotate:
 			SetShoudlerRRotatePercentValue(percent);
 			break;
 
-        case "胸围":
+        case Consts.attr_chest_width:
 			SetChestWidthPercentValue(percent);
 			break;
-        case "腰围":
+        case Consts.attr_waist_width:
 			SetWaistWidthPercentValue(percent);
 			break;
-        case "左臀围":
+        case Consts.attr_nates_l_width:
 			SetNatesLWidthPercentValue(percent);
 			break;
-        case "右臀围":
+        case Consts.attr_nates_r_width:
 			SetNatesRWidthPercentValue(percent);
 			break;
 
-        case "左臂宽":
+        case Consts.attr_arm_l_width:
 			SetArmLWidthPercentValue(percent);
 			break;
-        case "右臂宽":
+        case Consts.attr_arm_r_width:
 			SetArmRWidthPercentValue(percent);
 			break;
-        case "左前臂宽":
+        case Consts.attr_forearm_l_width:
 			SetForearmLWidthPercentValue(percent);
 			break;
-        case "右前臂宽":
+        case Consts.attr_forearm_r_width:
 			SetForearmRWidthPercentValue(percent);
 			break;
-        case "左袖口宽":
+        case Consts.attr_wrist_l_width:
 			SetWristLWidthPercentValue(percent);
 			break;
-        case "右袖口宽":
+        case Consts.attr_wrist_r_width:
 			SetWristRWidthPercentValue(percent);
 			break;
 
-        case "左上臂长":
+        case Consts.attr_upperarm_l_length:
 			SetUpperarmLLengthPercentValue(percent);
 			break;
-        case "右上臂长":
+        case Consts.attr_upperarm_r_length:
 			SetUpperarmRLengthPercentValue(percent);
 			break;
-        case "左臂旋转":
+        case Consts.attr_upperarm_l_rotate:
 			SetUpperarmLRotatePercentValue(percent);
 			break;
-        case "右臂旋转":
+        case Consts.attr_upperarm_r_rotate:
 			SetUpperarmRRotatePercentValue(percent);
 			break;
-        case "左前臂长":
+        case Consts.attr_forearm_l_length:
 			SetForearmLLengthPercentValue(percent);
 			break;
-        case "右前臂长":
+        case Consts.attr_forearm_r_length:
 			SetForearmRLengthPercentValue(percent);
 			break;
-        case "左前臂旋转":
+        case Consts.attr_forearm_l_rotate:
 			SetForearmLRotatePercentValue(percent);
 			break;
-        case "右前臂旋转":
+        case Consts.attr_forearm_r_rotate:
 			SetForearmRRotatePercentValue(percent);
 			break;
 
-        case "左腿宽":
+        case Consts.attr_thigh_l_width:
 			SetThighLWidthPercentValue(percent);
 			break;
-        case "右腿宽":
+        case Consts.attr_thigh_r_width:
 			SetThighRWidthPercentValue(percent);
 			break;
-        case "左小腿宽":
+        case Consts.attr_crus_l_width:
 			SetCrusLWidthPercentValue(percent);
 			break;
-        case "右小腿宽":
+        case Consts.attr_crus_r_width:
 			SetCrusRWidthPercentValue(percent);
 			break;
-        case "左裤脚宽":
+        case Consts.attr_foot_l_width:
 			SetFootLWidthPercentValue(percent);
 			break;
-        case "右裤脚宽":
+        case Consts.attr_foot_r_width:
 			SetFootRWidthPercentValue(percent);
 			break;
 
-        case "左腿旋转":
+        case Consts.attr_thigh_l_rotate:
 			SetThighLRotatePercentValue(percent);
 			break;
-        case "右腿旋转":
+        case Consts.attr_thigh_r_rotate:
 			SetThighRRotatePercentValue(percent);
 			break;
-        case "左大腿长度":
+        case Consts.attr_thigh_l_length:
 			SetThighLLengthPercentValue(percent);
 			break;
-        case "右大腿长度":
+        case Consts.attr_thigh_r_length:
 			SetThighRLengthPercentValue(percent);
 			break;
-        case "左小腿旋转":
+        case Consts.attr_crus_l_rotate:
 			SetCrusLRotatePercentValue(percent);
 			break;
-        case "右小腿旋转":
+        case Consts.attr_crus_r_rotate:
 			SetCrusRRotatePercentValue(percent);
 			break;
-        case "左小腿长度":
+        case Consts.attr_crus_l_length:
 			SetCrusLLengthPercentValue(percent);
 			break;
-        case "右小腿长度":
+        case Consts.attr_crus_r_length:
 			SetCrusRLengthPercentValue(percent);
 			break;
-		case "项链开口宽":
+		case Consts.attr_necklace_width:
 			necklaceWidthSliderValue = convertPercentToSlider(clampPercentValue(percent));
 			break;
 		}
