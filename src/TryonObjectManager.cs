@@ -550,9 +550,9 @@ public class TryonObjectManager : MonoBehaviour {
 					// Codes 5 to 7 only create body2 and body marks, so they get a two-point
 					// spine. All others use collar through body.
 					switch (bones) {
-						case 5:
-						case 6:
-						case 7:
+						case Config.IK_Trousers_Long:
+						case Config.IK_Trousers_Short:
+						case Config.IK_Skirt:
 							BodyLine.SetVertexCount(2);
 							BodyLine.SetPosition(0, body2Mark.transform.position);
 							BodyLine.SetPosition(1, bodyMark.transform.position);
@@ -584,23 +584,23 @@ public class TryonObjectManager : MonoBehaviour {
 					// Codes with hand marks draw hand, forearm and upper arm. Codes without hands
 					// draw forearm and upper arm. Any other code leaves the line as it was.
 					switch (bones) {
-						case 17:
-						case 20:
-						case 21:
-						case 24:
-						case 1:
-						case 3:
-						case 33:
-						case 35:
+						case Config.IK_Jumpsuits_Longsleeve_Longtrousers:
+						case Config.IK_Jumpsuits_Batsleeve_Longtrousers:
+						case Config.IK_Jumpsuits_Longsleeve_Shorttrousers:
+						case Config.IK_Jumpsuits_Batsleeve_Shorttrousers:
+						case Config.IK_Sleeve_Long:
+						case Config.IK_Sleeve_Bat:
+						case Config.IK_Dress_Sleeve_Long:
+						case Config.IK_Dress_Sleeve_Bat:
 							ArmLLine.SetVertexCount(3);
 							ArmLLine.SetPosition(0, handLMark.transform.position);
 							ArmLLine.SetPosition(1, forearmLMark.transform.position);
 							ArmLLine.SetPosition(2, upperarmLMark.transform.position);
 							break;
-						case 18:
-						case 22:
-						case 2:
-						case 34:
+						case Config.IK_Jumpsuits_Shortsleeve_Longtrousers:
+						case Config.IK_Jumpsuits_Shortsleeve_Shorttrousers:
+						case Config.IK_Sleeve_Short:
+						case Config.IK_Dress_Sleeve_Short:
 							ArmLLine.SetVertexCount(2);
 							ArmLLine.SetPosition(0, forearmLMark.transform.position);
 							ArmLLine.SetPosition(1, upperarmLMark.transform.position);
@@ -610,23 +610,23 @@ public class TryonObjectManager : MonoBehaviour {
 				
 				if (ArmRLine != null) {
 					switch (bones) {
-						case 17:
-						case 20:
-						case 21:
-						case 24:
-						case 1:
-						case 3:
-						case 33:
-						case 35:
+						case Config.IK_Jumpsuits_Longsleeve_Longtrousers:
+						case Config.IK_Jumpsuits_Batsleeve_Longtrousers:
+						case Config.IK_Jumpsuits_Longsleeve_Shorttrousers:
+						case Config.IK_Jumpsuits_Batsleeve_Shorttrousers:
+						case Config.IK_Sleeve_Long:
+						case Config.IK_Sleeve_Bat:
+						case Config.IK_Dress_Sleeve_Long:
+						case Config.IK_Dress_Sleeve_Bat:
 							ArmRLine.SetVertexCount(3);
 							ArmRLine.SetPosition(0, handRMark.transform.position);
 							ArmRLine.SetPosition(1, forearmRMark.transform.position);
 							ArmRLine.SetPosition(2, upperarmRMark.transform.position);
 							break;
-						case 18:
-						case 22:
-						case 2:
-						case 34:
+						case Config.IK_Jumpsuits_Shortsleeve_Longtrousers:
+						case Config.IK_Jumpsuits_Shortsleeve_Shorttrousers:
+						case Config.IK_Sleeve_Short:
+						case Config.IK_Dress_Sleeve_Short:
 							ArmRLine.SetVertexCount(2);
 							ArmRLine.SetPosition(0, forearmRMark.transform.position);
 							ArmRLine.SetPosition(1, upperarmRMark.transform.position);
@@ -638,34 +638,34 @@ public class TryonObjectManager : MonoBehaviour {
 				// crus and foot.
 				if (LegLLine != null) {
 					switch (bones) {
-						case 1:
-						case 2:
-						case 3:
-						case 4:
-						case 7:
-						case 33:
-						case 34:
-						case 35:
-						case 36:
+						case Config.IK_Sleeve_Long:
+						case Config.IK_Sleeve_Short:
+						case Config.IK_Sleeve_Bat:
+						case Config.IK_Sleeve_None:
+						case Config.IK_Skirt:
+						case Config.IK_Dress_Sleeve_Long:
+						case Config.IK_Dress_Sleeve_Short:
+						case Config.IK_Dress_Sleeve_Bat:
+						case Config.IK_Dress_Sleeve_None:
 							LegLLine.SetVertexCount(2);
 							LegLLine.SetPosition(0, thighLMark.transform.position);
 							LegLLine.SetPosition(1, bodyMark.transform.position);
 							break;
-						case 6:
-						case 21:
-						case 22:
-						case 23:
-						case 24:
+						case Config.IK_Trousers_Short:
+						case Config.IK_Jumpsuits_Longsleeve_Shorttrousers:
+						case Config.IK_Jumpsuits_Shortsleeve_Shorttrousers:
+						case Config.IK_Jumpsuits_Sleeveless_Shorttrousers:
+						case Config.IK_Jumpsuits_Batsleeve_Shorttrousers:
 							LegLLine.SetVertexCount(3);
 							LegLLine.SetPosition(0, crusLMark.transform.position);
 							LegLLine.SetPosition(1, thighLMark.transform.position);
 							LegLLine.SetPosition(2, bodyMark.transform.position);
 							break;
-						case 5:
-						case 17:
-						case 18:
-						case 19:
-						case 20:
+						case Config.IK_Trousers_Long:
+						case Config.IK_Jumpsuits_Longsleeve_Longtrousers:
+						case Config.IK_Jumpsuits_Shortsleeve_Longtrousers:
+						case Config.IK_Jumpsuits_Sleeveless_Longtrousers:
+						case Config.IK_Jumpsuits_Batsleeve_Longtrousers:
 							LegLLine.SetVertexCount(4);
 							LegLLine.SetPosition(0, footLMark.transform.position);
 							LegLLine.SetPosition(1, crusLMark.transform.position);
@@ -677,34 +677,34 @@ public class TryonObjectManager : MonoBehaviour {
 				
 				if (LegRLine != null) {
 					switch (bones) {
-						case 1:
-						case 2:
-						case 3:
-						case 4:
-						case 7:
-						case 33:
-						case 34:
-						case 35:
-						case 36:
+						case Config.IK_Sleeve_Long:
+						case Config.IK_Sleeve_Short:
+						case Config.IK_Sleeve_Bat:
+						case Config.IK_Sleeve_None:
+						case Config.IK_Skirt:
+						case Config.IK_Dress_Sleeve_Long:
+						case Config.IK_Dress_Sleeve_Short:
+						case Config.IK_Dress_Sleeve_Bat:
+						case Config.IK_Dress_Sleeve_None:
 							LegRLine.SetVertexCount(2);
 							LegRLine.SetPosition(0, thighRMark.transform.position);
 							LegRLine.SetPosition(1, bodyMark.transform.position);
 							break;
-						case 6:
-						case 21:
-						case 22:
-						case 23:
-						case 24:
+						case Config.IK_Trousers_Short:
+						case Config.IK_Jumpsuits_Longsleeve_Shorttrousers:
+						case Config.IK_Jumpsuits_Shortsleeve_Shorttrousers:
+						case Config.IK_Jumpsuits_Sleeveless_Shorttrousers:
+						case Config.IK_Jumpsuits_Batsleeve_Shorttrousers:
 							LegRLine.SetVertexCount(3);
 							LegRLine.SetPosition(0, crusRMark.transform.position);
 							LegRLine.SetPosition(1, thighRMark.transform.position);
 							LegRLine.SetPosition(2, bodyMark.transform.position);
 							break;
-						case 5:
-						case 17:
-						case 18:
-						case 19:
-						case 20:
+						case Config.IK_Trousers_Long:
+						case Config.IK_Jumpsuits_Longsleeve_Longtrousers:
+						case Config.IK_Jumpsuits_Shortsleeve_Longtrousers:
+						case Config.IK_Jumpsuits_Sleeveless_Longtrousers:
+						case Config.IK_Jumpsuits_Batsleeve_Longtrousers:
 							LegRLine.SetVertexCount(4);
 							LegRLine.SetPosition(0, footRMark.transform.position);
 							LegRLine.SetPosition(1, crusRMark.transform.position);
@@ -1490,7 +1490,7 @@ public class TryonObjectManager : MonoBehaviour {
 		CombineTryonController.instance.BtnIKLegDepthDownR.gameObject.SetActive(false);
 
 		switch (bones) {
-			case 16:
+			case Config.IK_Necklace:
 				if (NecklaceLine == null) {
 					NecklaceLine = makeLineRenderer("NecklaceLine");
 				}
@@ -1506,10 +1506,10 @@ public class TryonObjectManager : MonoBehaviour {
 					neckBottomMark = makeBonesMark("neckBottomMark", false, body);
 				}
 				break;
-			case 33:
-			case 34:
-			case 35:
-			case 36:
+			case Config.IK_Dress_Sleeve_Long:
+			case Config.IK_Dress_Sleeve_Short:
+			case Config.IK_Dress_Sleeve_Bat:
+			case Config.IK_Dress_Sleeve_None:
 				//init
 				if (BodyLine == null) {
 					BodyLine = makeLineRenderer("BodyLine");
@@ -1528,7 +1528,7 @@ public class TryonObjectManager : MonoBehaviour {
 				}
 				// Code 36 has no forearm marks, so it gets no arm lines. That matches LateUpdate
 				// drawing no arm line for 36.
-				if (bones != 36) {
+				if (bones != Config.IK_Dress_Sleeve_None) {
 					if (ArmLLine == null) {
 						ArmLLine = makeLineRenderer("ArmLLine");
 					}
@@ -1555,8 +1555,8 @@ public class TryonObjectManager : MonoBehaviour {
 					thighRMark = makeBonesMark("thighRMark", true, thighR);
 				}
 
-				if (bones == 33 || 
-					bones == 35) {
+				if (bones == Config.IK_Dress_Sleeve_Long || 
+					bones == Config.IK_Dress_Sleeve_Bat) {
 					if (handLMark == null) {
 						handLMark = makeBonesMark("handLMark", true, handL);
 					}
@@ -1564,7 +1564,7 @@ public class TryonObjectManager : MonoBehaviour {
 						handRMark = makeBonesMark("handRMark", true, handR);
 					}
 				}
-				if (bones != 36) {
+				if (bones != Config.IK_Dress_Sleeve_None) {
 					if (forearmLMark == null) {
 						forearmLMark = makeBonesMark("forearmLMark", true, forearmL);
 					}
@@ -1611,10 +1611,10 @@ public class TryonObjectManager : MonoBehaviour {
 				showLeftArmIKButton();
 				showRightArmIKButton();
 				break;
-			case 1:
-			case 2:
-			case 3:
-			case 4:
+			case Config.IK_Sleeve_Long:
+			case Config.IK_Sleeve_Short:
+			case Config.IK_Sleeve_Bat:
+			case Config.IK_Sleeve_None:
 				//init
 				if (BodyLine == null) {
 					BodyLine = makeLineRenderer("BodyLine");
@@ -1631,7 +1631,7 @@ public class TryonObjectManager : MonoBehaviour {
 				if (LegRLine == null) {
 					LegRLine = makeLineRenderer("LegRLine");
 				}
-				if (bones != 4) {
+				if (bones != Config.IK_Sleeve_None) {
 					if (ArmLLine == null) {
 						ArmLLine = makeLineRenderer("ArmLLine");
 					}
@@ -1658,8 +1658,8 @@ public class TryonObjectManager : MonoBehaviour {
 					thighRMark = makeBonesMark("thighRMark", true, thighR);
 				}
 				
-				if (bones == 1 || 
-					bones == 3) {
+				if (bones == Config.IK_Sleeve_Long || 
+					bones == Config.IK_Sleeve_Bat) {
 					if (handLMark == null) {
 						handLMark = makeBonesMark("handLMark", true, handL);
 					}
@@ -1667,7 +1667,7 @@ public class TryonObjectManager : MonoBehaviour {
 						handRMark = makeBonesMark("handRMark", true, handR);
 					}
 				}
-				if (bones != 4) {
+				if (bones != Config.IK_Sleeve_None) {
 					if (forearmLMark == null) {
 						forearmLMark = makeBonesMark("forearmLMark", true, forearmL);
 					}
@@ -1711,7 +1711,7 @@ public class TryonObjectManager : MonoBehaviour {
 				showRightArmIKButton();
 				break;
 			// Code 7 has only the spine and thigh marks, so no depth buttons are shown for it.
-			case 7:
+			case Config.IK_Skirt:
 				if (BodyLine == null) {
 					BodyLine = makeLineRenderer("BodyLine");
 				}
@@ -1735,8 +1735,8 @@ public class TryonObjectManager : MonoBehaviour {
 					thighRMark = makeBonesMark("thighRMark", true, thighR);
 				}
 				break;
-			case 5:
-			case 6:
+			case Config.IK_Trousers_Long:
+			case Config.IK_Trousers_Short:
 				if (BodyLine == null) {
 					BodyLine = makeLineRenderer("BodyLine");
 				}
@@ -1767,7 +1767,7 @@ public class TryonObjectManager : MonoBehaviour {
 				}
 				// Only code 5 adds foot marks. That matches LateUpdate drawing the four-point leg
 				// for 5 but the three-point leg for 6.
-				if (bones == 5) {
+				if (bones == Config.IK_Trousers_Long) {
 					if (footLMark == null) {
 						footLMark = makeBonesMark("footLMark", true, footL);
 					}
@@ -1804,14 +1804,14 @@ public class TryonObjectManager : MonoBehaviour {
 				showLeftLegIKButton();
 				showRightLegIKButton();
 				break;
-			case 17:
-			case 18:
-			case 19:
-			case 20:
-			case 21:
-			case 22:
-			case 23:
-			case 24:
+			case Config.IK_Jumpsuits_Longsleeve_Longtrousers:
+			case Config.IK_Jumpsuits_Shortsleeve_Longtrousers:
+			case Config.IK_Jumpsuits_Sleeveless_Longtrousers:
+			case Config.IK_Jumpsuits_Batsleeve_Longtrousers:
+			case Config.IK_Jumpsuits_Longsleeve_Shorttrousers:
+			case Config.IK_Jumpsuits_Shortsleeve_Shorttrousers:
+			case Config.IK_Jumpsuits_Sleeveless_Shorttrousers:
+			case Config.IK_Jumpsuits_Batsleeve_Shorttrousers:
 				//init
 				if (BodyLine == null) {
 					BodyLine = makeLineRenderer("BodyLine");
@@ -1823,8 +1823,8 @@ public class TryonObjectManager : MonoBehaviour {
 					ShoulderRLine = makeLineRenderer("ShoulderRLine");
 				}
 				switch (bones) {
-					case 19:
-					case 23:
+					case Config.IK_Jumpsuits_Sleeveless_Longtrousers:
+					case Config.IK_Jumpsuits_Sleeveless_Shorttrousers:
 						break;
 					default:
 						if (ArmLLine == null) {
@@ -1856,10 +1856,10 @@ public class TryonObjectManager : MonoBehaviour {
 				}
 				
 				switch (bones) {
-					case 17:
-					case 20:
-					case 21:
-					case 24:
+					case Config.IK_Jumpsuits_Longsleeve_Longtrousers:
+					case Config.IK_Jumpsuits_Batsleeve_Longtrousers:
+					case Config.IK_Jumpsuits_Longsleeve_Shorttrousers:
+					case Config.IK_Jumpsuits_Batsleeve_Shorttrousers:
 						if (handLMark == null) {
 							handLMark = makeBonesMark("handLMark", true, handL);
 						}
@@ -1869,8 +1869,8 @@ public class TryonObjectManager : MonoBehaviour {
 						break;
 				}
 				switch (bones) {
-					case 19:
-					case 23:
+					case Config.IK_Jumpsuits_Sleeveless_Longtrousers:
+					case Config.IK_Jumpsuits_Sleeveless_Shorttrousers:
 						break;
 					default:
 						if (forearmLMark == null) {
@@ -1901,10 +1901,10 @@ public class TryonObjectManager : MonoBehaviour {
 					crusRMark = makeBonesMark("crusRMark", true, crusR);
 				}
 				switch (bones) {
-					case 17:
-					case 18:
-					case 19:
-					case 20:
+					case Config.IK_Jumpsuits_Longsleeve_Longtrousers:
+					case Config.IK_Jumpsuits_Shortsleeve_Longtrousers:
+					case Config.IK_Jumpsuits_Sleeveless_Longtrousers:
+					case Config.IK_Jumpsuits_Batsleeve_Longtrousers:
 						if (footLMark == null) {
 							footLMark = makeBonesMark("footLMark", true, footL);
 						}
