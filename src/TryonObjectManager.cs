@@ -16,7 +16,7 @@ public class TryonObjectManager : MonoBehaviour {
 
 	public String id;
 	public String replaceId;
-	public String layerName = "Default";
+	public String layerName = Consts.LayerName_Default;
 	public LayerInfo layer;
 	public GameObject effect;
 	public int type = -1;
@@ -499,7 +499,7 @@ public class TryonObjectManager : MonoBehaviour {
 			}
 			// White gold is the default finish. It only applies when the matching material is
 			// assigned and some child renderer has a matching material name.
-			changeMaterialToImpl("K白");
+			changeMaterialToImpl(Consts.MATERIAL_WHITE_KGOLD);
 		}
 
 		InitParamsRange();
@@ -1252,8 +1252,8 @@ public class TryonObjectManager : MonoBehaviour {
 	public void InitParamsRange() {
 		int types = Config.GetMainType(type);
 		switch (types) {
-		case 256:
-		case 288:
+		case Config.Type_Necklace:
+		case Config.Type_Ornament:
 			ScaleLimit = new Vector2(0.1f, 5.0f);
 			break;
 		}
@@ -2163,8 +2163,8 @@ public class TryonObjectManager : MonoBehaviour {
 	private LineRenderer makeLineRenderer(String name) {
 		GameObject line = Instantiate(Resources.Load("Prefabs/LineRenderer")) as GameObject;
 		line.name = tryonObject.name + "_" + name;
-		line.transform.position = new Vector3(0, 0, -1750);
-		U3DUtils.SetLayerRecursively(line.transform, "UI");
+		line.transform.position = new Vector3(0, 0, CombineTryonController.TopLayerDepth);
+		U3DUtils.SetLayerRecursively(line.transform, Consts.LayerName_UI);
 		return line.GetComponent<LineRenderer>();
 	}
 
@@ -2175,9 +2175,9 @@ public class TryonObjectManager : MonoBehaviour {
 	private GameObject makeBonesMark(String name, bool colliderEnabled, Transform bindTarget) {
 		GameObject mark = Instantiate(Resources.Load("Prefabs/BonesMark")) as GameObject;
 		mark.name = tryonObject.name + "_" + name;
-		mark.transform.position = new Vector3(0, 0, -1750);
+		mark.transform.position = new Vector3(0, 0, CombineTryonController.TopLayerDepth);
 		mark.GetComponent<Collider>().enabled = colliderEnabled;
-		U3DUtils.SetLayerRecursively(mark.transform, "UI");
+		U3DUtils.SetLayerRecursively(mark.transform, Consts.LayerName_UI);
 
 		BindToTarget btr = 
 			Tools.EnsureBindToTargetComponent(mark);
@@ -3647,7 +3647,7 @@ public class TryonObjectManager : MonoBehaviour {
 			childrenRenderers == null || childrenRenderers.Length == 0) {
 			return;
 		}
-		if (materialTag.Equals("K白")) {
+		if (materialTag.Equals(Consts.MATERIAL_WHITE_KGOLD)) {
 			if (Material_White_KGold == null) {
 				LogUtil.LogWarning(LogTag, "the Material_White_KGold is null, return.");
 				return;
@@ -3671,7 +3671,7 @@ public class TryonObjectManager : MonoBehaviour {
 			if (PlatformMessageHandler.instance != null) {
 				PlatformMessageHandler.instance.CallOnModelMaterialChanged(id, materialTag);
 			}
-		} else if (materialTag.Equals("K红")) {
+		} else if (materialTag.Equals(Consts.MATERIAL_RED_KGOLD)) {
 			if (Material_Red_KGold == null) {
 				LogUtil.LogWarning(LogTag, "the Material_Red_KGold is null, return.");
 				return;
@@ -3692,7 +3692,7 @@ public class TryonObjectManager : MonoBehaviour {
 			if (PlatformMessageHandler.instance != null) {
 				PlatformMessageHandler.instance.CallOnModelMaterialChanged(id, materialTag);
 			}
-		} else if (materialTag.Equals("K黄")) {
+		} else if (materialTag.Equals(Consts.MATERIAL_YELLOW_KGOLD)) {
 			if (Material_Yellow_KGold == null) {
 				LogUtil.LogWarning(LogTag, "the Material_Yellow_KGold is null, return.");
 				return;
