@@ -1250,8 +1250,8 @@ public class TryonObjectManager : MonoBehaviour {
 	/// 0.1×. Other types keep what is already set.
 	/// </summary>
 	public void InitParamsRange() {
-		int types = Config.GetMainType(type);
-		switch (types) {
+		int mainType = Config.GetMainType(type);
+		switch (mainType) {
 		case Config.Type_Necklace:
 		case Config.Type_Ornament:
 			ScaleLimit = new Vector2(0.1f, 5.0f);
