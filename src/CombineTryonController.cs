@@ -1573,22 +1573,22 @@ public class CombineTryonController : BaseController {
         // These types keep the state as it was and return after the highlight, so Setting cannot
         // open for them.
         switch( controller.type ) {
-            case 289:
-            case 290:
-            case 291:
-            case 292:
-            case 293:
-            case 294:
-            case 295:
-            case 296:
-            case 297:
-            case 304:
-            case 273:
-            case 274:
-            case 275:
-            case 276:
-            case 256:
-            case 320:
+            case Config.Type_Earring:
+            case Config.Type_Headwear:
+            case Config.Type_Ring:
+            case Config.Type_CoupleRing_Male:
+            case Config.Type_CoupleRing_FeMale:
+            case Config.Type_Wristlet:
+            case Config.Type_Caps:
+            case Config.Type_Periwig:
+            case Config.Type_Glasses:
+            case Config.Type_Watch:
+            case Config.Type_Bag_Back:
+            case Config.Type_Bag_Cross:
+            case Config.Type_Bag_Shoulder:
+            case Config.Type_Bag_Hand:
+            case Config.Type_Necklace:
+            case Config.Type_TravelCase:
                 LogUtil.LogWarning(LogTag, mSelectTryonObject + " type is " + controller.type + " can't open Setting.");
                 return;
         }
@@ -2127,10 +2127,10 @@ public class CombineTryonController : BaseController {
                 depth = ModelBottomDepth + ModelDepthOffset * layer.model.layer;
             } else {
                 switch( layer.model.type ) {
-                    case 291:
-                    case 292:
-                    case 293:
-                    case 294:
+                    case Config.Type_Ring:
+                    case Config.Type_CoupleRing_Male:
+                    case Config.Type_CoupleRing_FeMale:
+                    case Config.Type_Wristlet:
                         depth = PersonLayerDepth;
                         break;
                     default:
@@ -2346,7 +2346,7 @@ public class CombineTryonController : BaseController {
         String name = Tools.findBaseName(model.url);
         // This type is built from two objects, "-left" and "-right". Each falls back to the base
         // asset name when its side asset is absent, so a single asset can serve both sides.
-        if( model.type == 289 ) {
+        if( model.type == Config.Type_Earring ) {
             String name0 = name + "-left";
             UnityEngine.Object obj0 = loadedBundle.LoadAsset(name0, typeof(GameObject));
             if( obj0 == null ) {
@@ -2389,7 +2389,7 @@ public class CombineTryonController : BaseController {
         int index = 0;
         foreach( GameObject tryonObject in tryonObjects ) {
             // This type gets a chain child with a fixed scale and offset relative to the object.
-            if( model.type == 256 && Necklace_Chain_Prefab != null ) {
+            if( model.type == Config.Type_Necklace && Necklace_Chain_Prefab != null ) {
                 GameObject necklaceChain = Instantiate(Necklace_Chain_Prefab) as GameObject;
                 necklaceChain.transform.parent = tryonObject.transform;
 
@@ -2471,7 +2471,7 @@ public class CombineTryonController : BaseController {
                         model.layer = getNextLayer(isClothes);
                     }
 
-                    if( model.type == 289 ) {
+                    if( model.type == Config.Type_Earring ) {
                         //left
                         tryonObjects[0].transform.localPosition = new Vector3(0.1f, 0f, 0f);
                         TryonObjectManager controller = Tools.EnsureTryonObjectManagerComponent(tryonObjects[0]);
@@ -2485,13 +2485,13 @@ public class CombineTryonController : BaseController {
                         controller.OriginPosition = tryonObjects[1].transform.localPosition;
                         tryonObjects[1].transform.localScale = Vector3.one;
                         tryonObjects[1].transform.rotation = Quaternion.Euler(Vector3.zero);
-                    } else if( model.type == 292 ) {
+                    } else if( model.type == Config.Type_CoupleRing_Male ) {
                         tryonObjects[0].transform.localPosition = new Vector3(-0.1f, 0, 0);
                         TryonObjectManager controller = Tools.EnsureTryonObjectManagerComponent(tryonObjects[0]);
                         controller.OriginPosition = tryonObjects[0].transform.localPosition;
                         tryonObjects[0].transform.localScale = Vector3.one;
                         tryonObjects[0].transform.rotation = Quaternion.Euler(Vector3.zero);
-                    } else if( model.type == 293 ) {
+                    } else if( model.type == Config.Type_CoupleRing_FeMale ) {
                         tryonObjects[0].transform.localPosition = new Vector3(0.1f, 0f, 0);
                         TryonObjectManager controller = Tools.EnsureTryonObjectManagerComponent(tryonObjects[0]);
                         controller.OriginPosition = tryonObjects[0].transform.localPosition;
