@@ -139,7 +139,7 @@ public class CombineTryonController : BaseController {
         Camera[] cameras = GameObject.FindObjectsOfType<Camera>();
         if( backgroundCamera == null && cameras != null ) {
             foreach( Camera camera in cameras ) {
-                if( camera.tag.Equals("BackgroundCamera") ) {
+                if( camera.tag.Equals(Consts.TagName_BackgroundCamera) ) {
                     backgroundCamera = camera;
                     break;
                 }
@@ -147,7 +147,7 @@ public class CombineTryonController : BaseController {
         }
         if( uiCamera == null && cameras != null ) {
             foreach( Camera camera in cameras ) {
-                if( camera.tag.Equals("UICamera") ) {
+                if( camera.tag.Equals(Consts.TagName_UICamera) ) {
                     uiCamera = camera;
                     break;
                 }
@@ -319,7 +319,7 @@ public class CombineTryonController : BaseController {
 
         if( show3DCamera == null && cameras != null ) {
             foreach( Camera camera in cameras ) {
-                if( camera.tag.Equals("3DShowCamera") ) {
+                if( camera.tag.Equals(Consts.TagName_3DShowCamera) ) {
                     show3DCamera = camera;
                     break;
                 }
@@ -329,7 +329,7 @@ public class CombineTryonController : BaseController {
             showRoot = new GameObject();
         }
         showRoot.name = "ShowRoot";
-        U3DUtils.SetLayerRecursively(showRoot.transform, "3DShow");
+        U3DUtils.SetLayerRecursively(showRoot.transform, Consts.LayerName_3DShow);
 
         // Loads 36 textures named with even numbers from 0 to 70, zero-padded to two digits. For
         // example, i=0 loads "round00", i=4 "round08", and i=35 "round70".
@@ -2400,10 +2400,10 @@ public class CombineTryonController : BaseController {
                 necklaceChain.gameObject.SetActive(true);
             }
 
-            tryonObject.tag = "Model";
+            tryonObject.tag = Consts.TagName_Model;
             // New objects go on the Invisible layer and are tagged Model, so gestures can tell
             // them apart from UI.
-            U3DUtils.SetLayerRecursively(tryonObject.transform, "Invisible");
+            U3DUtils.SetLayerRecursively(tryonObject.transform, Consts.LayerName_Invisible);
             Tools.EnsureTryonObjectComponents(tryonObject, false);
             DiamondFlashingV2 diamondFlashing = Tools.EnsureDiamondFlashing(tryonObject);
             diamondFlashing.replaceDiamondTextures = replaceDiamondTextures;
@@ -2417,7 +2417,7 @@ public class CombineTryonController : BaseController {
             controller.Material_Red_KGold = Material_Red_KGold;
             controller.Material_Yellow_KGold = Material_Yellow_KGold;
 
-            controller.layerName = "Default";
+            controller.layerName = Consts.LayerName_Default;
             controller.tryonObject = tryonObject;
             // Textures pair with objects by index, and objects beyond the texture count get none.
             if( textures != null && textures.Length > index ) {
