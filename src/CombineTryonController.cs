@@ -1430,11 +1430,11 @@ public class CombineTryonController : BaseController {
         }
 
         switch( state ) {
-            case "NORMAL":
+            case Consts.UISTATE_NORMAL:
                 setSelectTryonObject(null);
                 break;
 
-            case "ACTION":
+            case Consts.UISTATE_ACTION:
                 // Like the other modes, ACTION needs a selection.
                 if( mSelectTryonObject == null ) {
                     break;
@@ -1445,26 +1445,26 @@ public class CombineTryonController : BaseController {
                 ShowFloatMenu(mSelectTryonObject);
                 break;
 
-            case "IK":
+            case Consts.UISTATE_IK:
                 OpenSelectedTryonObjectIK();
                 break;
 
-            case "ERASURE":
+            case Consts.UISTATE_ERASURE:
                 OpenSelectedTryonObjectErasure();
                 break;
 
-            case "TONING":
+            case Consts.UISTATE_TONING:
                 OpenSelectedTryonObjectToning();
                 break;
 
-            case "SETTING":
+            case Consts.UISTATE_SETTING:
                 OpenSelectedTryonObjectSetting();
                 break;
 
-            case "XYROTATE":
+            case Consts.UISTATE_XYROTATE:
                 break;
 
-            case "SHOW3DPLAY":
+            case Consts.UISTATE_3DSHOW:
                 OpenSelectedTryonObject3DShow();
                 // The state is set after starting the 3D show, because the show itself completes
                 // in a coroutine.
