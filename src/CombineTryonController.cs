@@ -759,13 +759,13 @@ public class CombineTryonController : BaseController {
 
         sb.Append('}');
 
-        string json2 = sb.ToString();
+        string tryonDataJson = sb.ToString();
 
-        LogUtil.Log(LogTag, "TryonData: \n" + json2);
+        LogUtil.Log(LogTag, "TryonData: \n" + tryonDataJson);
 
         LogUtil.Log(LogTag, "saveTryonData finished, time=" + (Time.realtimeSinceStartup - time));
         if( PlatformMessageHandler.instance != null ) {
-            PlatformMessageHandler.instance.CallOnSaveTryonData(json2);
+            PlatformMessageHandler.instance.CallOnSaveTryonData(tryonDataJson);
         }
     }
 
@@ -2288,8 +2288,8 @@ public class CombineTryonController : BaseController {
                     float xPos = Convert.ToSingle(image.xPosition);
                     float yPos = Convert.ToSingle(image.yPosition);
                     PersonImage.transform.localPosition = new Vector3(xPos, yPos, PersonImage.transform.localPosition.z);
-                    float childlocalScale = Convert.ToSingle(image.localScale);
-                    PersonImage.transform.localScale = Vector3.one * childlocalScale;
+                    float scale = Convert.ToSingle(image.localScale);
+                    PersonImage.transform.localScale = Vector3.one * scale;
 
                     float cxScale = Convert.ToSingle(image.childXScale);
                     float cyScale = Convert.ToSingle(image.childYScale);
@@ -2580,16 +2580,16 @@ public class CombineTryonController : BaseController {
         } else {
             controller.effect = Instantiate(Resources.Load("Prefabs/ChangeOrnamentEffect")) as GameObject;
         }
-        BindToTarget bind2 = Tools.EnsureBindToTargetComponent(controller.effect);
-        bind2.bindPosition = true;
-        bind2.bindPositionTarget = tryonObject.transform;
+        BindToTarget effectBind = Tools.EnsureBindToTargetComponent(controller.effect);
+        effectBind.bindPosition = true;
+        effectBind.bindPositionTarget = tryonObject.transform;
         if( Config.IsClothesType(controller.type) ) {
             // Clothes effects sit 0.25 below the object; other effects sit on it.
-            bind2.positionOffset = new Vector3(0, -0.25f, 0);
+            effectBind.positionOffset = new Vector3(0, -0.25f, 0);
         } else {
-            bind2.positionOffset = Vector3.zero;
+            effectBind.positionOffset = Vector3.zero;
         }
-        bind2.bindScale = true;
+        effectBind.bindScale = true;
     }
 
     private void onAddAnimationFinished(GameObject tryonObject) {
