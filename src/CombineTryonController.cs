@@ -139,7 +139,7 @@ public class CombineTryonController : BaseController {
         Camera[] cameras = GameObject.FindObjectsOfType<Camera>();
         if( backgroundCamera == null && cameras != null ) {
             foreach( Camera camera in cameras ) {
-                if( camera.tag.Equals("BackgroundCamera") ) {
+                if( camera.tag.Equals(Consts.TagName_BackgroundCamera) ) {
                     backgroundCamera = camera;
                     break;
                 }
@@ -147,7 +147,7 @@ public class CombineTryonController : BaseController {
         }
         if( uiCamera == null && cameras != null ) {
             foreach( Camera camera in cameras ) {
-                if( camera.tag.Equals("UICamera") ) {
+                if( camera.tag.Equals(Consts.TagName_UICamera) ) {
                     uiCamera = camera;
                     break;
                 }
@@ -319,7 +319,7 @@ public class CombineTryonController : BaseController {
 
         if( show3DCamera == null && cameras != null ) {
             foreach( Camera camera in cameras ) {
-                if( camera.tag.Equals("3DShowCamera") ) {
+                if( camera.tag.Equals(Consts.TagName_3DShowCamera) ) {
                     show3DCamera = camera;
                     break;
                 }
@@ -329,7 +329,7 @@ public class CombineTryonController : BaseController {
             showRoot = new GameObject();
         }
         showRoot.name = "ShowRoot";
-        U3DUtils.SetLayerRecursively(showRoot.transform, "3DShow");
+        U3DUtils.SetLayerRecursively(showRoot.transform, Consts.LayerName_3DShow);
 
         // Loads 36 textures named with even numbers from 0 to 70, zero-padded to two digits. For
         // example, i=0 loads "round00", i=4 "round08", and i=35 "round70".
@@ -759,13 +759,13 @@ public class CombineTryonController : BaseController {
 
         sb.Append('}');
 
-        string json2 = sb.ToString();
+        string tryonDataJson = sb.ToString();
 
-        LogUtil.Log(LogTag, "TryonData: \n" + json2);
+        LogUtil.Log(LogTag, "TryonData: \n" + tryonDataJson);
 
         LogUtil.Log(LogTag, "saveTryonData finished, time=" + (Time.realtimeSinceStartup - time));
         if( PlatformMessageHandler.instance != null ) {
-            PlatformMessageHandler.instance.CallOnSaveTryonData(json2);
+            PlatformMessageHandler.instance.CallOnSaveTryonData(tryonDataJson);
         }
     }
 
@@ -1430,11 +1430,11 @@ public class CombineTryonController : BaseController {
         }
 
         switch( state ) {
-            case "NORMAL":
+            case Consts.UISTATE_NORMAL:
                 setSelectTryonObject(null);
                 break;
 
-            case "ACTION":
+            case Consts.UISTATE_ACTION:
                 // Like the other modes, ACTION needs a selection.
                 if( mSelectTryonObject == null ) {
                     break;
@@ -1445,26 +1445,26 @@ public class CombineTryonController : BaseController {
                 ShowFloatMenu(mSelectTryonObject);
                 break;
 
-            case "IK":
+            case Consts.UISTATE_IK:
                 OpenSelectedTryonObjectIK();
                 break;
 
-            case "ERASURE":
+            case Consts.UISTATE_ERASURE:
                 OpenSelectedTryonObjectErasure();
                 break;
 
-            case "TONING":
+            case Consts.UISTATE_TONING:
                 OpenSelectedTryonObjectToning();
                 break;
 
-            case "SETTING":
+            case Consts.UISTATE_SETTING:
                 OpenSelectedTryonObjectSetting();
                 break;
 
-            case "XYROTATE":
+            case Consts.UISTATE_XYROTATE:
                 break;
 
-            case "SHOW3DPLAY":
+            case Consts.UISTATE_3DSHOW:
                 OpenSelectedTryonObject3DShow();
                 // The state is set after starting the 3D show, because the show itself completes
                 // in a coroutine.
@@ -1573,22 +1573,22 @@ public class CombineTryonController : BaseController {
         // These types keep the state as it was and return after the highlight, so Setting cannot
         // open for them.
         switch( controller.type ) {
-            case 289:
-            case 290:
-            case 291:
-            case 292:
-            case 293:
-            case 294:
-            case 295:
-            case 296:
-            case 297:
-            case 304:
-            case 273:
-            case 274:
-            case 275:
-            case 276:
-            case 256:
-            case 320:
+            case Config.Type_Earring:
+            case Config.Type_Headwear:
+            case Config.Type_Ring:
+            case Config.Type_CoupleRing_Male:
+            case Config.Type_CoupleRing_FeMale:
+            case Config.Type_Wristlet:
+            case Config.Type_Caps:
+            case Config.Type_Periwig:
+            case Config.Type_Glasses:
+            case Config.Type_Watch:
+            case Config.Type_Bag_Back:
+            case Config.Type_Bag_Cross:
+            case Config.Type_Bag_Shoulder:
+            case Config.Type_Bag_Hand:
+            case Config.Type_Necklace:
+            case Config.Type_TravelCase:
                 LogUtil.LogWarning(LogTag, mSelectTryonObject + " type is " + controller.type + " can't open Setting.");
                 return;
         }
@@ -2127,10 +2127,10 @@ public class CombineTryonController : BaseController {
                 depth = ModelBottomDepth + ModelDepthOffset * layer.model.layer;
             } else {
                 switch( layer.model.type ) {
-                    case 291:
-                    case 292:
-                    case 293:
-                    case 294:
+                    case Config.Type_Ring:
+                    case Config.Type_CoupleRing_Male:
+                    case Config.Type_CoupleRing_FeMale:
+                    case Config.Type_Wristlet:
                         depth = PersonLayerDepth;
                         break;
                     default:
@@ -2288,8 +2288,8 @@ public class CombineTryonController : BaseController {
                     float xPos = Convert.ToSingle(image.xPosition);
                     float yPos = Convert.ToSingle(image.yPosition);
                     PersonImage.transform.localPosition = new Vector3(xPos, yPos, PersonImage.transform.localPosition.z);
-                    float childlocalScale = Convert.ToSingle(image.localScale);
-                    PersonImage.transform.localScale = Vector3.one * childlocalScale;
+                    float scale = Convert.ToSingle(image.localScale);
+                    PersonImage.transform.localScale = Vector3.one * scale;
 
                     float cxScale = Convert.ToSingle(image.childXScale);
                     float cyScale = Convert.ToSingle(image.childYScale);
@@ -2346,7 +2346,7 @@ public class CombineTryonController : BaseController {
         String name = Tools.findBaseName(model.url);
         // This type is built from two objects, "-left" and "-right". Each falls back to the base
         // asset name when its side asset is absent, so a single asset can serve both sides.
-        if( model.type == 289 ) {
+        if( model.type == Config.Type_Earring ) {
             String name0 = name + "-left";
             UnityEngine.Object obj0 = loadedBundle.LoadAsset(name0, typeof(GameObject));
             if( obj0 == null ) {
@@ -2389,7 +2389,7 @@ public class CombineTryonController : BaseController {
         int index = 0;
         foreach( GameObject tryonObject in tryonObjects ) {
             // This type gets a chain child with a fixed scale and offset relative to the object.
-            if( model.type == 256 && Necklace_Chain_Prefab != null ) {
+            if( model.type == Config.Type_Necklace && Necklace_Chain_Prefab != null ) {
                 GameObject necklaceChain = Instantiate(Necklace_Chain_Prefab) as GameObject;
                 necklaceChain.transform.parent = tryonObject.transform;
 
@@ -2400,10 +2400,10 @@ public class CombineTryonController : BaseController {
                 necklaceChain.gameObject.SetActive(true);
             }
 
-            tryonObject.tag = "Model";
+            tryonObject.tag = Consts.TagName_Model;
             // New objects go on the Invisible layer and are tagged Model, so gestures can tell
             // them apart from UI.
-            U3DUtils.SetLayerRecursively(tryonObject.transform, "Invisible");
+            U3DUtils.SetLayerRecursively(tryonObject.transform, Consts.LayerName_Invisible);
             Tools.EnsureTryonObjectComponents(tryonObject, false);
             DiamondFlashingV2 diamondFlashing = Tools.EnsureDiamondFlashing(tryonObject);
             diamondFlashing.replaceDiamondTextures = replaceDiamondTextures;
@@ -2417,7 +2417,7 @@ public class CombineTryonController : BaseController {
             controller.Material_Red_KGold = Material_Red_KGold;
             controller.Material_Yellow_KGold = Material_Yellow_KGold;
 
-            controller.layerName = "Default";
+            controller.layerName = Consts.LayerName_Default;
             controller.tryonObject = tryonObject;
             // Textures pair with objects by index, and objects beyond the texture count get none.
             if( textures != null && textures.Length > index ) {
@@ -2471,7 +2471,7 @@ public class CombineTryonController : BaseController {
                         model.layer = getNextLayer(isClothes);
                     }
 
-                    if( model.type == 289 ) {
+                    if( model.type == Config.Type_Earring ) {
                         //left
                         tryonObjects[0].transform.localPosition = new Vector3(0.1f, 0f, 0f);
                         TryonObjectManager controller = Tools.EnsureTryonObjectManagerComponent(tryonObjects[0]);
@@ -2485,13 +2485,13 @@ public class CombineTryonController : BaseController {
                         controller.OriginPosition = tryonObjects[1].transform.localPosition;
                         tryonObjects[1].transform.localScale = Vector3.one;
                         tryonObjects[1].transform.rotation = Quaternion.Euler(Vector3.zero);
-                    } else if( model.type == 292 ) {
+                    } else if( model.type == Config.Type_CoupleRing_Male ) {
                         tryonObjects[0].transform.localPosition = new Vector3(-0.1f, 0, 0);
                         TryonObjectManager controller = Tools.EnsureTryonObjectManagerComponent(tryonObjects[0]);
                         controller.OriginPosition = tryonObjects[0].transform.localPosition;
                         tryonObjects[0].transform.localScale = Vector3.one;
                         tryonObjects[0].transform.rotation = Quaternion.Euler(Vector3.zero);
-                    } else if( model.type == 293 ) {
+                    } else if( model.type == Config.Type_CoupleRing_FeMale ) {
                         tryonObjects[0].transform.localPosition = new Vector3(0.1f, 0f, 0);
                         TryonObjectManager controller = Tools.EnsureTryonObjectManagerComponent(tryonObjects[0]);
                         controller.OriginPosition = tryonObjects[0].transform.localPosition;
@@ -2580,16 +2580,16 @@ public class CombineTryonController : BaseController {
         } else {
             controller.effect = Instantiate(Resources.Load("Prefabs/ChangeOrnamentEffect")) as GameObject;
         }
-        BindToTarget bind2 = Tools.EnsureBindToTargetComponent(controller.effect);
-        bind2.bindPosition = true;
-        bind2.bindPositionTarget = tryonObject.transform;
+        BindToTarget effectBind = Tools.EnsureBindToTargetComponent(controller.effect);
+        effectBind.bindPosition = true;
+        effectBind.bindPositionTarget = tryonObject.transform;
         if( Config.IsClothesType(controller.type) ) {
             // Clothes effects sit 0.25 below the object; other effects sit on it.
-            bind2.positionOffset = new Vector3(0, -0.25f, 0);
+            effectBind.positionOffset = new Vector3(0, -0.25f, 0);
         } else {
-            bind2.positionOffset = Vector3.zero;
+            effectBind.positionOffset = Vector3.zero;
         }
-        bind2.bindScale = true;
+        effectBind.bindScale = true;
     }
 
     private void onAddAnimationFinished(GameObject tryonObject) {
