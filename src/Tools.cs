@@ -174,11 +174,11 @@ public class Tools
 	/// <param name="gameObject">Game object.</param>
 	public static DragRotate ensureDragRotate (GameObject gameObject)
 	{
-		DragRotate autoRotate = gameObject.GetComponent<DragRotate> ();
-		if (autoRotate == null) {
-			autoRotate = gameObject.AddComponent<DragRotate> ();
+		DragRotate dragRotate = gameObject.GetComponent<DragRotate> ();
+		if (dragRotate == null) {
+			dragRotate = gameObject.AddComponent<DragRotate> ();
 		}
-		return autoRotate;
+		return dragRotate;
 	}
 
 
