@@ -410,11 +410,11 @@ public class DiamondFlashingV2 : MonoBehaviour
 	/// </summary>
 	void RandomDiamondCore3(){
 		int index = 0;
-		int count = 0;
+		int randomIndex = 0;
 		for (index = 0; index < diamondCore_3_Display.Length;index++){
-			// Range with int bounds leaves out the upper bound, so count is always a valid index.
-			count = UnityEngine.Random.Range (0, diamondCore_3.Length);
-			diamondCore_3_Display [index] = diamondCore_3 [count];
+			// Range with int bounds leaves out the upper bound, so randomIndex is always a valid index.
+			randomIndex = UnityEngine.Random.Range (0, diamondCore_3.Length);
+			diamondCore_3_Display [index] = diamondCore_3 [randomIndex];
 		}
 		for (index = 0; index < diamondCore_3.Length; index++) {
 			if (diamondCore_3 [index] != null) {
@@ -425,10 +425,10 @@ public class DiamondFlashingV2 : MonoBehaviour
 
 	void RandomDiamondDebris(){
 		int index = 0;
-		int count = 0;
+		int randomIndex = 0;
 		for (index = 0; index < diamondDebris_Display.Length;index++){
-			count = UnityEngine.Random.Range (0, diamondDebris.Length);
-			diamondDebris_Display [index] = diamondDebris [count];
+			randomIndex = UnityEngine.Random.Range (0, diamondDebris.Length);
+			diamondDebris_Display [index] = diamondDebris [randomIndex];
 		}
 		for (index = 0; index < diamondDebris.Length; index++) {
 			if (diamondDebris [index] != null) {
@@ -439,10 +439,10 @@ public class DiamondFlashingV2 : MonoBehaviour
 
 	void RandomDiamondGroup1(){
 		int index = 0;
-		int count = 0;
+		int randomIndex = 0;
 		for (index = 0; index < diamondGroup_1_Display.Length;index++){
-			count = UnityEngine.Random.Range (0, diamondGroup_1.Length);
-			diamondGroup_1_Display [index] = diamondGroup_1 [count];
+			randomIndex = UnityEngine.Random.Range (0, diamondGroup_1.Length);
+			diamondGroup_1_Display [index] = diamondGroup_1 [randomIndex];
 		}
 		for (index = 0; index < diamondGroup_1.Length; index++) {
 			if (diamondGroup_1 [index] != null) {
@@ -453,10 +453,10 @@ public class DiamondFlashingV2 : MonoBehaviour
 
 	void RandomDiamondGroup2(){
 		int index = 0;
-		int count = 0;
+		int randomIndex = 0;
 		for (index = 0; index < diamondGroup_2_Display.Length;index++){
-			count = UnityEngine.Random.Range (0, diamondGroup_2.Length);
-			diamondGroup_2_Display [index] = diamondGroup_2 [count];
+			randomIndex = UnityEngine.Random.Range (0, diamondGroup_2.Length);
+			diamondGroup_2_Display [index] = diamondGroup_2 [randomIndex];
 		}
 		for (index = 0; index < diamondGroup_2.Length; index++) {
 			if (diamondGroup_2 [index] != null) {
@@ -467,10 +467,10 @@ public class DiamondFlashingV2 : MonoBehaviour
 
 	void RandomDiamondGroup3(){
 		int index = 0;
-		int count = 0;
+		int randomIndex = 0;
 		for (index = 0; index < diamondGroup_3_Display.Length;index++){
-			count = UnityEngine.Random.Range (0, diamondGroup_3.Length);
-			diamondGroup_3_Display [index] = diamondGroup_3 [count];
+			randomIndex = UnityEngine.Random.Range (0, diamondGroup_3.Length);
+			diamondGroup_3_Display [index] = diamondGroup_3 [randomIndex];
 		}
 		for (index = 0; index < diamondGroup_3.Length; index++) {
 			if (diamondGroup_3 [index] != null) {
@@ -481,10 +481,10 @@ public class DiamondFlashingV2 : MonoBehaviour
 
 	void RandomDiamondGroup4(){
 		int index = 0;
-		int count = 0;
+		int randomIndex = 0;
 		for (index = 0; index < diamondGroup_4_Display.Length;index++){
-			count = UnityEngine.Random.Range (0, diamondGroup_4.Length);
-			diamondGroup_4_Display [index] = diamondGroup_4 [count];
+			randomIndex = UnityEngine.Random.Range (0, diamondGroup_4.Length);
+			diamondGroup_4_Display [index] = diamondGroup_4 [randomIndex];
 		}
 		for (index = 0; index < diamondGroup_4.Length; index++) {
 			if (diamondGroup_4 [index] != null) {
