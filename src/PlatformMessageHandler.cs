@@ -28,7 +28,7 @@ public class PlatformMessageHandler : MonoBehaviour {
 	
 	public static void BackToWaiting() {
         LogUtil.Log(TAG, "BackToWaiting");
-        Application.LoadLevel("Waiting");
+        Application.LoadLevel(Consts.Scene_Waiting);
 	}
 
 	/// <summary>
@@ -38,12 +38,12 @@ public class PlatformMessageHandler : MonoBehaviour {
 	/// </summary>
 	public static void EnterTryonScene() {
         CombineTryonController.instance = null;
-		Application.LoadLevel("CombineTryOn");
+		Application.LoadLevel(Consts.Scene_CombineTryOn);
 	}
 	
 	public static void Enter3DShowScene() {
         CombineTryonController.instance = null;
-		Application.LoadLevel("3DShow");
+		Application.LoadLevel(Consts.Scene_3DShow);
 	}
 	
 	public void CallShowLoadingIndicator() {
@@ -352,11 +352,11 @@ public class PlatformMessageHandler : MonoBehaviour {
 		string levelName = Application.loadedLevelName;
 		LogUtil.Log(TAG, "NotifyEnterCombineTryonScene: " + tag + "; loadedLevelName: " + levelName);
 		
-		if (string.IsNullOrEmpty(levelName) || !levelName.Equals("CombineTryOn")) {
+		if (string.IsNullOrEmpty(levelName) || !levelName.Equals(Consts.Scene_CombineTryOn)) {
 			EnterTryonScene();
 		} 
 		else {
-			CallOnSceneStarted("CombineTryOn");
+			CallOnSceneStarted(Consts.Scene_CombineTryOn);
 		}
 	}
 	
@@ -364,10 +364,10 @@ public class PlatformMessageHandler : MonoBehaviour {
 		string levelName = Application.loadedLevelName;
 		LogUtil.Log(TAG, "NotifyEnter3DShowScene: " + tag + "; loadedLevelName: " + levelName);
 		
-		if (string.IsNullOrEmpty(levelName) || !levelName.Equals("3DShow")) {
+		if (string.IsNullOrEmpty(levelName) || !levelName.Equals(Consts.Scene_3DShow)) {
 			Enter3DShowScene();
 		} else {
-			CallOnSceneStarted("3DShow");
+			CallOnSceneStarted(Consts.Scene_3DShow);
 		}
 	}
 	
@@ -376,10 +376,10 @@ public class PlatformMessageHandler : MonoBehaviour {
 		// The log text names the 3D show scene even though this method returns to Waiting.
 		LogUtil.Log(TAG, "NotifyEnter3DShowScene: " + tag + "; loadedLevelName: " + levelName);
 		
-		if (string.IsNullOrEmpty(levelName) || !levelName.Equals("Waiting")) {
+		if (string.IsNullOrEmpty(levelName) || !levelName.Equals(Consts.Scene_Waiting)) {
 			BackToWaiting();
 		} else {
-			CallOnSceneStarted("Waiting");
+			CallOnSceneStarted(Consts.Scene_Waiting);
 		}
 	}
 	
