@@ -722,11 +722,11 @@ public abstract class BaseController : MonoBehaviour
 		string identifier;
 		if (url.StartsWith("http"))
 		{
-			identifier = "http";
+			identifier = Consts.Identifier_Http;
 		}
 		else
 		{
-			identifier = "file";
+			identifier = Consts.Identifier_File;
 		}
 
 		loadAssetBundleFromCacheOrDownload(tag, identifier, url, version, data);
@@ -747,7 +747,7 @@ public abstract class BaseController : MonoBehaviour
 		url = U3DUtils.EnsureUrlIdentifier(url, identifier);
 		
 		LoadTask task = new LoadTask();
-		if (identifier.Contains("http"))
+		if (identifier.Contains(Consts.Identifier_Http))
 		{
 			task.dataFrom = DataFrom.Http;
 		}
