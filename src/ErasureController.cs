@@ -67,7 +67,7 @@ public class ErasureController : MonoBehaviour
 
 		GameObject go = new GameObject("ErasureCamera");
 
-		erasureCamera = (Camera)go.AddComponent<Camera>();
+		erasureCamera = go.AddComponent<Camera>();
 
 		erasureCamera.CopyFrom(touchCamera);
 
@@ -172,7 +172,7 @@ public class ErasureController : MonoBehaviour
 	/// <summary>
 	/// Stays true until the first render clears the mask.
 	/// </summary>
-	bool b = true;
+	bool firstRender = true;
 	// Update is called once per frame
 	void Update () {
 		if (touchCamera == null) 
@@ -195,7 +195,7 @@ public class ErasureController : MonoBehaviour
 
 		if (brushEditorImage != null) 
 		{
-			U3DUtils.SetLayerRecursively(brushEditorImage.transform,"UI");
+			U3DUtils.SetLayerRecursively(brushEditorImage.transform,Consts.LayerName_UI);
 
 			brushEditorImage.transform.localScale = brush.transform.localScale;
 		}
@@ -203,7 +203,7 @@ public class ErasureController : MonoBehaviour
 		if (brushRemoveImage != null) 
 		{
 
-			U3DUtils.SetLayerRecursively(brushRemoveImage.transform,"UI");
+			U3DUtils.SetLayerRecursively(brushRemoveImage.transform,Consts.LayerName_UI);
 
 			brushRemoveImage.transform.localScale = brush.transform.localScale;
 		}
@@ -260,10 +260,10 @@ public class ErasureController : MonoBehaviour
 			erasureCamera.aspect = cameraAspect;
 		}
 
-		if (b) 
+		if (firstRender) 
 		{
 			erasureCamera.Render();
-			b = false;
+			firstRender = false;
 		}
 
 		// View mode ignores input, so nothing is drawn.
@@ -293,10 +293,10 @@ public class ErasureController : MonoBehaviour
 				brushRemoveImage.transform.position = pos;
 			}
             
-			if (b) 
+			if (firstRender) 
 			{
 				erasureCamera.clearFlags = CameraClearFlags.SolidColor;
-				b = false;
+				firstRender = false;
 			}else
 			{
 				// Nothing is cleared, so earlier strokes stay in the mask.
@@ -322,11 +322,11 @@ public class ErasureController : MonoBehaviour
 				brushRemoveImage.transform.position = pos;
 			}
 
-			if (b) 
+			if (firstRender) 
 			{
 				erasureCamera.clearFlags = CameraClearFlags.Skybox;
 
-				b = false;
+				firstRender = false;
 			}else
 			{
 				erasureCamera.clearFlags = CameraClearFlags.Nothing;
