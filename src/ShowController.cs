@@ -106,7 +106,7 @@ public class ShowController : CombineTryonController {
         if (tryonObjects != null) {
             FingerGestureEvent fge;
             switch (model.type) {
-                case 291:
+                case Config.Type_Ring:
                     foreach (GameObject obj in tryonObjects) {
                         fge = Tools.EnsureFingerGestureComponent(obj);
                         fge.enabled = false;
@@ -117,7 +117,7 @@ public class ShowController : CombineTryonController {
                         obj.transform.localScale = Vector3.one * 8;
                     }
                     break;
-                case 292:
+                case Config.Type_CoupleRing_Male:
                     foreach (GameObject obj in tryonObjects) {
                         fge = Tools.EnsureFingerGestureComponent(obj);
                         fge.enabled = false;
@@ -127,7 +127,7 @@ public class ShowController : CombineTryonController {
                         obj.transform.localScale = Vector3.one * 7;
                     }
                     break;
-                case 293:
+                case Config.Type_CoupleRing_FeMale:
                     foreach (GameObject obj in tryonObjects) {
                         fge = Tools.EnsureFingerGestureComponent(obj);
                         fge.enabled = false;
@@ -137,7 +137,7 @@ public class ShowController : CombineTryonController {
                         obj.transform.localScale = Vector3.one * 6;
                     }
                     break;
-                case 289://耳钉
+                case Config.Type_Earring://耳钉
                     // A count of 2 or more lays pieces along x at -0.2 + i*0.4. For two pieces
                     // that gives -0.2 and 0.2, centred on the root; a third would sit at 0.6.
                     switch (tryonObjects.Length) {
@@ -174,7 +174,7 @@ public class ShowController : CombineTryonController {
                     break;
                 // This kind spins about the vertical axis and is tilted back instead of using the
                 // default tilt, so the drag axis is set to match.
-                case 256:
+                case Config.Type_Necklace:
                     autoRotate.axis = Vector3.up;
                     showRoot.transform.rotation = Quaternion.Euler(-20f, 0f, 0f);
 
@@ -204,7 +204,7 @@ public class ShowController : CombineTryonController {
 
         // The layer is set after all children are parented so that every piece is drawn by the
         // camera that renders the "3DShow" layer.
-        U3DUtils.SetLayerRecursively(showRoot.transform, "3DShow");
+        U3DUtils.SetLayerRecursively(showRoot.transform, Consts.LayerName_3DShow);
     }
 
     public static GameObject[] Load3DShowModels(string url, AssetBundle assetBundle, ModelInfo model) {
@@ -216,7 +216,7 @@ public class ShowController : CombineTryonController {
         UnityEngine.Object unityObject;
 
         switch (model.type) {
-            case 289://耳钉
+            case Config.Type_Earring://耳钉
                 string leftName = modelName + "-left";
                 string leftShowName = leftName + "-show";
                 bool leftFind = false;
@@ -278,8 +278,8 @@ public class ShowController : CombineTryonController {
                     objects[1] = rightObj;
                 }
                 break;
-            case 290:
-            case 291:
+            case Config.Type_Headwear:
+            case Config.Type_Ring:
             default:
                 // A "-show" variant takes priority over the plain model name, so a bundle can
                 // carry a display-specific version beside the try-on model.
