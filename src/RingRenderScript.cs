@@ -6,9 +6,9 @@ using UnityEngine;
 /// </summary>
 public class RingRenderScript : MonoBehaviour{
 	public const string LogTag = "RingRenderScript";
-	public string defaultLayerName = "Default";
-	public string fingerLayerName = "Invisible";
-	public string ringLayerName = "Model";
+	public string defaultLayerName = Consts.LayerName_Default;
+	public string fingerLayerName = Consts.LayerName_Invisible;
+	public string ringLayerName = Consts.LayerName_Model;
 	public GameObject ring;
 	public GameObject finger;
 	public Material additiveMaterial;
