@@ -111,8 +111,7 @@ public class HttpUtils
 		{
 			using (StreamReader sr = new StreamReader(stream, encoding))
 			{
-				string text = sr.ReadToEnd();
-				return text;
+				return sr.ReadToEnd();
 			}
 		}
 	}
