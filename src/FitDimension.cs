@@ -97,7 +97,7 @@ public class FitDimension : MonoBehaviour {
 		boxCollider.center = Vector3.zero;
 
 		// Centered and flat (z 0), matching the widget's size so touches hit its whole area.
-		boxCollider.size = (Vector2)new Vector2(targetWidth, targetHeight);
+		boxCollider.size = new Vector2(targetWidth, targetHeight);
 		
 		fitTarget.rotation = saveRotate;
 	}
