@@ -38,7 +38,7 @@ public class HDRCamera : MonoBehaviour {
 			// Clears to transparent black so that only model pixels have alpha when the overlay is
 			// blended.
 			innerCamera.backgroundColor = new Color(0, 0, 0, 0);
-			innerCamera.cullingMask = 1 << LayerMask.NameToLayer("Model");
+			innerCamera.cullingMask = 1 << LayerMask.NameToLayer(Consts.LayerName_Model);
 			innerCamera.transform.parent = transform;
 			innerCamera.transform.localScale = Vector3.one;
 			innerCamera.enabled = false;
