@@ -66,17 +66,15 @@ public class LensFlareRandom : MonoBehaviour {
 
 	void updateFlareBrightness(){
 		if (flares != null && flares.Length>0) {
-			Vector3 v3 = transform.lossyScale;
 			// srcScale is always one, so this is just the current world x scale; brightness grows
 			// with scale but stops at maxBrightness.
-			float scale = v3.x / srcScale.x;
+			float scale = transform.lossyScale.x / srcScale.x;
 
 			for (int i = 0; i < flares.Length; i++) {
 				if(fixedBrightness){
 					flares[i].brightness = fixBrightness;
 				}else{
-					float b = Mathf.Min(maxBrightness, srcBrightness[i]*scale);
-					flares[i].brightness = b;
+					flares[i].brightness = Mathf.Min(maxBrightness, srcBrightness[i]*scale);
 				}
 			}
 		}
