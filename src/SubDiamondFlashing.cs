@@ -17,54 +17,54 @@ public class SubDiamondFlashing : MonoBehaviour{
 		List<Transform> lsFlashingObjs = new List<Transform> ();
 		// Each name is a substring match, and any name that is not found is skipped, so the array
 		// can be shorter than ten or even empty.
-		Transform transform1 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core3_Arr");
-		if (transform1 != null) {
-			lsFlashingObjs.Add (transform1);
+		Transform core3Arr = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core3_Arr");
+		if (core3Arr != null) {
+			lsFlashingObjs.Add (core3Arr);
 		}
 		
-		Transform transform2 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core4_frag1");
-		if (transform2 != null) {
-			lsFlashingObjs.Add (transform2);
+		Transform core4Frag1 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core4_frag1");
+		if (core4Frag1 != null) {
+			lsFlashingObjs.Add (core4Frag1);
 		}
 		
-		Transform transform3 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core5_frag2");
-		if (transform3 != null) {
-			lsFlashingObjs.Add (transform3);
+		Transform core5Frag2 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core5_frag2");
+		if (core5Frag2 != null) {
+			lsFlashingObjs.Add (core5Frag2);
 		}
 		
-		Transform transform4 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core6_frag3");
-		if (transform4 != null) {
-			lsFlashingObjs.Add (transform4);
+		Transform core6Frag3 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core6_frag3");
+		if (core6Frag3 != null) {
+			lsFlashingObjs.Add (core6Frag3);
 		}
 		
-		Transform transform5 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core7_frag4");
-		if (transform5 != null) {
-			lsFlashingObjs.Add (transform5);
+		Transform core7Frag4 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core7_frag4");
+		if (core7Frag4 != null) {
+			lsFlashingObjs.Add (core7Frag4);
 		}
 		
-		Transform transform6 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core8_frag5");
-		if (transform6 != null) {
-			lsFlashingObjs.Add (transform6);
+		Transform core8Frag5 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core8_frag5");
+		if (core8Frag5 != null) {
+			lsFlashingObjs.Add (core8Frag5);
 		}
 		
-		Transform transform7 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core8_frag6");
-		if (transform7 != null) {
-			lsFlashingObjs.Add (transform7);
+		Transform core8Frag6 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core8_frag6");
+		if (core8Frag6 != null) {
+			lsFlashingObjs.Add (core8Frag6);
 		}
 		
-		Transform transform8 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core8_frag7");
-		if (transform8 != null) {
-			lsFlashingObjs.Add (transform8);
+		Transform core8Frag7 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core8_frag7");
+		if (core8Frag7 != null) {
+			lsFlashingObjs.Add (core8Frag7);
 		}
 		
-		Transform transform9 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core9_debris");
-		if (transform9 != null) {
-			lsFlashingObjs.Add (transform9);
+		Transform core9Debris = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_core9_debris");
+		if (core9Debris != null) {
+			lsFlashingObjs.Add (core9Debris);
 		}
 
-		Transform transform10 = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_crown");
-		if (transform10 != null) {
-			lsFlashingObjs.Add (transform10);
+		Transform crown = U3DUtils.FindChildRecursivelyContainsName (this.transform, "Diamond_crown");
+		if (crown != null) {
+			lsFlashingObjs.Add (crown);
 		}
 
 		flashingObjects = lsFlashingObjs.ToArray ();
