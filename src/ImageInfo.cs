@@ -53,13 +53,11 @@ public class ImageInfo : BaseData
 
 	public static ImageInfo FromJson(string json)
 	{
-		ImageInfo info = JsonMapper.ToObject<ImageInfo>(json);
-		return info;
+		return JsonMapper.ToObject<ImageInfo>(json);
 	}
 
 	public static string ToJson(ImageInfo info)
 	{
-		string json = JsonMapper.ToJson(info);
-		return json;
+		return JsonMapper.ToJson(info);
 	}
 }

@@ -84,19 +84,16 @@ public class ModelInfo : BaseData
 
 	public static ModelInfo FromJson(string json)
 	{
-		ModelInfo info = JsonMapper.ToObject<ModelInfo>(json);
-		return info;
+		return JsonMapper.ToObject<ModelInfo>(json);
 	}
 
 	public static ModelInfo[] ArrayFromJson(string json)
 	{
-		ModelInfo[] infos = JsonMapper.ToObject<ModelInfo[]>(json);
-		return infos;
+		return JsonMapper.ToObject<ModelInfo[]>(json);
 	}
 
 	public static string ToJson(ModelInfo info)
 	{
-		string json = JsonMapper.ToJson(info);
-		return json;
+		return JsonMapper.ToJson(info);
 	}
 }

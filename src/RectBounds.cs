@@ -17,13 +17,11 @@ public class RectBounds : BaseData
 
 	public static RectBounds FromJson(string json)
 	{
-		RectBounds theInfo = JsonMapper.ToObject<RectBounds>(json);
-		return theInfo;
+		return JsonMapper.ToObject<RectBounds>(json);
 	}
 
 	public static string ToJson(RectBounds info)
 	{
-		string json = JsonMapper.ToJson(info);
-		return json;
+		return JsonMapper.ToJson(info);
 	}
 }

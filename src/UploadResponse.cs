@@ -17,7 +17,6 @@ public class UploadResponse : BaseData
 
 	public static UploadResponse FromJson(string json)
 	{
-		UploadResponse theInfo = JsonMapper.ToObject<UploadResponse>(json);
-		return theInfo;
+		return JsonMapper.ToObject<UploadResponse>(json);
 	}
 }
