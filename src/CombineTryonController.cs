@@ -2553,12 +2553,12 @@ public class CombineTryonController : BaseController {
         float startX = 1000;
         float startY = 1000;
 
-        GameObject ModelAnimation = Instantiate(Resources.Load("Prefabs/ModelAnimation")) as GameObject;
-        ModelAnimation.name = tryonObject.name;
-        tryonObject.transform.parent = ModelAnimation.transform;
-        ModelAnimation.transform.localPosition = new Vector3(startX, startY, 0f);
-        ModelAnimation.transform.localRotation = Quaternion.Euler(Vector3.zero);
-        ModelAnimation.transform.localScale = Vector3.one;
+        GameObject modelAnimation = Instantiate(Resources.Load("Prefabs/ModelAnimation")) as GameObject;
+        modelAnimation.name = tryonObject.name;
+        tryonObject.transform.parent = modelAnimation.transform;
+        modelAnimation.transform.localPosition = new Vector3(startX, startY, 0f);
+        modelAnimation.transform.localRotation = Quaternion.Euler(Vector3.zero);
+        modelAnimation.transform.localScale = Vector3.one;
 
         yield return new WaitForEndOfFrame();
 
@@ -2573,7 +2573,7 @@ public class CombineTryonController : BaseController {
 
         // The animation wrapper, not the object, is bound to the person, so the object stays free
         // to animate inside it.
-        bindToPersonImage(ModelAnimation, false);
+        bindToPersonImage(modelAnimation, false);
 
         if( Config.IsClothesType(controller.type) ) {
             controller.effect = Instantiate(Resources.Load("Prefabs/ChangeClothesEffect")) as GameObject;

@@ -817,8 +817,8 @@ public class FingerGestureEvent : MonoBehaviour
 		// A drag across the shorter screen side counts as one unit: 540 px on a 1080-wide portrait
 		// screen gives 0.5, so scale 1.5 or 0.5 before scaleFactor.
 		int intendedDeltaLength = Mathf.Min( Screen.width, Screen.height );
-		var screenPinchDelta = Vector2.Distance (Vector2.zero, screenMove);
-		float scale = screenPinchDelta / intendedDeltaLength;
+		var screenDragDistance = Vector2.Distance (Vector2.zero, screenMove);
+		float scale = screenDragDistance / intendedDeltaLength;
 		
 		Transform origParent = target.parent;
 		// doTargetScale detaches again itself; this outer detach leaves it with no parent, so the

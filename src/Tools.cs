@@ -135,11 +135,11 @@ public class Tools
 	public static DiamondFlashingV2 EnsureDiamondFlashing (GameObject tryonObject)
 	{
 		// There is no null check here, so a null tryonObject throws instead of returning null.
-		DiamondFlashingV2 DiamondFlashingV2 = tryonObject.GetComponent<DiamondFlashingV2> (); 
-		if (DiamondFlashingV2 == null) {
-			DiamondFlashingV2 = tryonObject.AddComponent<DiamondFlashingV2> ();
+		DiamondFlashingV2 diamondFlashingV2 = tryonObject.GetComponent<DiamondFlashingV2> (); 
+		if (diamondFlashingV2 == null) {
+			diamondFlashingV2 = tryonObject.AddComponent<DiamondFlashingV2> ();
 		}
-		return DiamondFlashingV2;
+		return diamondFlashingV2;
 	}
 
 	/// <summary>
@@ -202,8 +202,8 @@ public class Tools
 	/// </summary>
 	public static string findFileName(string url)
 	{
-		int lastSplashIndex = url.LastIndexOf('/');
-		string originFileName = url.Substring(lastSplashIndex + 1);
+		int lastSlashIndex = url.LastIndexOf('/');
+		string originFileName = url.Substring(lastSlashIndex + 1);
 		LogUtil.Log("findFileName", originFileName);
 		return originFileName;
 	}
@@ -215,15 +215,15 @@ public class Tools
 	/// </summary>
 	public static string findBaseName(string url)
 	{
-		int lastSplashIndex = url.LastIndexOf('/');
+		int lastSlashIndex = url.LastIndexOf('/');
 		// The search starts after the last slash, so dots in folder names are ignored. With no dot
 		// the name runs to the end.
-		int dotIndex = url.IndexOf(".", lastSplashIndex + 1);
+		int dotIndex = url.IndexOf(".", lastSlashIndex + 1);
 		if (dotIndex < 0) {
 			dotIndex = url.Length;
 		}
 
-		string originBaseName = url.Substring(lastSplashIndex + 1, dotIndex - lastSplashIndex - 1);
+		string originBaseName = url.Substring(lastSlashIndex + 1, dotIndex - lastSlashIndex - 1);
 
 		// Only one suffix is removed, and only when it ends the name. "a_ios_android" becomes
 		// "a_ios".
