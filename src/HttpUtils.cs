@@ -137,8 +137,7 @@ public class HttpUtils
 				}
 			}
 
-			HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-			return response;
+			return request.GetResponse() as HttpWebResponse;
 		}
 		catch (Exception e)
 		{
@@ -198,8 +197,7 @@ public class HttpUtils
 				stream.Write(postData, 0, postData.Length);
 			}
 
-			HttpWebResponse response = request.GetResponse() as HttpWebResponse;
-			return response;
+			return request.GetResponse() as HttpWebResponse;
 		}
 		catch (Exception e)
 		{
