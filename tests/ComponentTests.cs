@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 using static TestHost;
 
-/// <summary>Issue 9: components carried by model bundles (fields set by the bundle) doing their work as frames run.</summary>
+/// <summary>Components carried by model bundles (fields set by the bundle) doing their work as frames run.</summary>
 public class ComponentTests {
 	static string Tex(string name, string property = "_MainTex") {
 		Texture t = TestHost.Find(name).GetComponent<Renderer>().sharedMaterial.GetTexture(property);

@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using static TestHost;
 
-/// <summary>Issue 9 (second part): binds, IK, materials, cameras and NGUI pieces doing their work as frames run.</summary>
+/// <summary>Binds, IK, materials, cameras and NGUI pieces doing their work as frames run.</summary>
 public class ComponentTests2 {
 	static T C<T>(string name) where T : Component { return TestHost.Find(name).GetComponent<T>(); }
 	/// <summary>Turns compared within 0.05 degrees here.</summary>

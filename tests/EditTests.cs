@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 5: editing the selected model (reset, mirror, states, IK, attributes, 3D view) and saving the try-on.</summary>
+/// <summary>Editing the selected model (reset, mirror, states, IK, attributes, 3D view) and saving the try-on.</summary>
 public class EditTests {
 	static string H(string message) { return "PlatformMessageHandler " + message; }
 

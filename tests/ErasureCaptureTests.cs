@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 6: erasure states and brush sizes, the brush under the finger, screenshots to file, and their upload.</summary>
+/// <summary>Erasure states and brush sizes, the brush under the finger, screenshots to file, and their upload.</summary>
 public class ErasureCaptureTests {
 	static ErasureController Erasure() { return TestHost.Find("otherErasureObject").GetComponentInChildren<ErasureController>(true); }
 

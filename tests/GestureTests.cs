@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 7: touch gestures in the try-on and 3D show scenes, driven through the player's finger commands.</summary>
+/// <summary>Touch gestures in the try-on and 3D show scenes, driven through the player's finger commands.</summary>
 public class GestureTests {
 	const string Ring = "r1", Top = "t1";
 

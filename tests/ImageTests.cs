@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 3: the try-on scene's background and person photos: load from file and http, place, replace, queue, fail, remove.</summary>
+/// <summary>The try-on scene's background and person photos: load from file and http, place, replace, queue, fail, remove.</summary>
 public class ImageTests : IDisposable {
 	LocalHttp server;
 

@@ -10,7 +10,7 @@ using System.Threading;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 10: library calls run against local peers: SocketClient, HttpUtils, BitUtils, LoadManager and the data classes.</summary>
+/// <summary>Library calls run against local peers: SocketClient, HttpUtils, BitUtils, LoadManager and the data classes.</summary>
 public class LibraryTests {
 	/// <summary>Listener and receiver of a SocketClient: notices and frames as they come, and the thread frames come on.</summary>
 	class SocketPeer : SocketClient.OnSocketListener, SocketClient.OnSocketReceiver {

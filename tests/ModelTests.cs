@@ -7,7 +7,7 @@ using UnityEngine;
 using Xunit;
 using static TestHost;
 
-/// <summary>Issue 4: NotifyAddModel (file, http, typeName, textures), placement, add animation, load failure, layers, replacement, queueing, removal.</summary>
+/// <summary>NotifyAddModel (file, http, typeName, textures), placement, add animation, load failure, layers, replacement, queueing, removal.</summary>
 public class ModelTests {
 	const string Handler = "PlatformMessageHandler ";
 

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 4: selecting models and the control modes, visibility, swapping layers, the gold finishes, hiding or removing the selection.</summary>
+/// <summary>Selecting models and the control modes, visibility, swapping layers, the gold finishes, hiding or removing the selection.</summary>
 public class ModelTests2 {
 	const string Handler = "PlatformMessageHandler ";
 

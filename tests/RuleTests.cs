@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 10, rules: Config's type tables, Tools' url names and U3DUtils' helpers, called directly as the scripts call them.</summary>
+/// <summary>Config's type tables, Tools' url names and U3DUtils' helpers, called directly as the scripts call them.</summary>
 public class RuleTests {
 	[Theory]
 	[InlineData("上衣长袖", 17)] [InlineData("上衣短袖", 18)] [InlineData("上衣无袖", 19)] [InlineData("上衣蝙蝠袖", 20)]

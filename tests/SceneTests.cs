@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 2: start, scene switching by the host, the Waiting button, GC and cache, outgoing calls, bad commands.</summary>
+/// <summary>Start, scene switching by the host, the Waiting button, GC and cache, outgoing calls, bad commands.</summary>
 public class SceneTests {
 	[Fact]
 	public void StartSendsUnityStartedOnceAcrossSceneLoads() {

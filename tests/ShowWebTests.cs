@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 using static TestHost;
 
-/// <summary>Issue 8: the 3D show scene (ShowController) and the web try-on scene (WebCombineTryonController).</summary>
+/// <summary>The 3D show scene (ShowController) and the web try-on scene (WebCombineTryonController).</summary>
 public class ShowWebTests {
 	static Transform ShowRoot { get { return TestHost.Find("ShowRoot").transform; } }
 
