@@ -33,7 +33,7 @@ public class ModelTests {
 	public void AddRingFromFileBuildsBoundModel() {
 		EnterTryon();
 		TestHost.Run(AddModel("r1", "ring.unity3d", 291));
-		var calls = TestHost.Calls().Where(c => !c.StartsWith("onModelMaterialChanged")).ToList();  // the default finish: ModelTests2
+		var calls = TestHost.Calls().Where(c => !c.StartsWith("onModelMaterialChanged")).ToList();  // the default finish: ModelSelectionAndLayerTests
 		Assert.Equal("onModelLoadStarted(r1)", calls.First());
 		Assert.Equal("onModelLoadFinished(r1, 0, null, False)", calls.Last());
 		GameObject ring = Models().Single();

@@ -7,7 +7,7 @@ using Xunit;
 using static TestHost;
 
 /// <summary>Binds, IK, materials, cameras and NGUI pieces doing their work as frames run.</summary>
-public class ComponentTests2 {
+public class RigRenderAndWidgetTests {
 	static T C<T>(string name) where T : Component { return TestHost.Find(name).GetComponent<T>(); }
 	/// <summary>Turns compared within 0.05 degrees here.</summary>
 	const float Turn = 0.05f;

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>Selecting models and the control modes, visibility, swapping layers, the gold finishes, hiding or removing the selection.</summary>
-public class ModelTests2 {
+public class ModelSelectionAndLayerTests {
 	const string Handler = "PlatformMessageHandler ";
 
 	/// <summary>The try-on scene with the given models (id, bundle, type), host calls cleared.</summary>
